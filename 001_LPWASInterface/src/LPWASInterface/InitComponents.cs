@@ -1,0 +1,225 @@
+using System;
+using System.Web;
+using System.Collections;
+using System.Web.SessionState;
+using System.IO;
+using System.Reflection;
+
+using PelteLin.NET;
+
+namespace LPWASInterface
+{
+	/// <summary>
+	/// An installation-code type for list controls. Check types get the CSS class CheckInstCode.
+	/// </summary>
+	public class LPWASInstCodeType
+	{
+		private int iType;
+		private bool bIsCheckType;
+		public int Type
+		{
+			get{return iType;}
+			set{iType = value;}
+		}	
+		public bool IsCheckType
+		{
+			get{return bIsCheckType;}
+			set{bIsCheckType = value;}
+		}	
+
+		public System.Web.UI.WebControls.ListItem AsListItem
+		{
+			get
+			{
+				System.Web.UI.WebControls.ListItem retVal = new System.Web.UI.WebControls.ListItem(Type.ToString(), Type.ToString());
+				if(IsCheckType)
+				{
+					retVal.Attributes.Add("class", "CheckInstCode");
+				}
+				return retVal;
+			}
+		}
+
+		public System.Web.UI.WebControls.ListItem AsListItemWithoutValue
+		{
+			get
+			{
+				// Same as AsListItem, but with an empty value, so only the text carries the type.
+				System.Web.UI.WebControls.ListItem retVal = new System.Web.UI.WebControls.ListItem(Type.ToString(), "");
+				if(IsCheckType)
+				{
+					retVal.Attributes.Add("class", "CheckInstCode");
+				}
+				return retVal;
+			}
+		}
+
+		public LPWASInstCodeType(int type, bool isCheckType)
+		{
+			iType			= type;
+			bIsCheckType	= isCheckType;
+		}
+	}
+
+	public class LPWASInstCodeTypes : CollectionBase
+	{
+		public LPWASInstCodeType this[int index]
+		{
+			get{	return List[index] as LPWASInstCodeType;			}
+			set{List[index] = value;			}
+		}
+
+		public LPWASInstCodeTypes()
+		{
+
+		}
+
+		public void Add(LPWASInstCodeType obj)
+		{
+			List.Add(obj);
+		}
+
+		public void ReadInstCodeTypes(LpWeb.WebProject prj, bool showCheckInstCodes)
+		{
+			// Cleared first, so calling this again does not duplicate entries.
+			this.Clear();
+			// read normal InstCodes
+			for(int i = 0; i < prj.InstCodes.Count; i++)
+			{
+				// Convert.ToInt16 throws for entries that are non-numeric or outside the short
+				// range.
+				this.Add(new LPWASInstCodeType(Convert.ToInt16(prj.InstCodes[i]), false));
+			}
+			if(showCheckInstCodes)
+			{
+				// read extra check InstCodes
+				bool isAdded;
+				for(int j = 0; j < prj.CheckInstCodes.Count; j++)
+				{
+					isAdded = false;
+					// check if this check InstCode is already in the list
+					for(int ix = 0; ix < Count; ix++)
+					{
+						// A check code that is already in the normal list is flagged rather than
+						// added a second time.
+						if(this[ix].Type == Convert.ToInt16(prj.CheckInstCodes[j]))
+						{
+							isAdded = true;
+							this[ix].IsCheckType = true;
+							break;
+						}
+					}
+					if(isAdded == false)
+						this.Add(new LPWASInstCodeType(Convert.ToInt16(prj.CheckInstCodes[j]), true));
+				}
+			}
+		}
+
+		/// <summary>
+		/// Hides CollectionBase.Clear and clears the underlying list.
+		/// </summary>
+		public void Clear()
+		{
+			this.List.Clear();
+		}
+	}
+
+	public class GlobalClass : System.Web.HttpApplication
+	{
+		private static log4net.ILog log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+		public LpWeb.WSWorker wsworker;
+					
+		private void Application_Start(object sender, EventArgs e)
+		{
+			try
+			{
+				// The log4net configuration file defaults to log.config.
+				string logConfigFileName	= SWUtil.getAppConfig("LogConfig", "log.config");
+				FileInfo logFile			= new FileInfo(logConfigFileName);
+				log4net.Config.XmlConfigurator.Configure(logFile);
+
+				log.Debug("---------------------------------------"); 
+				log.Debug("LicenceProtector WebService started..."); 
+				log.Debug("creating WSWorker..."); 
+			}
+			catch(Exception ) 
+			{
+			}
+
+			wsworker = new LpWeb.WSWorker();
+			// Any existing worker is replaced, so every web method shares the instance created
+			// here.
+			if(Application["wsworker"] == null)
+				Application.Add("wsworker", wsworker);
+			else
+				Application["wsworker"] = wsworker;
+
+			// delete all user directories that are older than one day:
+
+			try
+			{
+				string ud = Server.MapPath("pagecontent/UserDirectories/");
+				
+				System.IO.DirectoryInfo uDir = new System.IO.DirectoryInfo(ud);
+				System.IO.DirectoryInfo[] uDirs = uDir.GetDirectories();
+				
+				if(uDirs.Length>0)
+				{
+					log.Debug("try to clear user directory...");
+					for(int i=0; i<uDirs.Length; i++)
+					{
+						// A directory is kept when the year, month and day of its last access are
+						// each at least today's values; every other directory is deleted with its
+						// contents.
+						if(uDirs[i].LastAccessTime.Year >= DateTime.Now.Year && uDirs[i].LastAccessTime.Month >= DateTime.Now.Month && uDirs[i].LastAccessTime.Day >= DateTime.Now.Day)
+						{
+							continue;
+						}
+				
+						System.IO.Directory.Delete(uDirs[i].FullName, true);
+					}
+				}
+			}
+			catch(Exception )
+			{
+			}
+		}
+		
+		private void Application_End(object sender, EventArgs e)
+		{
+
+		}
+		
+		private void Application_Error(object sender, EventArgs e)
+		{
+
+		}
+
+		private void Session_Start(object sender, EventArgs e)
+		{
+			log.Debug("Session in LicenceProtector WebService started..."); 
+		}
+
+		private void Session_End(object sender, EventArgs e)
+		{
+			log.Debug("Session in LicenceProtector WebService ends..."); 
+
+			// delete the user directory
+				
+			try
+			{
+				// A missing UserDirectory entry throws here; the error is caught and logged below.
+				string ud = Session["UserDirectory"].ToString();
+				
+				if(System.IO.Directory.Exists(ud))
+				{
+					System.IO.Directory.Delete(ud, true);
+				}
+			}
+			catch(Exception ex)
+			{
+				log.Error("Error in Session_End: ", ex);
+			}
+		}
+	}
+}
