@@ -7,10 +7,11 @@ using System.Web.Security;
 using System.Web.Profile;
 using System.Web.UI.WebControls;
 using LPWASInterface;
+using LpWeb;
 
 public class AS3 : System.Web.UI.MasterPage
 {
-    protected global::ASP.global_asax ApplicationInstance { get { return (global::ASP.global_asax)this.Context.ApplicationInstance; } }
+    protected global::LPWASInterface.GlobalClass ApplicationInstance { get { return (global::LPWASInterface.GlobalClass)this.Context.ApplicationInstance; } }
     protected DefaultProfile Profile { get { return (global::System.Web.Profile.DefaultProfile)this.Context.Profile; } }
 
     LPWebFrontend lpwebfrontend;

@@ -1,5 +1,6 @@
 using System;
 using LPWASInterface;
+using LpWeb;
 
 public partial class LicenseView : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {

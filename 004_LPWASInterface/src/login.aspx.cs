@@ -17,6 +17,7 @@ namespace LPWASInterface
     using System.Web.UI;
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
+    using LpWeb;
 
     public class WebFormLogin : Page, IRequiresSessionState
     {
@@ -60,11 +61,11 @@ namespace LPWASInterface
                 return ((DefaultProfile)this.Context.Profile);
             }
         }
-        protected ASP.global_asax ApplicationInstance
+        protected GlobalClass ApplicationInstance
         {
             get
             {
-                return ((ASP.global_asax)this.Context.ApplicationInstance);
+                return ((GlobalClass)this.Context.ApplicationInstance);
             }
         }
 

@@ -11,6 +11,7 @@ using System.Data.SqlClient;
 using System.Web.Security;
 using MKLanguageCollection;
 using System.Configuration;
+using LpWeb;
 
 namespace LPWASInterface
 {

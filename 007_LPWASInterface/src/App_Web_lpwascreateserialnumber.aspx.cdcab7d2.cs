@@ -76,11 +76,11 @@ namespace LPWASInterface
 			}
 		}
 
-		protected ASP.global_asax ApplicationInstance
+		protected GlobalClass ApplicationInstance
 		{
 			get
 			{
-				return (ASP.global_asax)this.Context.ApplicationInstance;
+				return (GlobalClass)this.Context.ApplicationInstance;
 			}
 		}
 		#endregion

@@ -12,6 +12,7 @@ namespace LPWASInterface {
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
     using System.Web.UI.WebControls.WebParts;
+    using LpWeb;
 
     public class LPWASDisplayFields : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState {
 
@@ -175,9 +176,9 @@ namespace LPWASInterface {
             }
         }
 
-        protected ASP.global_asax ApplicationInstance {
+        protected GlobalClass ApplicationInstance {
             get {
-                return ((ASP.global_asax)(this.Context.ApplicationInstance));
+                return ((GlobalClass)(this.Context.ApplicationInstance));
             }
         }
 

@@ -9,6 +9,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
 using BrimeVik;
+using LpWeb;
 
 namespace LPWASInterface
 {
@@ -107,9 +108,9 @@ namespace LPWASInterface
             get { return (System.Web.Profile.DefaultProfile)Context.Profile; }
         }
 
-        protected new ASP.global_asax ApplicationInstance
+        protected new GlobalClass ApplicationInstance
         {
-            get { return (ASP.global_asax)Context.ApplicationInstance; }
+            get { return (GlobalClass)Context.ApplicationInstance; }
         }
 
 

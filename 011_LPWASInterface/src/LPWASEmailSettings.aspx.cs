@@ -9,6 +9,7 @@ using System.Web.SessionState;
 
 
 using Ajax;
+using LpWeb;
 
 
 namespace LPWASInterface

@@ -68,9 +68,9 @@ namespace LPWASInterface {
             }
         }
         
-        protected new ASP.global_asax ApplicationInstance {
+        protected new GlobalClass ApplicationInstance {
             get {
-                return ((ASP.global_asax)(this.Context.ApplicationInstance));
+                return ((GlobalClass)(this.Context.ApplicationInstance));
             }
         }
         

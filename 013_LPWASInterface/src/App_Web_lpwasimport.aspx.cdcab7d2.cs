@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Web;
 using System.Web.UI.WebControls;
+using LpWeb;
 
 namespace LPWASInterface {
     
@@ -76,9 +77,9 @@ namespace LPWASInterface {
             }
         }
         
-        protected ASP.global_asax ApplicationInstance {
+        protected GlobalClass ApplicationInstance {
             get {
-                return ((ASP.global_asax)(this.Context.ApplicationInstance));
+                return ((GlobalClass)(this.Context.ApplicationInstance));
             }
         }
 

@@ -8,6 +8,7 @@ namespace LPWASInterface
     using System.Web;
     using System.Web.SessionState;
     using System.Web.Profile;
+    using LpWeb;
 
     /// <summary>
     /// Administration page on which a licence key can be entered and analysed.
@@ -40,11 +41,11 @@ namespace LPWASInterface
             }
         }
 
-        protected ASP.global_asax ApplicationInstance
+        protected GlobalClass ApplicationInstance
         {
             get
             {
-                return (ASP.global_asax)Context.ApplicationInstance;
+                return (GlobalClass)Context.ApplicationInstance;
             }
         }
 

@@ -11,6 +11,7 @@ namespace LPWASInterface {
     using System.Web.UI.WebControls.WebParts;
     using System.Web.UI.HtmlControls;
     using System.Drawing;
+    using LpWeb;
     
     
     /// <summary>
@@ -84,9 +85,9 @@ namespace LPWASInterface {
             }
         }
         
-        protected new ASP.global_asax ApplicationInstance {
+        protected new GlobalClass ApplicationInstance {
             get {
-                return ((ASP.global_asax)(this.Context.ApplicationInstance));
+                return ((GlobalClass)(this.Context.ApplicationInstance));
             }
         }
         

@@ -11,6 +11,7 @@ using System.Web.Profile;
 using System.Web.SessionState;
 using BrimeVik;
 using Ajax;
+using LpWeb;
 
 namespace LPWASInterface
 {
@@ -47,9 +48,9 @@ namespace LPWASInterface
             get { return (DefaultProfile)this.Context.Profile; }
         }
 
-        protected ASP.global_asax ApplicationInstance
+        protected GlobalClass ApplicationInstance
         {
-            get { return (ASP.global_asax)this.Context.ApplicationInstance; }
+            get { return (GlobalClass)this.Context.ApplicationInstance; }
         }
         
         /// <summary>

@@ -81,9 +81,9 @@ namespace LPWASInterface
 		/// <summary>
 		/// get the application
 		/// </summary>
-		protected ASP.global_asax ApplicationInstance
+		protected GlobalClass ApplicationInstance
 		{
-			get 		{ return (ASP.global_asax ) Context.ApplicationInstance; }
+			get 		{ return (GlobalClass ) Context.ApplicationInstance; }
 		}
 
 		/// <summary>
@@ -139,23 +139,23 @@ namespace LPWASInterface
 		private void FillLabels()
 		{
 			LPWebFrontend.LogDebug("ManActs.FillLabels called");
-			lblToolHeader.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 28);
-			lblProjectname.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 85) + ":";
-			lblEntrykey.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 173) + ":";
-			lblHeader.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 277);
-            lblReqInfo.Text = "=" + LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 11);
-			lblNotice.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 135) + ":";
-			lbSave.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 72);
-			lbSaveAndShow.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 83);
-			lbCancel.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 34);
-			lblInformation.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 278);
+			lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 28);
+			lblProjectname.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 85) + ":";
+			lblEntrykey.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 173) + ":";
+			lblHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 277);
+            lblReqInfo.Text = "=" + MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 11);
+			lblNotice.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 135) + ":";
+			lbSave.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 72);
+			lbSaveAndShow.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 83);
+			lbCancel.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 34);
+			lblInformation.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 278);
 
 			// The labels end in ":", which is stripped before the name goes into the message.
 			// lblMaxTries and lblCheckLicenceDays are not set here, so their messages use whatever
 			// text those labels hold at this point.
 			rfvEntryKey.ErrorMessage = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "specify.field", lblEntrykey.Text.Replace(":",""));
-			revMaxTries.ErrorMessage = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblMaxTries.Text.Replace(":",""), LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 61));
-			revCheckLicenceDays.ErrorMessage = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblCheckLicenceDays.Text.Replace(":",""), LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 61));
+			revMaxTries.ErrorMessage = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblMaxTries.Text.Replace(":",""), MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 61));
+			revCheckLicenceDays.ErrorMessage = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblCheckLicenceDays.Text.Replace(":",""), MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 61));
 		}
 		/// <summary>
 		/// designs the form following the xml parameters
@@ -360,11 +360,11 @@ namespace LPWASInterface
 				lpwebfrontend.ddlModules = ddlModules;
 				ddlActivation.Items.Clear();
 				ListItem li = new ListItem();
-				li.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 173);
+				li.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 173);
 				li.Value = "AK";
 				ddlActivation.Items.Add(li);
 				li = new ListItem();
-				li.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 174);
+				li.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 174);
 				li.Value = "MA";
 				ddlActivation.Items.Add(li);
 				// AK is the default, and the module row, which is shown only for MA, starts
@@ -448,17 +448,17 @@ namespace LPWASInterface
 				}
 				else if (updated == -1)
 				{
-					lblError.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 127);
+					lblError.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 127);
 					lblError.Visible = true;
 				}
 				else if (updated == -2)
 				{
-					lblError.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 347);
+					lblError.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 347);
 					lblError.Visible = true;
 				}
 				else
 				{
-					lblError.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 178);
+					lblError.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 178);
 					// Green applies to this response only, because Page_Load resets the label to
 					// red on every request.
 					lblError.ForeColor = Color.ForestGreen;
@@ -529,7 +529,7 @@ namespace LPWASInterface
 			catch (Exception e)
 			{
 				LPWebFrontend.LogError("Error converting " + tbMaxTries.Text + " to int32: ", e);
-				return (LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblMaxTries.Text, LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 61)));
+				return (LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblMaxTries.Text, MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 61)));
 			}
 			return ("");
 		}
@@ -556,7 +556,7 @@ namespace LPWASInterface
 			catch (Exception e)
 			{
 				LPWebFrontend.LogError("Error converting " + tbCheckLicenceDays.Text + " to int32: ", e);
-				return (LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblCheckLicenceDays.Text, LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 61)));
+				return (LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblCheckLicenceDays.Text, MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 61)));
 			}
 			return ("");
 		}
@@ -741,8 +741,8 @@ namespace LPWASInterface
 				// names DesignForm took from the XML. The module list is refilled only when
 				// projects exist.
 				TRMod.Visible = true;
-				lblEntrykey.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 39);
-				lblModuleID.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 46);
+				lblEntrykey.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 39);
+				lblModuleID.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 46);
 				if (lpwebfrontend.projects.Count > 0)
 				{
 					WebProject prod = lpwebfrontend.projects.getProjectByIdOrDesc(ddlProjects.SelectedValue);
@@ -754,7 +754,7 @@ namespace LPWASInterface
 				// Hidden by Visible here, so the row is not rendered at all, whatever InitForm
 				// set.
 				TRMod.Visible = false;
-				lblEntrykey.Text = LpWeb.MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 173);
+				lblEntrykey.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 173);
 			}
 		}
 		/// <summary>

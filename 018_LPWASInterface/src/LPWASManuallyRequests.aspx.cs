@@ -72,9 +72,9 @@ namespace LPWASInterface
         {
           get { return ((System.Web.Profile.DefaultProfile)(this.Context.Profile)); }
         }
-        protected ASP.global_asax ApplicationInstance
+        protected GlobalClass ApplicationInstance
         {
-          get { return ((ASP.global_asax)(this.Context.ApplicationInstance)); }
+          get { return ((GlobalClass)(this.Context.ApplicationInstance)); }
         }
         #endregion
 

@@ -5,10 +5,10 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
-using LPWAS.ErrorHandling;
 using MKLanguageCollection;
 
 using Ajax;
+using LpWeb;
 
 
 namespace LPWASInterface 
@@ -24,9 +24,9 @@ namespace LPWASInterface
 			get { return (DefaultProfile)Context.Profile; }
 		}
 		
-		protected new ASP.global_asax ApplicationInstance
+		protected new GlobalClass ApplicationInstance
 		{
-			get { return (ASP.global_asax)Context.ApplicationInstance; }
+			get { return (GlobalClass)Context.ApplicationInstance; }
 		}
 		
 		protected System.Web.UI.WebControls.Image imgReport;

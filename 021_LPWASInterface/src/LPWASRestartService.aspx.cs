@@ -8,6 +8,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.Profile;
 using MKLanguageCollection;
 using System.IO;
+using LpWeb;
 
 namespace LPWASInterface
 {
@@ -34,9 +35,9 @@ namespace LPWASInterface
         protected DefaultProfile Profile {
             get {return (DefaultProfile)this.Context.Profile;}
         }
-        protected global_asax ApplicationInstance
+        protected GlobalClass ApplicationInstance
         {
-            get { return (global_asax)this.Context.ApplicationInstance; }
+            get { return (GlobalClass)this.Context.ApplicationInstance; }
         }
 
         private void FillLabels()

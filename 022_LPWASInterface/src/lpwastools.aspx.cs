@@ -11,6 +11,7 @@ using System.Web.UI.HtmlControls;
 using PelteLin.NET;
 using LPWASInterface;
 using Ajax;
+using LpWeb;
 
 namespace LPWASInterface
 {
@@ -37,11 +38,11 @@ namespace LPWASInterface
 		}
 
 		// Produce typecast for ApplicationInstance (Global
-		protected ASP.global_asax ApplicationInstance
+		protected GlobalClass ApplicationInstance
 		{
 			get
 			{
-				return (ASP.global_asax)this.Context.ApplicationInstance;
+				return (GlobalClass)this.Context.ApplicationInstance;
 			}
 		}
 

@@ -7,6 +7,7 @@ using System.Web.SessionState;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
+using LpWeb;
 namespace LPWASInterface
 {
 	public class LPWASUserSettings : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
@@ -52,11 +53,11 @@ namespace LPWASInterface
             return (System.Web.Profile.DefaultProfile)(this.Context.Profile);
           }
         }
-        protected ASP.global_asax ApplicationInstance
+        protected GlobalClass ApplicationInstance
         {
           get
           {
-            return (ASP.global_asax)(this.Context.ApplicationInstance);
+            return (GlobalClass)(this.Context.ApplicationInstance);
           }
         }
    	

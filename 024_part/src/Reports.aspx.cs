@@ -5,6 +5,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using LPWASInterface;
 using Ajax;
+using LpWeb;
 
 /// <summary>
 /// Lists the report links the signed-in user may open, with a project picker; visitors without a
@@ -30,9 +31,9 @@ public class Reports : System.Web.UI.Page, System.Web.SessionState.IRequiresSess
         get { return (System.Web.Profile.DefaultProfile)this.Context.Profile; }
     }
 
-    protected ASP.global_asax ApplicationInstance
+    protected GlobalClass ApplicationInstance
     {
-        get { return (ASP.global_asax)this.Context.ApplicationInstance; }
+        get { return (GlobalClass)this.Context.ApplicationInstance; }
     }
 
     public AS3 Master

@@ -5,6 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using MKLanguageCollection;
+using LpWeb;
 
 namespace LPWASInterface
 {
@@ -236,9 +237,8 @@ namespace LPWASInterface
 		{
 			// Logged before the session is cleared, while the session state is still present.
 			LPWebFrontend.LogAction("Logout");
-			Session.Clear();
-			// Clear empties the values at once; Abandon ends the session only after the request,
-			// so both are used.
+			// Abandon ends the session after the request; Session_End then deletes the session's
+			// UserDirectory, so the values are not cleared before.
 			Session.Abandon();
 			// Transfer keeps the browser URL unchanged while rendering the login page.
 			Server.Transfer("Login.aspx");

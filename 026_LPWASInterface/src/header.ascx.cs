@@ -6,6 +6,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
+using LpWeb;
 
 namespace LPWASInterface
 {
@@ -24,11 +25,11 @@ namespace LPWASInterface
             }
         }
 
-        protected ASP.global_asax ApplicationInstance
+        protected GlobalClass ApplicationInstance
         {
             get
             {
-                return (ASP.global_asax)this.Context.ApplicationInstance;
+                return (GlobalClass)this.Context.ApplicationInstance;
             }
         }   
 

@@ -13,6 +13,7 @@ using J4L.RReport;
 using System.Data.Odbc;
 using log4net;
 using System.Reflection;
+using LpWeb;
 namespace LPWASInterface
 {
     /// <summary>

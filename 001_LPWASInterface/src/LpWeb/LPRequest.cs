@@ -259,7 +259,7 @@ namespace LpWeb
                 }
                 else
                 {
-                    if (!SWUtil.isTicketValid(Ticket, "<TICKET_KEY>", prj.TicketValidMinutes))
+                    if (!SWUtil.isTicketValid(Ticket, ManualActivation.sKey1 + "TICKET_KEY_PART" + ManualActivation.sKey3, prj.TicketValidMinutes))
                     {
                         log.Warn("Ticket in WASRequest is invalid");
                         iRetCode = 3014;
@@ -309,6 +309,7 @@ namespace LpWeb
 
                 wasr.insertInstcodes(InstCodes);
 
+                retWasr = wasr;
                 if (!reqs.storeCollInDB(dbp))
                 {
                     log.Warn("WASRequest could not be stored.");
@@ -323,7 +324,6 @@ namespace LpWeb
                         retWasr = null;
                     }
                 }
-                retWasr = wasr;
             }
             catch(Exception e)
             {

@@ -55,6 +55,21 @@ namespace BrimeVik {
         /// </summary>
         public const int ControlType_CheckBox = 9;
 
+        /// <summary>
+        /// Item font size of a BoundField column.
+        /// </summary>
+        public enum fontsize {
+            /// <summary>
+            /// The grid's own font size.
+            /// </summary>
+            Normal,
+
+            /// <summary>
+            /// A smaller font (FontUnit.Small) for the column's items.
+            /// </summary>
+            Small
+        }
+
         #endregion
 
         /// <summary>
@@ -82,6 +97,7 @@ namespace BrimeVik {
         /// least one row of the current bind showed an image.
         /// </summary>
         private bool bDisplayImage;
+        private fontsize fsFontSize = fontsize.Normal;
 
 
         #region Properties
@@ -455,6 +471,49 @@ namespace BrimeVik {
         }
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="DataField"/> class as a BoundField.
+        /// </summary>
+        /// <param name="text">The text.</param>
+        /// <param name="field">The field.</param>
+        /// <param name="type">The type.</param>
+        /// <param name="datatype">The datatype.</param>
+        /// <param name="visible">if set to <c>true</c> [visible].</param>
+        /// <param name="requested">if set to <c>true</c> [requested].</param>
+        public DataField(string text, string field, eGridFieldType type, TypeCode datatype, bool visible = true, bool requested = false)
+            : this(text, field, (int)type, datatype, visible, requested) {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="DataField"/> class.
+        /// </summary>
+        /// <param name="text">The text.</param>
+        /// <param name="field">The field.</param>
+        /// <param name="type">The type.</param>
+        /// <param name="datatype">The datatype.</param>
+        /// <param name="visible">if set to <c>true</c> [visible].</param>
+        /// <param name="requested">if set to <c>true</c> [requested].</param>
+        /// <param name="lookupSQL">The lookup SQL.</param>
+        /// <param name="navigationURL">The navigation URL.</param>
+        /// <param name="infoBox">if set to <c>true</c> has an infobox.</param>
+        public DataField(string text, string field, DataControlFieldType type, TypeCode datatype, bool visible = true, bool requested = false, string lookupSQL = "", string navigationURL = "", bool infoBox = false)
+            : this(text, field, (int)type, datatype, visible, requested, lookupSQL, navigationURL, infoBox) {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="DataField"/> class as a BoundField with the given item font size.
+        /// </summary>
+        /// <param name="text">The text.</param>
+        /// <param name="field">The field.</param>
+        /// <param name="size">The item font size.</param>
+        /// <param name="datatype">The datatype.</param>
+        /// <param name="visible">if set to <c>true</c> [visible].</param>
+        /// <param name="requested">if set to <c>true</c> [requested].</param>
+        public DataField(string text, string field, fontsize size, TypeCode datatype, bool visible = true, bool requested = false)
+            : this(text, field, DataField.ControlType_Textfield, datatype, visible, requested) {
+            this.fsFontSize = size;
+        }
+
+        /// <summary>
         /// Returns the DataField as an ASP.net BoundField instance.
         /// </summary>
         /// <value>As BoundField.</value>
@@ -467,6 +526,8 @@ namespace BrimeVik {
                 // The field name doubles as sort expression, which OnSorting passes to
                 // GridView.Sort.
                 bf.SortExpression = this.sField;
+                if (this.fsFontSize == fontsize.Small)
+                    bf.ItemStyle.Font.Size = FontUnit.Small;
 
                 return bf;
             }

@@ -1,0 +1,7 @@
+namespace LPWASInterface
+{
+    public partial class LPWASHeader
+    {
+        private LpWeb.LPWebFrontend lpwebfrontend;
+    }
+}

@@ -1,0 +1,4 @@
+using Xunit;
+namespace LPWAS.Tests {
+    public class Smoke { [Fact] public void Runs() { Assert.True(true); } }
+}

@@ -1,0 +1,1 @@
+<%@ Application Inherits="LPWASInterface.GlobalClass" Language="C#" %>
