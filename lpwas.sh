@@ -102,10 +102,18 @@ start_db() {
     wait_port 127.0.0.1 1433 30
 }
 
+# the SMTP sink that receives the site's mails, printed to .run/smtp.log
+start_smtp() {
+    /usr/bin/python3 -u -m aiosmtpd -n -l 127.0.0.1:2525 >> "$RUN/smtp.log" 2>&1 &
+    echo $! > "$RUN/smtp.pid"
+    wait_port 127.0.0.1 2525 30
+}
+
 start_services() {
     mkdir -p "$RUN"
     stop_services
     start_db
+    start_smtp
     start_site
 }
 
@@ -114,6 +122,8 @@ case "$1" in
         install
         build
         trap stop_services EXIT
+        # the tests begin with a new database
+        rm -f "$RUN/mariadb/schema.sha1"
         start_services
         mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
             "$ROOT/tests/LPWAS.Tests/bin/LPWAS.Tests.dll" -parallel none -noshadow

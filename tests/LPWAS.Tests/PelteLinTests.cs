@@ -108,7 +108,7 @@ namespace LPWAS.Tests {
             string t = SWUtil.getTicket(key);
             Assert.True(SWUtil.isTicketValid(t, key, 5));
             Assert.False(SWUtil.isTicketValid(t, "other", 5));
-            Assert.False(SWUtil.isTicketValid(t.Substring(0, 13) + "9" + t.Substring(14), key, 5));
+            Assert.False(SWUtil.isTicketValid(t.Substring(0, 13) + (t[13] == '9' ? "8" : "9") + t.Substring(14), key, 5));
             Assert.False(SWUtil.isTicketValid("", key, 5));
 
             string old = Ticket(DateTime.UtcNow.AddMinutes(-6), key);

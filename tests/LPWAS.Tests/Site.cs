@@ -14,11 +14,12 @@ namespace LPWAS.Tests {
     public class Browser {
         public const string Root = "http://127.0.0.1:8080/";
         readonly HttpClient client;
+        readonly CookieContainer cookies = new CookieContainer();
         public string Html = "";
         public Uri Url;
 
         public Browser() {
-            client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
+            client = new HttpClient(new HttpClientHandler { CookieContainer = cookies });
             client.Timeout = TimeSpan.FromMinutes(2);
         }
 
@@ -57,6 +58,16 @@ namespace LPWAS.Tests {
             Url = r.RequestMessage.RequestUri;
             Html = r.Content.ReadAsStringAsync().Result;
             return Html;
+        }
+
+        /// <summary>calls an [AjaxMethod] as the page's script does; returns the JSON answer</summary>
+        public string Ajax(string type, string method, string jsonArgs) {
+            var uri = new Uri(new Uri(Root), "ajax/" + type + ",LPWASInterface.ashx?_method=" + method);
+            return client.PostAsync(uri, new StringContent(jsonArgs, System.Text.Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result;
+        }
+
+        public string SessionID {
+            get { return cookies.GetCookies(new Uri(Root))["ASP.NET_SessionId"].Value; }
         }
 
         static string Attr(string tag, string name) {
