@@ -1,6 +1,7 @@
 #!/bin/bash
 # LPWAS build, test and start.
 #   ./lpwas.sh test    install what is missing, build, start the services, run the tests
+#                      (xunit arguments may follow, e.g. -class LPWAS.Tests.SiteTests)
 #   ./lpwas.sh start   install what is missing, build, start the services and the site at
 #                      http://127.0.0.1:8080/, and keep them running until stopped (Ctrl+C)
 set -e
@@ -126,7 +127,7 @@ case "$1" in
         rm -f "$RUN/mariadb/schema.sha1"
         start_services
         mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
-            "$ROOT/tests/LPWAS.Tests/bin/LPWAS.Tests.dll" -parallel none -noshadow
+            "$ROOT/tests/LPWAS.Tests/bin/LPWAS.Tests.dll" -parallel none -noshadow "${@:2}"
         ;;
     start)
         install

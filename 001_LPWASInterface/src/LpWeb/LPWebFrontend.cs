@@ -37,6 +37,8 @@ namespace LpWeb
 		private LPWASMenuItems miManageMenu;
 		private LPWASMenuItems miToolsMenu;
 		private LPWASDataManipulation dmDataManipulation;
+		/// <summary>the last sort ("expression ASC|DESC") of each grid's SQL</summary>
+		private Hashtable htSortState = new Hashtable();
 		public WebProjects projects;
 		public string sProject = "";
 
@@ -253,6 +255,33 @@ namespace LpWeb
 			if(prj == null)
 				return LanguageCollection.getTextForID(Language, 2042);
 			return prj.getMaxTries(keyType).ToString();
+		}
+
+		/// <summary>
+		/// appends the search condition (" WHERE ..." or " AND ...") to the SQL and sets its ORDER BY:
+		/// a sort expression sorts by that column, turning the direction when the same column is sorted
+		/// again unless only the page changed; without one the grid's last sort stays
+		/// </summary>
+		public string IntegrateSearchNSortInSQL(string sql, string search, string sortExpression, bool pageIndexChanged)
+		{
+			int iOrder = sql.ToUpper().LastIndexOf(" ORDER BY ");
+			string sBase = iOrder >= 0 ? sql.Substring(0, iOrder) : sql;
+			string sOrder = iOrder >= 0 ? sql.Substring(iOrder + 10).Trim() : "";
+			string sLast = htSortState[sBase] as string;
+			if(sortExpression != null && sortExpression != "")
+			{
+				string sDirection = "ASC";
+				if(sLast != null && sLast.StartsWith(sortExpression + " "))
+				{
+					bool bAscending = sLast.EndsWith(" ASC");
+					sDirection = (bAscending != pageIndexChanged) ? "DESC" : "ASC";
+				}
+				sLast = sortExpression + " " + sDirection;
+				htSortState[sBase] = sLast;
+			}
+			if(sLast != null)
+				sOrder = sLast;
+			return sBase + (search ?? "") + (sOrder != "" ? " ORDER BY " + sOrder : "");
 		}
 
 		#region combos
