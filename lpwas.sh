@@ -24,6 +24,7 @@ build() {
 }
 
 stop_services() {
+    pkill -f "fastcgi-mono-server4.exe /applications=/:$WEB " 2>/dev/null || true
     [ -f "$RUN/nginx.pid" ] && kill "$(cat "$RUN/nginx.pid")" 2>/dev/null || true
     for f in "$RUN"/*.pid; do
         [ -f "$f" ] || continue
@@ -41,7 +42,9 @@ wait_port() {  # host port seconds
 }
 
 start_site() {
-    mkdir -p "$RUN/nginx" "$WEB/logs"
+    # exports: import.csv/errors.csv of the import (AppSetting exportpath); backup: the *.bak
+    # files the Tools page offers (BackupPath, served under BackupURL)
+    mkdir -p "$RUN/nginx" "$WEB/logs" "$WEB/exports" "$WEB/backup"
     cat > "$RUN/nginx.conf" <<NGINX
 worker_processes 1;
 pid $RUN/nginx.pid;
@@ -72,6 +75,15 @@ NGINX
     cd "$WEB" && fastcgi-mono-server4 /applications=/:"$WEB" /socket=tcp:127.0.0.1:9000 \
         > "$RUN/fastcgi.log" 2>&1 &
     echo $! > "$RUN/fastcgi.pid"
+    # IIS restarts the application on any change in bin/, which the restart page makes by creating
+    # or deleting bin/lpwas.rs; fastcgi-mono-server4 watches only the assemblies and config files,
+    # so a change of the marker touches web.config: the next request runs Application_Start again.
+    ( set +e; was=; [ -e "$WEB/bin/lpwas.rs" ] && was=1
+      while sleep 1; do
+          now=; [ -e "$WEB/bin/lpwas.rs" ] && now=1
+          [ "$now" != "$was" ] && touch "$WEB/web.config" && was=$now
+      done ) > /dev/null 2>&1 &
+    echo $! > "$RUN/restartwatch.pid"
     nginx -c "$RUN/nginx.conf" -p "$RUN"
     wait_port 127.0.0.1 8080 30
 }

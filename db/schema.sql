@@ -145,6 +145,8 @@ CREATE TABLE tblCustomerInfo (
 GO
 
 -- Licence value sets (LicenseView.aspx): set -> groups (Grouptype) -> parts (Parttype) -> values.
+-- Grouptype (LPConstants.LPLVSGroup): 1 configuration, 2 licence data, 3 module (LVGName its name).
+-- Parttype (LPConstants.LPLVSPart): 1 licence, 2 keys, 3 licence data, 4 users.
 CREATE TABLE tblLicValueSet (
     idLicValueSet int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     LVSName nvarchar(255) NULL

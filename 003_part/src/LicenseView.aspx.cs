@@ -129,7 +129,7 @@ public partial class LicenseView : System.Web.UI.Page, System.Web.SessionState.I
         this.dsLicenseKeys.SelectParameters.Add("Id", this.hfId.Value);
         this.dsLicenseKeys.SelectParameters.Add("Parttype", ((uint)LPConstants.LPLVSPart.LP_LVS_PART_KEYS).ToString());
         this.dsLicenseKeys.SelectParameters.Add("Grouptype", ((uint)LPConstants.LPLVSGroup.LP_LVS_GROUP_CONFIGURATION).ToString());
-        this.dsLicenseKeys.DataBind();
+        this.dgLicenseKeys.DataBind();
         this.dgLicenseKeys.Visible = (this.dgLicenseKeys.Items.Count > 0);
 
         // Configuration
@@ -138,7 +138,7 @@ public partial class LicenseView : System.Web.UI.Page, System.Web.SessionState.I
         this.dsConfiguration.SelectParameters.Add("Id", this.hfId.Value);
         this.dsConfiguration.SelectParameters.Add("Parttype", ((uint)LPConstants.LPLVSPart.LP_LVS_PART_LICENSEDATA).ToString());
         this.dsConfiguration.SelectParameters.Add("Grouptype", ((uint)LPConstants.LPLVSGroup.LP_LVS_GROUP_LICENSEDATA).ToString());
-        this.dsConfiguration.DataBind();
+        this.dgConfiguration.DataBind();
         this.dgConfiguration.Visible = (this.dgConfiguration.Items.Count > 0);
 
         // Modules
@@ -151,7 +151,7 @@ public partial class LicenseView : System.Web.UI.Page, System.Web.SessionState.I
         this.dsModules.SelectCommand = sqlStringModule;
         this.dsModules.SelectParameters.Clear();
         this.dsModules.SelectParameters.Add("Id", this.hfId.Value);
-        this.dsModules.DataBind();
+        this.dgModules.DataBind();
         this.dgModules.Visible = (this.dgModules.Items.Count > 0);
 
         // Module details
@@ -177,7 +177,7 @@ public partial class LicenseView : System.Web.UI.Page, System.Web.SessionState.I
             this.dsModuleDetail.SelectParameters.Add("Parttype", "1");
             this.dsModuleDetail.SelectParameters.Add("Grouptype", ((uint)LPConstants.LPLVSGroup.LP_LVS_GROUP_MODULE).ToString());
             this.dsModuleDetail.SelectParameters.Add("LVG", this.dgModules.Items[this.dgModules.EditItemIndex].Cells[1].Text);
-            this.dsModuleDetail.DataBind();
+            this.dgModuleDetail.DataBind();
             this.dgModuleDetail.Visible = (this.dgModuleDetail.Items.Count > 0);
 
             // Keys
@@ -188,7 +188,7 @@ public partial class LicenseView : System.Web.UI.Page, System.Web.SessionState.I
             this.dsModuleDetailKeys.SelectParameters.Add("Parttype", ((uint)LPConstants.LPLVSPart.LP_LVS_PART_KEYS).ToString());
             this.dsModuleDetailKeys.SelectParameters.Add("Grouptype", ((uint)LPConstants.LPLVSGroup.LP_LVS_GROUP_MODULE).ToString());
             this.dsModuleDetailKeys.SelectParameters.Add("LVG", this.dgModules.Items[this.dgModules.EditItemIndex].Cells[1].Text);
-            this.dsModuleDetailKeys.DataBind();
+            this.dgModuleDetailKeys.DataBind();
             this.dgModuleDetailKeys.Visible = (this.dgModuleDetailKeys.Items.Count > 0);
 
             // Users
@@ -199,7 +199,7 @@ public partial class LicenseView : System.Web.UI.Page, System.Web.SessionState.I
             this.dsModuleDetailUsers.SelectParameters.Add("Parttype", ((uint)LPConstants.LPLVSPart.LP_LVS_PART_USERS).ToString());
             this.dsModuleDetailUsers.SelectParameters.Add("Grouptype", ((uint)LPConstants.LPLVSGroup.LP_LVS_GROUP_MODULE).ToString());
             this.dsModuleDetailUsers.SelectParameters.Add("LVG", this.dgModules.Items[this.dgModules.EditItemIndex].Cells[1].Text);
-            this.dsModuleDetailUsers.DataBind();
+            this.dgModuleDetailUsers.DataBind();
             this.dgModuleDetailUsers.Visible = (this.dgModuleDetailUsers.Items.Count > 0);
             this.dgModuleDetail.Visible = true;
             this.dgModuleDetailKeys.Visible = true;

@@ -41,14 +41,10 @@ namespace LPWASInterface
 				//connection... commands to execute on save (col Hostname contains CustomerNumbers...)
 				string mVerbindung = ConfigurationManager.AppSettings["db"];		
 				SqlConnection SQLConn = new SqlConnection(mVerbindung);
-				string sSelect = "SELECT H.idHistory, A.idWASActivation, A.Tries, R.Projectname, R.Customername, R.Hostname, R.LicenceID, R.TheKey, R.Requesttype, R.RequestTime, H.Active " 
-					+ "FROM tblWASRequest R INNER JOIN tblHistory H ON R.idWASRequest=H.idxWASRequest " 
-					+ "INNER JOIN tblWASActivation A ON H.idxWASActivation=A.idWASActivation AND A.Keytype=3 "
-					+ "AND H.Active=1 AND (R.Requesttype=4 OR R.Requesttype=5) "
-					+ "AND A.idWASActivation=@idWASActivation ORDER BY R.RequestTime ASC";
+				// the grid's SQL in the grid's last sort, so that Index addresses the row the user chose
+				string sSelect = lpwebfrontend.IntegrateSearchNSortInSQL(sCheckDeactSQL, "", "", true);
                 
 				SqlDataAdapter SQLAdapter = new SqlDataAdapter(sSelect, SQLConn);
-				SQLAdapter.SelectCommand.Parameters.AddWithValue("@idWASActivation", hfIdWASActivation.Value);
 				DataSet dset = new DataSet();
 				SQLAdapter.Fill(dset);
 
@@ -298,6 +294,9 @@ namespace LPWASInterface
 			gvCheckDeact.DataFields.Add(datafield);
 			datafield = new BrimeVik.DataField(LanguageCollection.getTextForID(this.lpwebfrontend.Language, 105), "Active", BrimeVik.eGridFieldType.BOUND_FIELD, TypeCode.String);
 			gvCheckDeact.DataFields.Add(datafield);
+			// the last column is the command that deactivates the row (GridViewCheckDeactivate_RowCommand)
+			datafield = new BrimeVik.DataField("", "Deaktivate", BrimeVik.eGridFieldType.BOUND_FIELD, TypeCode.String);
+			gvCheckDeact.DataFields.Add(datafield);
 
 			// Modify SQL to paging and sorting
 			sqlData = new SqlDataAdapter(
@@ -307,6 +306,14 @@ namespace LPWASInterface
 			sqlData.Fill(dtCheckDeact);
 			gvCheckDeact.Grid.DataSource = dtCheckDeact;
 			gvCheckDeact.GenerateColumns();
+			if (!(GridViewCheckDeactivate.Columns[GridViewCheckDeactivate.Columns.Count - 1] is ButtonField))
+			{
+				ButtonField bfDeaktivate = new ButtonField();
+				bfDeaktivate.CommandName = "Deaktivate";
+				bfDeaktivate.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 471);
+				GridViewCheckDeactivate.Columns.RemoveAt(GridViewCheckDeactivate.Columns.Count - 1);
+				GridViewCheckDeactivate.Columns.Add(bfDeaktivate);
+			}
 			gvCheckDeact.Grid.PageIndex = pageIndexCD;
 			
 			if (dtCheckDeact.Rows.Count > 0)
@@ -623,6 +630,21 @@ namespace LPWASInterface
 		protected void GridViewCheckDeactivate_PageIndexChanging(object sender, System.Web.UI.WebControls.GridViewPageEventArgs e)
 		{
 			this.FillGrids(this.GridViewRequests.PageIndex, e.NewPageIndex, "", "");
+		}
+
+		/// <summary>
+		/// deactivates the checked deactivation of the row whose command was clicked
+		/// </summary>
+		protected void GridViewCheckDeactivate_RowCommand(object sender, System.Web.UI.WebControls.GridViewCommandEventArgs e)
+		{
+			if (e.CommandName == "Deaktivate")
+			{
+				LPWebFrontend.LogAction("EditActs.Deaktivate called");
+				// the row's index in the whole list: the pages before it and its index on its page
+				this.Deaktivate(this.GridViewCheckDeactivate.PageIndex * this.GridViewCheckDeactivate.PageSize + Convert.ToInt32(e.CommandArgument));
+				this.FillGrids(this.GridViewRequests.PageIndex, 0, "", "");
+				this.FillTextBoxes();
+			}
 		}
 
 		/// <summary>

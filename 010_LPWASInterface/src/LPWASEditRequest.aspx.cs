@@ -651,8 +651,10 @@ namespace LPWASInterface
 				} 
 				else 
 				{
-					// On postback only the SQL strings are rebuilt. Field values come from the
-					// controls' posted state.
+					// On postback the request id is taken again from the URL the form posts back to,
+					// for the grids' paging and sorting, and the SQL strings are rebuilt. Field
+					// values come from the controls' posted state.
+					this.idWASRequest = Request.Params["BrimeVikRF_idWASRequest"];
 					InitAttributes();
 				}
 			}

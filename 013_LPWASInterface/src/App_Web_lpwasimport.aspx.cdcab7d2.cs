@@ -248,6 +248,7 @@ namespace LPWASInterface {
                                 //check if there is everything needed
                                 for (int a = 0; a < list.GetLength(0); a++)
                                 {
+                                    if (fieldarray[a] == null) continue; // a dropped ProjectName/KeyType cell
                                     //check if all values are set correctly
                                     if (filevalues != "")filevalues += ", ";
                                     
@@ -427,6 +428,7 @@ namespace LPWASInterface {
                                         fieldnames += QuoteName(list.GetValue(a).ToString());
                                         fieldarray.Add(list.GetValue(a).ToString());
                                     }
+                                    else fieldarray.Add(null); // keeps the following cells on their columns
                                 }
 
                                 fieldnames += ", Projectname, KeyType";

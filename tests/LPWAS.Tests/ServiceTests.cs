@@ -87,12 +87,13 @@ namespace LPWAS.Tests {
         [Fact]
         public void RefusedAcknowledgeUndoesTheActivation() {
             string key = NewActivation(1, 3);
-            string ack = Get(Activate(key, 2), "Ack");
+            XElement res = Activate(key, 2);
+            string ack = Get(res, "Ack");
             Assert.Equal(2, Convert.ToInt32(Act(key, "Tries")));
             Assert.Equal(3014, Acknowledge("20200101000000-00", ack, false));
             Assert.Equal(2, Convert.ToInt32(Act(key, "Tries")));
 
-            Assert.Equal(0, Acknowledge(Ticket(), ack, false));
+            Assert.Equal(0, Acknowledge(Get(res, "Ticket"), ack, false));
             Assert.Equal(1, Convert.ToInt32(Act(key, "Tries")));
             Assert.False(Convert.ToBoolean(Hist(key, "Active")));
             Assert.Equal(101, Convert.ToInt32(Hist(key, "Result")));

@@ -103,9 +103,9 @@ namespace LPWAS.Tests {
             b.Login(user, "pass123");
             b.Get("LPWASTools.aspx?access=denied");
             Assert.Contains("Access denied", b.Html);
-            Assert.Contains("LPWASCreateSerialnumber.aspx", b.Html);
-            Assert.DoesNotContain("LPWASImport.aspx", b.Html);
-            Assert.DoesNotContain("LPWASManageUsers.aspx", b.Html);
+            Assert.Contains("href=\"LPWASCreateSerialnumber.aspx\"", b.Html);
+            Assert.DoesNotContain("href=\"LPWASImport.aspx\"", b.Html);
+            Assert.DoesNotContain("href=\"LPWASManageUsers.aspx\"", b.Html);
         }
 
         [Fact]

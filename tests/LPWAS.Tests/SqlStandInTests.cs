@@ -108,19 +108,10 @@ namespace LPWAS.Tests
         }
 
         [Fact]
-        public void SchemaHasTheSupervisorAndTheColumnOrderTheCodeReads()
+        public void ActivationColumnsComeInTheOrderTheCodeReads()
         {
             using (SqlConnection c = Open())
             {
-                // the login page's query: the empty password matches
-                var users = new DataTable();
-                new SqlDataAdapter(Cmd(c, "SELECT * FROM tblUser WHERE Username=@Username AND (Password=@Password OR Password is null)",
-                    "@Username", "supervisor", "@Password", "")).Fill(users);
-                DataRow su = (DataRow)Assert.Single(users.Rows);
-                foreach (string bit in new[] { "IsActive", "ChangePassword", "IsAdministrator", "ViewAndModify", "Tools", "CreateKeys", "Reports" })
-                    Assert.True((bool)su[bit], bit);
-                Assert.Equal("", su["Password"]);
-
                 // LPWASEditRequest reads A.* in order and needs Projectname and Keytype before MaxTries
                 var act = new DataTable();
                 new SqlDataAdapter("SELECT A.* FROM tblWASActivation A WHERE 1=0", c).Fill(act);

@@ -24,5 +24,26 @@ namespace LPWASInterface
 			LP_TEXTID_LICENSEVIEW_MODULEKEYINFO = 399,
 			LP_TEXTID_LICENSEVIEW_MODULEUSERINFO = 400
 		}
+
+		/// <summary>
+		/// Part types of a licence value set (tblLicValuePart.Parttype).
+		/// </summary>
+		public enum LPLVSPart
+		{
+			LP_LVS_PART_LICENSE = 1,
+			LP_LVS_PART_KEYS = 2,
+			LP_LVS_PART_LICENSEDATA = 3,
+			LP_LVS_PART_USERS = 4
+		}
+
+		/// <summary>
+		/// Group types of a licence value set (tblLicValueGroup.Grouptype).
+		/// </summary>
+		public enum LPLVSGroup
+		{
+			LP_LVS_GROUP_CONFIGURATION = 1,
+			LP_LVS_GROUP_LICENSEDATA = 2,
+			LP_LVS_GROUP_MODULE = 3
+		}
 	}
 }

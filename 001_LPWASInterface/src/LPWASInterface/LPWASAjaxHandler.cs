@@ -328,8 +328,9 @@ public class LPWASRequestInfo
     xmlsw.WriteLine("</thead>");
     xmlsw.WriteLine("<tbody class='InfoBoxDetail'>");
 
+    // A field is shown when the grid does not show it: its text ID is not in the user's list.
     // Project
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 85)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "85") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 85) + ":</td>");
@@ -340,7 +341,7 @@ public class LPWASRequestInfo
     }
 
     // Licence Id
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 44)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "44") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 44) + ":</td>");
@@ -351,7 +352,7 @@ public class LPWASRequestInfo
     }
 
     // EMail
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 45)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "45") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 45) + ":</td>");
@@ -362,7 +363,7 @@ public class LPWASRequestInfo
     }
 
     // Key
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 39)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "39") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 39) + ":</td>");
@@ -373,7 +374,7 @@ public class LPWASRequestInfo
     }
 
     // Version
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 97)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "97") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 97) + ":</td>");
@@ -384,7 +385,7 @@ public class LPWASRequestInfo
     }
 
     // Customername
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 38)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "38") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 38) + ":</td>");
@@ -395,7 +396,7 @@ public class LPWASRequestInfo
     }
 
     // OEMName
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 98)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "98") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 98) + ":</td>");
@@ -406,7 +407,7 @@ public class LPWASRequestInfo
     }
 
     // RunNo
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 99)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "99") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 99) + ":</td>");
@@ -418,7 +419,7 @@ public class LPWASRequestInfo
     }
 
     // ModuleId
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 46)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "46") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 46) + ":</td>");
@@ -429,7 +430,7 @@ public class LPWASRequestInfo
     }
 
     // RequestTime
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 100)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "100") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 100) + ":</td>");
@@ -440,7 +441,7 @@ public class LPWASRequestInfo
     }
 
     // RequestType
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 68)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "68") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 68) + ":</td>");
@@ -451,7 +452,7 @@ public class LPWASRequestInfo
     }
  
     // FileDate
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 96)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "96") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 96) + ":</td>");
@@ -462,7 +463,7 @@ public class LPWASRequestInfo
     }
 
     // FileVersion
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 95)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "95") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 95) + ":</td>");
@@ -474,7 +475,7 @@ public class LPWASRequestInfo
 
     // Result
     // if Result in Request and in History are not Same, show both 
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 69)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "69") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 69) + ":</td>");
@@ -505,8 +506,8 @@ public class LPWASRequestInfo
 }
 
 /// <summary>
-/// This mirrors LPWASRequestInfo for one tblWASActivation row. Its visibility checks also use the
-/// user's DisplayFieldsWASRequest list.
+/// This mirrors LPWASRequestInfo for one tblWASActivation row. Its visibility checks use the user's
+/// DisplayFieldsWASActivation list, the activation grid's columns.
 /// </summary>
 public class LPWASActivationInfo
 {
@@ -644,8 +645,9 @@ public class LPWASActivationInfo
     xmlsw.WriteLine("</thead>");
     xmlsw.WriteLine("<tbody class='InfoBoxDetail'>");
 
+    // A field is shown when the grid does not show it: its text ID is not in the user's list.
     // Project
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 85)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASActivation.Split(';'), "85") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 85) + ":</td>");
@@ -656,7 +658,7 @@ public class LPWASActivationInfo
     }
 
     // ModuleId
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 46)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASActivation.Split(';'), "46") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 46) + ":</td>");
@@ -667,7 +669,7 @@ public class LPWASActivationInfo
     }
 
     // KeyType
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 37)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASActivation.Split(';'), "37") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 37) + ":</td>");
@@ -678,7 +680,7 @@ public class LPWASActivationInfo
     }
 
     // EntryKey
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 39)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASActivation.Split(';'), "39") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 39) + ":</td>");
@@ -689,7 +691,7 @@ public class LPWASActivationInfo
     }
     
     // IsLocked
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 35)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASActivation.Split(';'), "35") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 35) + ":</td>");
@@ -700,7 +702,7 @@ public class LPWASActivationInfo
     }
 
     // Tries
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 70)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASActivation.Split(';'), "70") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 70) + ":</td>");
@@ -711,7 +713,7 @@ public class LPWASActivationInfo
     }
 
     // MaxTries
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 36)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASActivation.Split(';'), "36") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 36) + ":</td>");
@@ -731,7 +733,7 @@ public class LPWASActivationInfo
     }
 
     // CheckLicenceDays
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 71)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASActivation.Split(';'), "71") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 71) + ":</td>");
@@ -742,7 +744,7 @@ public class LPWASActivationInfo
     }
 
     // ExternalGroup
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 87)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASActivation.Split(';'), "87") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 87) + ":</td>");
@@ -753,7 +755,7 @@ public class LPWASActivationInfo
     }
 
     // ExternalId
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 88)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASActivation.Split(';'), "88") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 88) + ":</td>");
@@ -764,7 +766,7 @@ public class LPWASActivationInfo
     }
 
     // Notice
-    if (lpwebfrontend.userloggedin.DisplayFieldsWASRequest.IndexOf(LanguageCollection.getTextForID(lpwebfrontend.Language, 135)) == -1)
+    if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASActivation.Split(';'), "135") == -1)
     {
       xmlsw.WriteLine("<tr>");
       xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 135) + ":</td>");

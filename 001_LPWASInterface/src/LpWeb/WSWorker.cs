@@ -18,6 +18,14 @@ namespace LpWeb
 		private WebProjects projects;
 		private SJDBProperty dbp = new SJDBProperty();
 
+		/// <summary>
+		/// the key of the tickets, shared with the clients (LPRequest.checkRequest)
+		/// </summary>
+		private static string TicketKey
+		{
+			get{return ManualActivation.sKey1 + "TICKET_KEY_PART" + ManualActivation.sKey3;}
+		}
+
 		public WSWorker()
 		{
 			Refresh();
@@ -45,8 +53,8 @@ namespace LpWeb
 
 		/// <summary>
 		/// Checks the request, records it and acts by its type. Every recorded request gets a history
-		/// row with its result; on success the answer carries the keys and the id of the
-		/// tblToAcknowledge row (Ack) whose rollback undoes what the request did.
+		/// row with its result; on success the answer carries the keys, the id of the tblToAcknowledge
+		/// row (Ack) whose rollback undoes what the request did and a new ticket for Acknowledge.
 		/// </summary>
 		public LPResult ActivateModule(LPRequest request, string ip)
 		{
@@ -77,11 +85,6 @@ namespace LpWeb
 					}
 					execSQL(dbp, false, "UPDATE tblWASRequest SET Result = @r WHERE idWASRequest = @id", "@r", res.Returncode, "@id", idRequest);
 				}
-			}
-			if(res.Returncode != 0)
-			{
-				res.Keys = "";
-				res.Ack = -1;
 			}
 			res.Errormessage = msg;
 			return res;
@@ -220,6 +223,7 @@ namespace LpWeb
 			}
 			res.Ack = ack.getFieldByName("idToAcknowledge").AsInteger;
 			res.Keys = algkeys.ToString();
+			res.Ticket = SWUtil.getTicket(TicketKey);
 			res.NewWebActivationState = checkDays > 0 ? 3 : 2;
 			return code;
 		}
@@ -265,7 +269,7 @@ namespace LpWeb
 			{
 				WebProject prj = projects.findProject(Convert.ToString(execSQL(dbp, true, "SELECT Projectname FROM tblWASRequest WHERE idWASRequest = @r",
 					"@r", ack.getFieldByName("idxWASRequest").AsInteger)));
-				if(prj == null || !SWUtil.isTicketValid(ticket, ManualActivation.sKey1 + "TICKET_KEY_PART" + ManualActivation.sKey3, prj.TicketValidMinutes))
+				if(prj == null || !SWUtil.isTicketValid(ticket, TicketKey, prj.TicketValidMinutes))
 				{
 					log.Warn("Acknowledge from " + ip + ": ticket is invalid");
 					return (int)LpWebErrorCodes.LPW_ERR_AccessDenied;

@@ -210,10 +210,11 @@ namespace BrimeVik {
                             }
                         } else {
                             // A depending value is translated with the help of a second value from
-                            // the same source row, in the column GetDepGridIndex picks.
+                            // the same source row (the row's DataItem; RowIndex counts from 0 on
+                            // every page), in the column GetDepGridIndex picks.
                             if (dfield.ManipulationData.IsDepending) {
                                 e.Row.Cells[i].Text = dfield.ManipulationData.DB2DisplayValue(e.Row.Cells[i].Text,
-                                    dt.Rows[e.Row.RowIndex].ItemArray.GetValue(
+                                    ((DataRowView)e.Row.DataItem).Row.ItemArray.GetValue(
                                         dfield.ManipulationData.GetDepGridIndex(dt.Columns, e.Row.Cells[i].Text)).ToString());
                             } else {
                                 e.Row.Cells[i].Text = dfield.ManipulationData.DB2DisplayValue(e.Row.Cells[i].Text, "");

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace LPWAS.Tests {
+    /// <summary>The Tools jobs through HTTP: import, restart, log file, backup, info boxes.</summary>
+    public class ToolsTests {
+        static string Web(string path) { return Path.Combine(SiteTests.Root, "web", path); }
+
+        static Browser LoggedIn() {
+            var b = new Browser();
+            b.Login(Db.NewUser("pass123"), "pass123");
+            return b;
+        }
+
+        /// <summary>posts the import form as a browser does (multipart, with the file); returns the page</summary>
+        static string Import(Browser b, string type, string csv) {
+            var form = new MultipartFormDataContent();
+            foreach (Match m in Regex.Matches(b.Html, "<input type=\"hidden\" name=\"([^\"]+)\"[^>]*value=\"([^\"]*)\""))
+                form.Add(new StringContent(WebUtility.HtmlDecode(m.Groups[2].Value)), m.Groups[1].Value);
+            form.Add(new StringContent("DEMO"), "ddlProjects");
+            form.Add(new StringContent(type), "ddlImporttype");
+            form.Add(new StringContent("x"), "ButtonStartImport");
+            form.Add(new ByteArrayContent(Encoding.UTF8.GetBytes(csv ?? "")), "uploadCSV", csv == null ? "" : "keys.csv");
+            var cookies = new CookieContainer();
+            cookies.Add(new Uri(Browser.Root), new Cookie("ASP.NET_SessionId", b.SessionID));
+            using (var c = new HttpClient(new HttpClientHandler { CookieContainer = cookies }))
+                return c.PostAsync(Browser.Root + "LPWASImport.aspx", form).Result.Content.ReadAsStringAsync().Result;
+        }
+
+        static string Log() {
+            using (var s = new FileStream(Web("logs/lpws.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                return new StreamReader(s).ReadToEnd();
+        }
+
+        [Fact]
+        public void ImportStoresKeysAndListsTheDuplicateInErrorsCsv() {
+            var b = LoggedIn();
+            b.Get("LPWASImport.aspx");
+            Assert.Contains("Select a file", Import(b, "key", null));
+            string k1 = "K" + Guid.NewGuid().ToString("N"), k2 = "K" + Guid.NewGuid().ToString("N");
+            // a ProjectName column must not shift the cells after it
+            string html = Import(b, "key", "ProjectName;EntryKey;IsLocked;MaxTries\nX;" + k1 + ";yes;7\nX;" + k2 + ";no;\nX;" + k1 + ";no;5\n");
+            Assert.Contains("2 entries imported&nbsp;&nbsp;1 errors", html);
+            Assert.Equal("DEMO 1 1 7", Db.Scalar("SELECT CONCAT(Projectname, ' ', Keytype, ' ', IsLocked, ' ', MaxTries) FROM tblWASActivation WHERE Entrykey = @k", "@k", k1));
+            Assert.Equal(3, Db.Scalar("SELECT MaxTries FROM tblWASActivation WHERE Entrykey = @k", "@k", k2));
+            string errors = new Browser().Get(Regex.Match(html, "href=\"([^\"]*errors.csv)\"").Groups[1].Value);
+            Assert.Equal("ProjectName;EntryKey;IsLocked;MaxTries;Errors\nX;" + k1 + ";no;5;The entry already exists.\n", errors);
+        }
+
+        [Fact]
+        public void ImportRefusesBadRowsAndModulesWithoutModuleID() {
+            var b = LoggedIn();
+            b.Get("LPWASImport.aspx");
+            string k = "K" + Guid.NewGuid().ToString("N");
+            Assert.Contains("No entry key or module ID found", Import(b, "module", "EntryKey;ModuleID\n" + k + ";\n"));
+            string html = Import(b, "key", "EntryKey;IsLocked;Colour\n" + k + ";maybe;\n;no;\n" + k + "x;no;red\n");
+            Assert.Contains("0 entries imported&nbsp;&nbsp;3 errors", html);
+            string errors = File.ReadAllText(Web("exports/errors.csv"));
+            Assert.Contains(k + ";maybe;;'IsLocked' is not a valid yes/no value.", errors);
+            Assert.Contains(";no;;Please fill in 'EntryKey'.", errors);
+            Assert.Contains(k + "x;no;red;Unknown column.", errors);
+            Assert.Equal(0L, Convert.ToInt64(Db.Scalar("SELECT COUNT(*) FROM tblWASActivation WHERE Entrykey LIKE @k", "@k", k + "%")));
+        }
+
+        [Fact]
+        public void RestartCreatesTheWorkerAgain() {
+            int before = Regex.Matches(Log(), "creating WSWorker").Count;
+            var b = LoggedIn();
+            b.Get("LPWASRestartService.aspx");
+            bool marker = File.Exists(Web("bin/lpwas.rs"));
+            b.Post(new Dictionary<string, string>(), "ButtonRestart");
+            Assert.NotEqual(marker, File.Exists(Web("bin/lpwas.rs")));
+            for (int i = 0; i < 30 && Regex.Matches(Log(), "creating WSWorker").Count == before; i++) {
+                Thread.Sleep(1000);
+                new Browser().Get("Login.aspx");
+            }
+            Assert.Equal(before + 1, Regex.Matches(Log(), "creating WSWorker").Count);
+        }
+
+        [Fact]
+        public void LogFileIsDownloadedAndItsCopyRemoved() {
+            var b = LoggedIn();
+            string log = b.Get("LPWASTools.aspx?action=logfile");
+            Assert.EndsWith("/lpwslfdwn.txt", b.Url.AbsolutePath);
+            Assert.Contains("creating WSWorker", log);
+            b.Get("LPWASTools.aspx");
+            b.Post(new Dictionary<string, string> { { "TextBoxAction", "cleanup" } });
+            Assert.False(File.Exists(Web("lpwslfdwn.txt")));
+        }
+
+        [Fact]
+        public void NewestBackupIsDownloaded() {
+            string older = Web("backup/" + Guid.NewGuid().ToString("N") + ".bak"), newest = Web("backup/" + Guid.NewGuid().ToString("N") + ".bak");
+            File.WriteAllText(older, "older");
+            File.WriteAllText(newest, "newest");
+            File.SetLastWriteTime(newest, DateTime.Now.AddHours(1));
+            try {
+                var b = LoggedIn();
+                Assert.Equal("newest", b.Get("LPWASTools.aspx?action=backup"));
+                Assert.EndsWith("/backup/" + Path.GetFileName(newest), b.Url.AbsolutePath);
+            } finally {
+                File.Delete(older);
+                File.Delete(newest);
+            }
+        }
+
+        [Fact]
+        public void ToolsInfoBoxesShowTheirTexts() {
+            var b = LoggedIn();
+            Assert.Contains("ajax/LPWASInterface.LPWASTools,LPWASInterface.ashx", b.Get("LPWASTools.aspx"));
+            string path = Regex.Match(b.Ajax("LPWASInterface.LPWASTools", "XML4Link", "[\"Import\"]"), "\"value\":\"([^\"]+)\"").Groups[1].Value;
+            string box = b.Get(path);
+            Assert.Contains("<td id='InfoBoxHeader'>Import</td>", box);
+            Assert.Contains("<td colspan='2' id='InfoBoxDetail'>Import activation keys from a CSV file.</td>", box);
+            Assert.Contains("\"value\":\"\"", b.Ajax("LPWASInterface.LPWASTools", "XML4Link", "[\"Unknown\"]"));
+        }
+    }
+}
