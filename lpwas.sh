@@ -122,9 +122,18 @@ start_smtp() {
     wait_port 127.0.0.1 2525 30
 }
 
+# App_Data/local.config (web.config's appSettings file): reportpath, the absolute folder of the
+# report templates and PDFs written as LPWASGenerateReport expects it, a Windows path whose last
+# folder name (reports) is also the PDFs' URL; Mono maps the backslashes (MONO_IOMAP)
+write_local_config() {
+    printf '<appSettings>\n\t<add key="reportpath" value="%s\\" />\n</appSettings>\n' \
+        "$(echo "$WEB/reports" | tr / '\\')" > "$WEB/App_Data/local.config"
+}
+
 start_services() {
     mkdir -p "$RUN"
     stop_services
+    write_local_config
     start_db
     start_smtp
     start_site
@@ -147,7 +156,7 @@ case "$1" in
         trap stop_services EXIT
         start_services
         echo "LPWAS runs at http://127.0.0.1:8080/ (Ctrl+C stops it)"
-        while true; do sleep 3600; done
+        while true; do sleep 1; done
         ;;
     *)
         echo "usage: $0 test|start" >&2; exit 2

@@ -511,9 +511,9 @@ namespace LPWASInterface {
                     UserId = hfUserId.Value;
                 }
                 // A new user has no stored record yet, so password reset and the settings links
-                // are hidden.
+                // are hidden. Active is ticked only by FillTextBoxes on the first load, so a
+                // postback keeps the box as posted and a new user can be saved inactive.
                 if (UserId == "-1") {
-                    this.chkActive.Checked = true;
                     this.lbResetPassword.Visible = false;
                     this.imgResetPassword.Visible = false;
                     TableLinks.Visible = false;

@@ -808,7 +808,7 @@ namespace LPWASInterface
                                         if (sTextBoxSearchValue.Split(',')[j].IndexOf("=") != -1)
                                         {
 
-                                            switch (lpwebfrontend.iViewAndModify)
+                                            switch (lpwebfrontend.iReport)
                                             {
                                                 case REPORT_ACTIVATIONS:
                                                     sFieldPrefix = lpwebfrontend.GetFieldPrefix(sActivationsSQL, sTextBoxSearchValue.Split(',')[j].Split('=')[0].Trim());

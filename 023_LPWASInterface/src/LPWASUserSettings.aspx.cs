@@ -278,7 +278,6 @@ namespace LPWASInterface
 			if(!IsPostBack)
 			{
 				FillLabels();
-				FillCombos();
 				if(Request.Params["action"] == "manage")
 				{
 					bManageUser = true;
@@ -291,6 +290,8 @@ namespace LPWASInterface
 				}
 
 				UserId = Request.Params["idUser"];
+				// the lists select the values of user4settings, so they are filled after UserId loaded him
+				FillCombos();
 				FillControls();
 			}
 		}
@@ -325,6 +326,7 @@ namespace LPWASInterface
 				lblUser.Text = "";
 			}
 
+			FillCombos();
 			FillControls();
 		}
 	}

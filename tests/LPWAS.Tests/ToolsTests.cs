@@ -27,7 +27,9 @@ namespace LPWAS.Tests {
             form.Add(new StringContent("DEMO"), "ddlProjects");
             form.Add(new StringContent(type), "ddlImporttype");
             form.Add(new StringContent("x"), "ButtonStartImport");
-            form.Add(new ByteArrayContent(Encoding.UTF8.GetBytes(csv ?? "")), "uploadCSV", csv == null ? "" : "keys.csv");
+            var file = new ByteArrayContent(Encoding.UTF8.GetBytes(csv ?? ""));
+            file.Headers.Add("Content-Disposition", "form-data; name=\"uploadCSV\"; filename=\"" + (csv == null ? "" : "keys.csv") + "\"");
+            form.Add(file);
             var cookies = new CookieContainer();
             cookies.Add(new Uri(Browser.Root), new Cookie("ASP.NET_SessionId", b.SessionID));
             using (var c = new HttpClient(new HttpClientHandler { CookieContainer = cookies }))
@@ -71,8 +73,8 @@ namespace LPWAS.Tests {
 
         [Fact]
         public void RestartCreatesTheWorkerAgain() {
-            int before = Regex.Matches(Log(), "creating WSWorker").Count;
             var b = LoggedIn();
+            int before = Regex.Matches(Log(), "creating WSWorker").Count;
             b.Get("LPWASRestartService.aspx");
             bool marker = File.Exists(Web("bin/lpwas.rs"));
             b.Post(new Dictionary<string, string>(), "ButtonRestart");

@@ -269,6 +269,7 @@ namespace LPWASInterface
 			    {
 				    // WriteOrderFile has already logged the cause.
 				    error = LanguageCollection.getTextForID(sLanguage, 300); //"Process of creating the order file failed"
+				    iRetCode = 3013;
 			    }
 		    }
 		    catch(Exception e)

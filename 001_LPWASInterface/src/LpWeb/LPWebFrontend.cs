@@ -210,6 +210,7 @@ namespace LpWeb
 				AddItem(miToolsMenu, 320, -1, "LPWASCreateSerialnumber.aspx");
 				AddItem(miToolsMenu, 277, 278, "LPWASManuallyActivation.aspx");
 				AddItem(miToolsMenu, 260, 259, "LPWASManuallyRequests.aspx");
+				AddItem(miToolsMenu, 500, 501, "lpwascreateadditionalkey.aspx");
 			}
 			if(u.CanTools)
 			{
