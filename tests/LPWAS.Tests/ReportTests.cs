@@ -69,6 +69,7 @@ namespace LPWAS.Tests {
             Request(tag + "-2", tag + "-MAR", new DateTime(2001, 3, 15, 10, 0, 0));
             var b = LoggedIn();
             b.Get("LPWASReport.aspx?openreport=requests");
+            Assert.Contains("AjaxCalendar.attach('TextBoxStartDate','dd/MM/yyyy')", b.Html);
             var f = new Dictionary<string, string> { { "tbCustomername", tag }, { "ddlProjects", "%" } };
             Search(b, f);
             Assert.Contains("Licence requests (2)", b.Html);

@@ -53,8 +53,8 @@ namespace LpWeb
 		/// <summary>
 		/// the columns of DataFields4Export, every one kept, captioned with the names the report
 		/// templates' fill methods look up: the column's name, but "MaxRequestTime" for the request
-		/// time of ReportActivations.rep and "tblWASRequest_" before module, e-mail, project and result
-		/// in the request templates
+		/// time of ReportActivations.rep, and in the request templates "tblWASRequest_" before module,
+		/// e-mail, project and result and an activation's entry key as TheKey
 		/// </summary>
 		public DataFields DataFields4Report
 		{
@@ -69,6 +69,8 @@ namespace LpWeb
 						caption = caption == "RequestTime" ? "MaxRequestTime" : caption;
 					else if(iReport != REPORT_ADRESS_LIST && Array.IndexOf(new string[] {"ModuleID", "eMail", "Projectname", "Result"}, caption) >= 0)
 						caption = "tblWASRequest_" + caption;
+					else if(iReport != REPORT_ADRESS_LIST && caption == "Entrykey")
+						caption = "TheKey";
 					DataField copy = new DataField(caption, df.Field, df.ControlType, df.DataType);
 					if(df.Manipulate)
 						copy.ManipulationData = df.ManipulationData;
