@@ -1,5 +1,7 @@
 <%@ Page Language="C#" MasterPageFile="~/AS3.master" Inherits="LicenseView" %>
 <asp:Content ContentPlaceHolderID="cphMainPage" runat="server">
+<%-- The select parameters the code sets; declared here so that Mono's SqlDataSource has their
+     collection when it loads its view state on a postback. --%>
 	<div class="PageHeader"><asp:Label ID="lblHeader" runat="server" /></div>
 	<p><asp:Label ID="lblInformation" runat="server" /></p>
 	<table cellpadding="3" cellspacing="0" border="0">
@@ -9,7 +11,9 @@
 	</table>
 	<asp:HiddenField ID="hfId" runat="server" />
 	<h3><asp:Label ID="lblLicHeader" runat="server" /></h3>
-	<asp:SqlDataSource ID="dsLicenseView" runat="server" ProviderName="System.Data.SqlClient" ConnectionString="<%$ AppSettings:db %>" />
+	<asp:SqlDataSource ID="dsLicenseView" runat="server" ProviderName="System.Data.SqlClient" ConnectionString="<%$ AppSettings:db %>">
+		<SelectParameters><asp:Parameter Name="Id" /></SelectParameters>
+	</asp:SqlDataSource>
 	<asp:DataGrid ID="dgLicenseView" runat="server" DataSourceID="dsLicenseView" AutoGenerateColumns="false" CellPadding="3"
 		OnEditCommand="dgLicenseView_EditCommand" OnCancelCommand="dgLicenseView_CancelCommand" OnUpdateCommand="dgLicenseView_UpdateCommand">
 		<Columns>
@@ -21,7 +25,9 @@
 		</Columns>
 	</asp:DataGrid>
 	<h3><asp:Label ID="lblLicKeys" runat="server" /></h3>
-	<asp:SqlDataSource ID="dsLicenseKeys" runat="server" ProviderName="System.Data.SqlClient" ConnectionString="<%$ AppSettings:db %>" />
+	<asp:SqlDataSource ID="dsLicenseKeys" runat="server" ProviderName="System.Data.SqlClient" ConnectionString="<%$ AppSettings:db %>">
+		<SelectParameters><asp:Parameter Name="Id" /></SelectParameters>
+	</asp:SqlDataSource>
 	<asp:DataGrid ID="dgLicenseKeys" runat="server" DataSourceID="dsLicenseKeys" AutoGenerateColumns="false" CellPadding="3"
 		OnEditCommand="dgLicenseKeys_EditCommand" OnCancelCommand="dgLicenseKeys_CancelCommand" OnUpdateCommand="dgLicenseKeys_UpdateCommand">
 		<Columns>
@@ -33,7 +39,9 @@
 		</Columns>
 	</asp:DataGrid>
 	<h3><asp:Label ID="lblConfigHeader" runat="server" /></h3>
-	<asp:SqlDataSource ID="dsConfiguration" runat="server" ProviderName="System.Data.SqlClient" ConnectionString="<%$ AppSettings:db %>" />
+	<asp:SqlDataSource ID="dsConfiguration" runat="server" ProviderName="System.Data.SqlClient" ConnectionString="<%$ AppSettings:db %>">
+		<SelectParameters><asp:Parameter Name="Id" /></SelectParameters>
+	</asp:SqlDataSource>
 	<asp:DataGrid ID="dgConfiguration" runat="server" DataSourceID="dsConfiguration" AutoGenerateColumns="false" CellPadding="3"
 		OnEditCommand="dgConfiguration_EditCommand" OnCancelCommand="dgConfiguration_CancelCommand" OnUpdateCommand="dgConfiguration_UpdateCommand">
 		<Columns>
@@ -45,7 +53,9 @@
 		</Columns>
 	</asp:DataGrid>
 	<h3><asp:Label ID="lblModuleHeader" runat="server" /></h3>
-	<asp:SqlDataSource ID="dsModules" runat="server" ProviderName="System.Data.SqlClient" ConnectionString="<%$ AppSettings:db %>" />
+	<asp:SqlDataSource ID="dsModules" runat="server" ProviderName="System.Data.SqlClient" ConnectionString="<%$ AppSettings:db %>">
+		<SelectParameters><asp:Parameter Name="Id" /></SelectParameters>
+	</asp:SqlDataSource>
 	<asp:DataGrid ID="dgModules" runat="server" DataSourceID="dsModules" AutoGenerateColumns="false" CellPadding="3"
 		OnEditCommand="dgModules_EditCommand" OnCancelCommand="dgModules_CancelCommand" OnUpdateCommand="dgModules_UpdateCommand">
 		<Columns>
@@ -55,7 +65,9 @@
 		</Columns>
 	</asp:DataGrid>
 	<h3><asp:Label ID="lblModuleDetailHeader" runat="server" /></h3>
-	<asp:SqlDataSource ID="dsModuleDetail" runat="server" ProviderName="System.Data.SqlClient" ConnectionString="<%$ AppSettings:db %>" />
+	<asp:SqlDataSource ID="dsModuleDetail" runat="server" ProviderName="System.Data.SqlClient" ConnectionString="<%$ AppSettings:db %>">
+		<SelectParameters><asp:Parameter Name="Id" /></SelectParameters>
+	</asp:SqlDataSource>
 	<asp:DataGrid ID="dgModuleDetail" runat="server" DataSourceID="dsModuleDetail" AutoGenerateColumns="false" CellPadding="3"
 		OnEditCommand="dgModuleDetail_EditCommand" OnCancelCommand="dgModuleDetail_CancelCommand" OnUpdateCommand="dgModuleDetail_UpdateCommand">
 		<Columns>
@@ -67,7 +79,9 @@
 		</Columns>
 	</asp:DataGrid>
 	<h4><asp:Label ID="lblModuleDetailKeysHeader" runat="server" /></h4>
-	<asp:SqlDataSource ID="dsModuleDetailKeys" runat="server" ProviderName="System.Data.SqlClient" ConnectionString="<%$ AppSettings:db %>" />
+	<asp:SqlDataSource ID="dsModuleDetailKeys" runat="server" ProviderName="System.Data.SqlClient" ConnectionString="<%$ AppSettings:db %>">
+		<SelectParameters><asp:Parameter Name="Id" /></SelectParameters>
+	</asp:SqlDataSource>
 	<asp:DataGrid ID="dgModuleDetailKeys" runat="server" DataSourceID="dsModuleDetailKeys" AutoGenerateColumns="false" CellPadding="3"
 		OnEditCommand="dgModuleDetailKeys_EditCommand" OnCancelCommand="dgModuleDetailKeys_CancelCommand" OnUpdateCommand="dgModuleDetailKeys_UpdateCommand">
 		<Columns>
@@ -79,7 +93,9 @@
 		</Columns>
 	</asp:DataGrid>
 	<h4><asp:Label ID="lblModuleDetailUserssHeader" runat="server" /></h4>
-	<asp:SqlDataSource ID="dsModuleDetailUsers" runat="server" ProviderName="System.Data.SqlClient" ConnectionString="<%$ AppSettings:db %>" />
+	<asp:SqlDataSource ID="dsModuleDetailUsers" runat="server" ProviderName="System.Data.SqlClient" ConnectionString="<%$ AppSettings:db %>">
+		<SelectParameters><asp:Parameter Name="Id" /></SelectParameters>
+	</asp:SqlDataSource>
 	<asp:DataGrid ID="dgModuleDetailUsers" runat="server" DataSourceID="dsModuleDetailUsers" AutoGenerateColumns="false" CellPadding="3"
 		OnEditCommand="dgModuleDetailUsers_EditCommand" OnCancelCommand="dgModuleDetailUsers_CancelCommand" OnUpdateCommand="dgModuleDetailUsers_UpdateCommand">
 		<Columns>
