@@ -275,7 +275,7 @@ namespace LpWeb
         /// </summary>
         public WASRequest protocolRequest(SJDBProperty dbp, string ip, WASRequests reqs)
         {
-            // Returns the recorded WASRequest, or null when an exception occurs.
+            // Returns the recorded WASRequest, or null when storing fails or an exception occurs.
             WASRequest retWasr = null;
             log.Debug("called protocolRequest()...");
             try
