@@ -62,7 +62,7 @@ http {
     server {
         listen 127.0.0.1:8080;
         root $WEB;
-        index Login.aspx;
+        location = / { return 302 /Login.aspx; }
         location / {
             include /etc/nginx/fastcgi_params;
             fastcgi_param PATH_INFO "";
