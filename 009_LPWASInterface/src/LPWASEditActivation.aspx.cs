@@ -41,10 +41,14 @@ namespace LPWASInterface
 				//connection... commands to execute on save (col Hostname contains CustomerNumbers...)
 				string mVerbindung = ConfigurationManager.AppSettings["db"];		
 				SqlConnection SQLConn = new SqlConnection(mVerbindung);
-				// the grid's SQL in the grid's last sort, so that Index addresses the row the user chose
-				string sSelect = lpwebfrontend.IntegrateSearchNSortInSQL(sCheckDeactSQL, "", "", true);
+				string sSelect = "SELECT H.idHistory, A.idWASActivation, A.Tries, R.Projectname, R.Customername, R.Hostname, R.LicenceID, R.TheKey, R.Requesttype, R.RequestTime, H.Active " 
+					+ "FROM tblWASRequest R INNER JOIN tblHistory H ON R.idWASRequest=H.idxWASRequest " 
+					+ "INNER JOIN tblWASActivation A ON H.idxWASActivation=A.idWASActivation AND A.Keytype=3 "
+					+ "AND H.Active=1 AND (R.Requesttype=4 OR R.Requesttype=5) "
+					+ "AND A.idWASActivation=@idWASActivation ORDER BY R.RequestTime ASC";
                 
 				SqlDataAdapter SQLAdapter = new SqlDataAdapter(sSelect, SQLConn);
+				SQLAdapter.SelectCommand.Parameters.AddWithValue("@idWASActivation", hfIdWASActivation.Value);
 				DataSet dset = new DataSet();
 				SQLAdapter.Fill(dset);
 
