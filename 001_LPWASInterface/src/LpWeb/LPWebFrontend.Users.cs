@@ -10,19 +10,13 @@ namespace LpWeb
 	public partial class LPWebFrontend
 	{
 		/// <summary>
-		/// to be called when a user's display fields were saved: drops what was built from them
-		/// (the View &amp; Modify column lists, see OnDisplayFieldsChanged)
+		/// to be called when a user's display fields were saved; the View &amp; Modify column lists
+		/// are built from them on every use (ActivationFields, RequestFields), so none is kept to drop
 		/// </summary>
 		public void DisplayFieldsChanged()
 		{
 			LogDebug("DisplayFieldsChanged called");
-			OnDisplayFieldsChanged();
 		}
-
-		/// <summary>
-		/// implemented where the lists built from DisplayFieldsWASActivation/-Request are kept
-		/// </summary>
-		partial void OnDisplayFieldsChanged();
 
 		/// <summary>
 		/// the date in the logged-in user's date format

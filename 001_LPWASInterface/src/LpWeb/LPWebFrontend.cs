@@ -26,7 +26,6 @@ namespace LpWeb
 		/// <summary>help pages; the page passes its topic as the query</summary>
 		public static string HelpLink = "pagecontent/help/help.htm";
 
-		private string sLanguage;
 		private string sApplicationPath = "";
 		private bool bIsHosting;
 		private bool bIsPasswordRequired;
@@ -44,7 +43,6 @@ namespace LpWeb
 
 		public LPWebFrontend()
 		{
-			sLanguage = DefaultLanguage;
 			try
 			{
 				projects = new WebProjects(WebProjects.ConfigFile);
@@ -81,7 +79,6 @@ namespace LpWeb
 		/// </summary>
 		public void Clear()
 		{
-			sLanguage			= DefaultLanguage;
 			sProject			= "";
 			bIsPasswordRequired	= false;
 			luUserLoggedIn		= null;
@@ -101,7 +98,7 @@ namespace LpWeb
 			{
 				if(luUserLoggedIn != null && luUserLoggedIn.Language != null && luUserLoggedIn.Language != "")
 					return luUserLoggedIn.Language;
-				return sLanguage;
+				return DefaultLanguage;
 			}
 		}
 
