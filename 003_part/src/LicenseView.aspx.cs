@@ -36,9 +36,9 @@ public partial class LicenseView : System.Web.UI.Page, System.Web.SessionState.I
             this.lblProductnameTxt.Text = dt.Rows[0][0].ToString();
             this.lblKeyTxt.Text = dt.Rows[0][1].ToString();
             this.lblLVSNameTxt.Text = dt.Rows[0][2].ToString();
+            // switch out the projectname with the description
+            this.lblProductnameTxt.Text = lpwebfrontend.projects.getProject(lblProductnameTxt.Text).ProjectDescription;
         }
-        // switch out the projectname with the description
-        this.lblProductnameTxt.Text = lpwebfrontend.projects.getProject(lblProductnameTxt.Text).ProjectDescription;
     }
 
     private void FormatGrids()

@@ -656,6 +656,10 @@ namespace LPWASInterface
 					// values come from the controls' posted state.
 					this.idWASRequest = Request.Params["BrimeVikRF_idWASRequest"];
 					InitAttributes();
+					// Mono writes an indenting tab after the notice box's leading newline inside the
+					// server-side row TRActivation7; the browser posts it back with the notice
+					if (this.tbNotice.Text.StartsWith("\t"))
+						this.tbNotice.Text = this.tbNotice.Text.Substring(1);
 				}
 			}
 			else //access denied

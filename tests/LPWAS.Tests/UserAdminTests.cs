@@ -58,6 +58,9 @@ namespace LPWAS.Tests {
             Grid(b, "Page$2");
             Assert.Contains("&amp;PI=1\"", b.Html);
             Assert.Equal(2, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM tblUser WHERE Username != 'supervisor' AND Username > @u", "@u", Rows(b.Html)[0])));
+            // the same header again turns the order, from page 2 too
+            Grid(b, "Sort$Username");
+            Assert.Equal(Db.Scalar("SELECT MIN(Username) FROM tblUser WHERE Username != 'supervisor'"), Rows(b.Html)[0]);
         }
 
         [Fact]
@@ -91,8 +94,10 @@ namespace LPWAS.Tests {
 
         [Fact]
         public void RightsAndNamesAreChanged() {
-            string admin, user = Db.NewUser("x12345");
+            string admin;
             var b = Admin(out admin);
+            // a user another session adds after the login
+            string user = Db.NewUser("x12345");
             b.Get("LPWASManageUser.aspx?BrimeVikRF_idUser=" + Id(user) + "&PI=0");
             Assert.Contains("value=\"" + user + "\"", b.Html);
             Assert.Contains("LPWASDisplayFields.aspx?action=manage&amp;idUser=" + Id(user), b.Html);
@@ -107,8 +112,9 @@ namespace LPWAS.Tests {
 
         [Fact]
         public void PasswordIsResetAndUserDeleted() {
-            string admin, user = Db.NewUser("x12345");
+            string admin;
             var b = Admin(out admin);
+            string user = Db.NewUser("x12345");
             string page = "LPWASManageUser.aspx?BrimeVikRF_idUser=" + Id(user) + "&PI=0";
             b.Get(page);
             b.PostBack("lbResetPassword", new Dictionary<string, string> { { "DoReset", "true" } });

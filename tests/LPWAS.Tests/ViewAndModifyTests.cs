@@ -113,6 +113,10 @@ namespace LPWAS.Tests {
             var b = User("39", "38");
             b.Get("LPWASEditActivation.aspx?BrimeVikRF_idWASActivation=" + act + "&PI=0");
             Assert.Contains(key, b.Html);
+            // its licence view link, though no licence value is set
+            b.Get(Regex.Match(b.Html, "LicenseView.aspx\\?id=\\d+").Value);
+            Assert.Contains("lblLVSNameTxt\"></span>", b.Html);
+            b.Get("LPWASEditActivation.aspx?BrimeVikRF_idWASActivation=" + act + "&PI=0");
             b.PostBack("lbSave", new Dictionary<string, string> { { "tbMaxTries", "abc" }, { "chkIsLocked", "on" } });
             Assert.Contains("'Max tries' is not a valid integer.", b.Html);
             Assert.Equal(false, Db.Scalar("SELECT IsLocked FROM tblWASActivation WHERE idWASActivation = @a", "@a", act));
@@ -154,6 +158,24 @@ namespace LPWAS.Tests {
             // paging posts back: the request's id must still be known
             Event(b, "GridViewInstCodes", "Page$2");
             Assert.Contains("IC3-" + key, b.Html);
+        }
+
+        [Fact]
+        public void EditRequestLeadsBackToTheRequestsPageAndKeepsTheNotice() {
+            string key = "RS" + Tag();
+            int act = NewActivation(key);
+            NewRequest(act, key);
+            int req = NewRequest(act, key);
+            var b = User("39", "38", 1);
+            foreach (string button in new[] { "lbSave", "lbSave", "lbCancel" }) {
+                b.Get("LPWASViewAndModify.aspx?showgrid=activations");
+                b.Get("LPWASEditActivation.aspx?BrimeVikRF_idWASActivation=" + act + "&PI=0");
+                b.Get("LPWASEditRequest.aspx?BrimeVikRF_idWASRequest=" + req + "&PI=1");
+                b.PostBack(button);
+                Assert.Contains("LabelViewHeader\">Licence requests<", b.Html);
+                Assert.Contains("&amp;PI=1\"", b.Html);
+            }
+            Assert.Equal(key, Db.Scalar("SELECT Notice FROM tblWASActivation WHERE idWASActivation = @a", "@a", act));
         }
 
         [Fact]

@@ -57,8 +57,6 @@ namespace LPWASInterface
             gvViewAndModify.Grid.PageSize = lpwebfrontend.userloggedin.GridRowCount;
             gvViewAndModify.DataFields = bActivations ? lpwebfrontend.ActivationFields : lpwebfrontend.RequestFields;
 
-            // The last argument is true only when the requested page differs from the grid's
-            // current page, so paging keeps the sort's direction.
             SqlDataAdapter sqlData = new SqlDataAdapter(lpwebfrontend.IntegrateSearchNSortInSQL(bActivations ? sActivationsSQL : sRequestsSQL, "", sortExpression, pageIndex != GridViewViewAndModify.PageIndex), sqlConn);
             dtViewAndModify = new DataTable();
             sqlData.Fill(dtViewAndModify);
@@ -118,19 +116,20 @@ namespace LPWASInterface
                 tabs.Initialize(1);
                 sidebar.Initialize(lpwebfrontend.ManageMenu);
                 InitAttributes();
-                // without showgrid the grid shown last; a postback keeps the URL's showgrid
-                if (Request.Params["showgrid"] == "activations")
+                // without showgrid the grid shown last; a postback keeps the URL's showgrid. The
+                // query string, as Params keeps the old address's after a Server.Transfer
+                if (Request.QueryString["showgrid"] == "activations")
                     lpwebfrontend.iViewAndModify = LPWebFrontend.VIEW_ACTIVATIONS;
-                else if (Request.Params["showgrid"] == "requests")
+                else if (Request.QueryString["showgrid"] == "requests")
                     lpwebfrontend.iViewAndModify = LPWebFrontend.VIEW_REQUESTS;
 
                 if (!IsPostBack)
                 {
                     int pageindex = 0;
-                    if (Request.Params["PI"] != null && Request.Params["PI"] != "")
+                    if (Request.QueryString["PI"] != null && Request.QueryString["PI"] != "")
                     {
                         // the page the edit pages came from
-                        Int32.TryParse(Request.Params["PI"], out pageindex);
+                        Int32.TryParse(Request.QueryString["PI"], out pageindex);
                     }
                     FillGrid(pageindex, "");
                 }

@@ -147,9 +147,25 @@ namespace LpWeb
 			set{luUser4Settings = value;}
 		}
 
+		/// <summary>
+		/// the users of tblUser, read again once per request, so that users other sessions added
+		/// or deleted are seen; the logged-in user stays the session's own object, so that his
+		/// settings apply at once
+		/// </summary>
 		public LPWASUsers Users
 		{
-			get{return luUsers;}
+			get
+			{
+				if(HttpContext.Current != null && HttpContext.Current.Items["LPWASUsers"] == null)
+				{
+					luUsers = ReadUsers();
+					for(int i = 0; luUserLoggedIn != null && i < luUsers.Count; i++)
+						if(luUsers.Get(i).IDUser == luUserLoggedIn.IDUser)
+							((IList)luUsers)[i] = luUserLoggedIn;
+					HttpContext.Current.Items["LPWASUsers"] = luUsers;
+				}
+				return luUsers;
+			}
 		}
 
 		public LPWASMenuItems ReportsMenu
@@ -258,7 +274,8 @@ namespace LpWeb
 		/// <summary>
 		/// appends the search condition (" WHERE ..." or " AND ...") to the SQL and sets its ORDER BY:
 		/// a sort expression sorts by that column, turning the direction when the same column is sorted
-		/// again unless only the page changed; without one the grid's last sort stays
+		/// again, on any page; without one (paging) the grid's last sort stays, so pageIndexChanged
+		/// changes nothing
 		/// </summary>
 		public string IntegrateSearchNSortInSQL(string sql, string search, string sortExpression, bool pageIndexChanged)
 		{
@@ -272,7 +289,7 @@ namespace LpWeb
 				if(sLast != null && sLast.StartsWith(sortExpression + " "))
 				{
 					bool bAscending = sLast.EndsWith(" ASC");
-					sDirection = (bAscending != pageIndexChanged) ? "DESC" : "ASC";
+					sDirection = bAscending ? "DESC" : "ASC";
 				}
 				sLast = sortExpression + " " + sDirection;
 				htSortState[sBase] = sLast;
