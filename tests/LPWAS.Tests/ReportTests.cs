@@ -155,6 +155,15 @@ namespace LPWAS.Tests {
             pdf = ExportPdf(b, "addresslist");
             Assert.Contains("(" + tag + " Ltd)", pdf);
             Assert.Contains("(" + tag + "-CITY)", pdf);
+
+            // reused keys: two activations whose requests gave one installation code; the newer one's key
+            foreach (string key in new[] { tag + "-R1", tag + "-R2" }) {
+                Activation(key);
+                Request(key, key + " Ltd", DateTime.Now);
+                Db.Scalar("INSERT INTO tblInstCode (idxWASRequest, Code, InstCode) VALUES ((SELECT idWASRequest FROM tblWASRequest WHERE TheKey = @k), 2, @i)", "@k", key, "@i", tag);
+            }
+            pdf = ExportPdf(b, "reusedactivations");
+            Assert.Contains("(" + tag + "-R2)", pdf);
         }
     }
 }

@@ -100,6 +100,32 @@ namespace LPWAS.Tests {
             Assert.Equal(3007, Acknowledge(Ticket(), ack, false));
         }
 
+        static int ActiveHistory(string key) {
+            return Convert.ToInt32(Db.Scalar("SELECT count(*) FROM tblHistory H INNER JOIN tblWASActivation A ON H.idxWASActivation = A.idWASActivation WHERE A.Entrykey = @k AND H.Active = 1", "@k", key));
+        }
+
+        [Fact]
+        public void RefusedExternalActivationUndoesOnlyWhatItGaveBack() {
+            string key = NewActivation(1, 3);
+            Assert.Equal(0, Acknowledge("", Get(Activate(key, 2), "Ack"), true));
+            XElement res = Activate(key, 5);
+            Assert.Equal("0", Get(res, "Returncode"));
+            Assert.Equal(1, Convert.ToInt32(Act(key, "Tries")));
+            Assert.Equal(0, ActiveHistory(key));
+            Assert.Equal(0, Acknowledge(Get(res, "Ticket"), Get(res, "Ack"), false));
+            Assert.Equal(2, Convert.ToInt32(Act(key, "Tries")));
+            Assert.Equal(1, ActiveHistory(key));
+
+            // no try to give back: nothing to acknowledge, a refusal changes nothing
+            string none = NewActivation(0, 3);
+            res = Activate(none, 5);
+            Assert.Equal("0", Get(res, "Returncode"));
+            Assert.Equal("-1", Get(res, "Ack"));
+            Assert.Equal(0, Acknowledge(Get(res, "Ticket"), Get(res, "Ack"), false));
+            Assert.Equal(0, Convert.ToInt32(Act(none, "Tries")));
+            Assert.Equal(0, ActiveHistory(none));
+        }
+
         [Fact]
         public void NewActivationOfAnUnstoredKeyIsStoredAndRefusedItIsDeleted() {
             string key = "N" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpper();

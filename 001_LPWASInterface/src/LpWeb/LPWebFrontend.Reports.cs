@@ -53,7 +53,7 @@ namespace LpWeb
 		/// <summary>
 		/// the columns of DataFields4Export, every one kept, captioned with the names the report
 		/// templates' fill methods look up: the column's name, but "MaxRequestTime" for the request
-		/// time of ReportActivations.rep, and in the request templates "tblWASRequest_" before module,
+		/// time and "Entrykey" for a request's key of ReportActivations.rep, and in the request templates "tblWASRequest_" before module,
 		/// e-mail, project and result and an activation's entry key as TheKey
 		/// </summary>
 		public DataFields DataFields4Report
@@ -66,7 +66,7 @@ namespace LpWeb
 					DataField df = dfDataFields4Report.Get(i);
 					string caption = df.Field;
 					if(iReport == REPORT_ACTIVATIONS || iReport == REPORT_REACTIVATIONS || iReport == REPORT_REUSED_ACTIVATIONS)
-						caption = caption == "RequestTime" ? "MaxRequestTime" : caption;
+						caption = caption == "RequestTime" ? "MaxRequestTime" : caption == "TheKey" ? "Entrykey" : caption;
 					else if(iReport != REPORT_ADRESS_LIST && Array.IndexOf(new string[] {"ModuleID", "eMail", "Projectname", "Result"}, caption) >= 0)
 						caption = "tblWASRequest_" + caption;
 					else if(iReport != REPORT_ADRESS_LIST && caption == "Entrykey")

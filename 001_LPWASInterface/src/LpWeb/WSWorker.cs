@@ -99,7 +99,7 @@ namespace LpWeb
 		///   history, as RefreshDemo.
 		/// 4 RefreshDemo and 7 ActivationRequest need no activation and only write history.
 		/// 5 ExternalActivation gives a try back (Tries - 1) and sets the activation's last active
-		///   history row inactive.
+		///   history row inactive; without a try to give back it changes nothing and answers no Ack.
 		/// 6 RegisterRequest (a locked client asks to be unlocked) writes history for the activation.
 		/// The activation of the entry key for project and module must not be locked (except for 5
 		/// and 6) and, for a try, must have one left below MaxTries or the project's default. All but
@@ -179,6 +179,7 @@ namespace LpWeb
 
 			// the activation
 			int idAckHistory = 0;
+			bool bUndo = ackType != (int)RequestType.ExternalActivation;
 			if(code == 0 && (ackType == (int)RequestType.GetNewActivation || ackType == (int)RequestType.RefreshActivation))
 			{
 				idAct = Convert.ToInt32(execSQL(dbp, true, "INSERT INTO tblWASActivation (Projectname, ModuleID, Keytype, Entrykey, Tries, CreatedBy) " +
@@ -190,12 +191,13 @@ namespace LpWeb
 				code = (int)LpWebErrorCodes.LPW_ERR_TriesExhausted;
 				msg = "No tries left";
 			}
-			else if(code == 0 && ackType == (int)RequestType.ExternalActivation)
+			else if(code == 0 && ackType == (int)RequestType.ExternalActivation &&
+				(int)execSQL(dbp, false, "UPDATE tblWASActivation SET Tries = Tries - 1 WHERE idWASActivation = @a AND Tries > 0", "@a", idAct) > 0)
 			{
+				bUndo = true;
 				object h = execSQL(dbp, true, "SELECT max(idHistory) FROM tblHistory WHERE idxWASActivation = @a AND Active = 1", "@a", idAct);
 				idAckHistory = (h is DBNull) ? 0 : Convert.ToInt32(h);
 				execSQL(dbp, false, "UPDATE tblHistory SET Active = 0 WHERE idHistory = @h", "@h", idAckHistory);
-				execSQL(dbp, false, "UPDATE tblWASActivation SET Tries = Tries - 1 WHERE idWASActivation = @a AND Tries > 0", "@a", idAct);
 			}
 
 			// the history of the request, which the admin pages join with it
@@ -208,20 +210,23 @@ namespace LpWeb
 			foreach(ALGkey k in algkeys)
 				execSQL(dbp, false, "INSERT INTO tblAnswer (idxWASRequest, SentKey) VALUES (@r, @k)", "@r", idRequest, "@k", k.Key);
 
-			ToAcknowledges acks = new ToAcknowledges();
-			ToAcknowledge ack = new ToAcknowledge();
-			ack.initObject(acks);
-			acks.Add(ack);
-			ack.getFieldByName("AckType").AsInteger = ackType;
-			ack.getFieldByName("idxHistory").AsInteger = idAckHistory != 0 ? idAckHistory : idHistory;
-			ack.getFieldByName("idxWASActivation").AsInteger = idAct;
-			ack.getFieldByName("idxWASRequest").AsInteger = idRequest;
-			if(!acks.storeCollInDB(dbp))
+			if(bUndo)
 			{
-				msg = "The acknowledgement could not be stored";
-				return (int)LpWebErrorCodes.LPW_ERR_Database;
+				ToAcknowledges acks = new ToAcknowledges();
+				ToAcknowledge ack = new ToAcknowledge();
+				ack.initObject(acks);
+				acks.Add(ack);
+				ack.getFieldByName("AckType").AsInteger = ackType;
+				ack.getFieldByName("idxHistory").AsInteger = ackType == (int)RequestType.ExternalActivation ? idAckHistory : idHistory;
+				ack.getFieldByName("idxWASActivation").AsInteger = idAct;
+				ack.getFieldByName("idxWASRequest").AsInteger = idRequest;
+				if(!acks.storeCollInDB(dbp))
+				{
+					msg = "The acknowledgement could not be stored";
+					return (int)LpWebErrorCodes.LPW_ERR_Database;
+				}
+				res.Ack = ack.getFieldByName("idToAcknowledge").AsInteger;
 			}
-			res.Ack = ack.getFieldByName("idToAcknowledge").AsInteger;
 			res.Keys = algkeys.ToString();
 			res.Ticket = SWUtil.getTicket(TicketKey);
 			res.NewWebActivationState = checkDays > 0 ? 3 : 2;
