@@ -1,6 +1,9 @@
 namespace LPWASInterface
 {
     using System;
+    using System.Configuration;
+    using System.Data.SqlClient;
+    using System.Text;
     using BrimeVik;
     using System.Web.UI;
     using System.Web.UI.WebControls;
@@ -70,11 +73,64 @@ namespace LPWASInterface
             this.rfvKey.ErrorMessage = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "specify.field", MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 39));
         }
 
+        /// <summary>
+        /// Writes into the result label what the service holds for the key entered: each
+        /// activation whose entry key it is, each request whose answer issued it, or that neither
+        /// holds it.
+        /// </summary>
         private void AnalyseKey()
         {
-            // Only reveals the result label; Page_Load has already emptied its text on this
-            // request.
-            this.lblResult.Visible = true;            
+            LPWebFrontend.LogDebug("LicenceInformation.AnalyseKey called");
+            LPWASDataManipulation dm = this.lpwebfrontend.DataManipulation;
+            StringBuilder result = new StringBuilder();
+            SqlConnection sqlConn = new SqlConnection(ConfigurationManager.AppSettings["db"]);
+            try
+            {
+                sqlConn.Open();
+                SqlCommand cmd = new SqlCommand("SELECT Projectname, ModuleID, Keytype, IsLocked, Tries, MaxTries, CheckLicenceDays, CONVERT(varchar, Created, 120) FROM tblWASActivation WHERE Entrykey = @Key", sqlConn);
+                cmd.Parameters.AddWithValue("@Key", this.tbKey.Text.Trim());
+                SqlDataReader reader = cmd.ExecuteReader();
+                while (reader.Read())
+                {
+                    string maxTries = reader.IsDBNull(5) ? this.lpwebfrontend.getMaxTries(reader[0].ToString(), Convert.ToInt32(reader[2])) : reader[5].ToString();
+                    AppendResult(result, new int[] { 85, 46, 37, 35, 70, 36, 71, 89 }, new string[] { reader[0].ToString(), reader[1].ToString(),
+                        dm.KeyType.DB2DisplayValue(reader[2].ToString(), null), dm.IsLocked.DB2DisplayValue(reader[3].ToString(), null),
+                        reader[4].ToString(), maxTries, reader[6].ToString(), dm.Date.DB2DisplayValue(reader[7].ToString(), null) });
+                }
+                reader.Close();
+
+                cmd = new SqlCommand("SELECT CONVERT(varchar, R.RequestTime, 120), R.Requesttype, R.Customername, R.TheKey FROM tblAnswer ANS INNER JOIN tblWASRequest R ON ANS.idxWASRequest = R.idWASRequest WHERE ANS.SentKey = @Key", sqlConn);
+                cmd.Parameters.AddWithValue("@Key", this.tbKey.Text.Trim());
+                reader = cmd.ExecuteReader();
+                while (reader.Read())
+                    AppendResult(result, new int[] { 100, 68, 38, 39 }, new string[] { dm.Date.DB2DisplayValue(reader[0].ToString(), null),
+                        dm.RequestType.DB2DisplayValue(reader[1].ToString(), null), reader[2].ToString(), reader[3].ToString() });
+                reader.Close();
+            }
+            catch (Exception ex)
+            {
+                LPWebFrontend.LogError("LicenceInformation.AnalyseKey: ", ex);
+                this.lblError.Text = ex.Message;
+                this.lblError.Visible = true;
+            }
+            finally
+            {
+                sqlConn.Close();
+            }
+            this.lblResult.Text = result.Length > 0 ? result.ToString() : MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 319);
+            this.lblResult.Visible = true;
+        }
+
+        /// <summary>
+        /// Appends one table of labels (text IDs) and their values to the result.
+        /// </summary>
+        private void AppendResult(StringBuilder result, int[] idTexts, string[] values)
+        {
+            result.Append("<table cellpadding=\"3\" cellspacing=\"0\" border=\"0\">");
+            for (int i = 0; i < idTexts.Length; i++)
+                result.Append("<tr><td class=\"LabelBack\">" + MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, idTexts[i]) +
+                    ":</td><td>" + HttpUtility.HtmlEncode(values[i]) + "</td></tr>");
+            result.Append("</table><br />");
         }
 
         /// <summary>

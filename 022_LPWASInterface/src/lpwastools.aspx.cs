@@ -83,7 +83,7 @@ namespace LPWASInterface
 					break;
 				case "Logfile":
 					idText = 302;
-					idTitle = 270;
+					idTitle = 303;
 					break;
 				default: 
 					return "";

@@ -114,13 +114,33 @@ namespace LPWAS.Tests {
         }
 
         [Fact]
+        public void LicenceInformationShowsWhatHoldsTheKey() {
+            string key = "LI" + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpper();
+            Db.Scalar("INSERT INTO tblWASActivation (Projectname, ModuleID, Keytype, Entrykey, IsLocked, Tries, CheckLicenceDays) VALUES ('DEMO', 'MAIN', 2, @k, 1, 1, 30)", "@k", key);
+            Db.Scalar("INSERT INTO tblWASRequest (Projectname, TheKey, Customername, ModuleID, RequestTime, Requesttype, Result) VALUES ('DEMO', @k, 'LI Ltd', 'MAIN', getdate(), 2, 0)", "@k", key);
+            Db.Scalar("INSERT INTO tblAnswer (idxWASRequest, SentKey) VALUES ((SELECT idWASRequest FROM tblWASRequest WHERE TheKey = @k), @s)", "@k", key, "@s", key + "-SENT");
+            var b = LoggedIn();
+            b.Get("LPWASLicenceInformation.aspx");
+            b.Post(new Dictionary<string, string> { { "tbKey", key } }, "btnAnalyseKey");
+            Assert.Contains("Key type:</td><td>Module activation</td>", b.Html);
+            Assert.Contains("Locked:</td><td>yes</td>", b.Html);
+            Assert.Contains("Max tries:</td><td>3</td>", b.Html);
+            Assert.DoesNotContain("Request type:", b.Html);
+            b.Post(new Dictionary<string, string> { { "tbKey", key + "-SENT" } }, "btnAnalyseKey");
+            Assert.Contains("Request type:</td><td>lock application</td>", b.Html);
+            Assert.Contains("Key:</td><td>" + key + "</td>", b.Html);
+            b.Post(new Dictionary<string, string> { { "tbKey", "NO-" + key } }, "btnAnalyseKey");
+            Assert.Contains("This key is neither an entry key nor a key the service issued.", b.Html);
+        }
+
+        [Fact]
         public void ToolsInfoBoxesShowTheirTexts() {
             var b = LoggedIn();
             Assert.Contains("ajax/LPWASInterface.LPWASTools,LPWASInterface.ashx", b.Get("LPWASTools.aspx"));
-            string path = Regex.Match(b.Ajax("LPWASInterface.LPWASTools", "XML4Link", "[\"Import\"]"), "\"value\":\"([^\"]+)\"").Groups[1].Value;
+            string path = Regex.Match(b.Ajax("LPWASInterface.LPWASTools", "XML4Link", "[\"Logfile\"]"), "\"value\":\"([^\"]+)\"").Groups[1].Value;
             string box = b.Get(path);
-            Assert.Contains("<td id='InfoBoxHeader'>Import</td>", box);
-            Assert.Contains("<td colspan='2' id='InfoBoxDetail'>Import activation keys from a CSV file.</td>", box);
+            Assert.Contains("<td id='InfoBoxHeader'>Log file</td>", box);
+            Assert.Contains("<td colspan='2' id='InfoBoxDetail'>Download the log file of the site and the web service.</td>", box);
             Assert.Contains("\"value\":\"\"", b.Ajax("LPWASInterface.LPWASTools", "XML4Link", "[\"Unknown\"]"));
         }
     }
