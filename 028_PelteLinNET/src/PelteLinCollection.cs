@@ -87,7 +87,8 @@ namespace PelteLin.NET
         /// <summary>
         /// Stores one object. A new object is inserted with its non-NULL fields and gets the
         /// identity the database gave; a stored one gets an UPDATE of its changed fields, if any.
-        /// The identity and write-locked fields are never written. Afterwards all fields count
+        /// The identity and write-locked fields are never written. The values are given as
+        /// parameters (see <code>getParameterValue</code>). Afterwards all fields count
         /// as unchanged and the state is <code>STATE_STORED</code>.
         /// </summary>
         /// <returns>True on success, false if the database gave an error (logged).</returns>
@@ -96,34 +97,35 @@ namespace PelteLin.NET
             bool isNew = (obj.State == PelteLinObject.STATE_NEW);
             StringBuilder cols = new StringBuilder();
             StringBuilder vals = new StringBuilder();
+            ArrayList pars = new ArrayList();
             foreach (SWDataField f in obj.Fields)
             {
                 if (f.WriteLockedFromDef || String.Compare(f.FieldnameFromDef, identity, true) == 0 ||
                     (isNew ? f.Null : !f.Changed))
                     continue;
                 string sep = (cols.Length > 0) ? ", " : "";
+                string par = "@p" + pars.Count;
                 cols.Append(sep).Append(f.FieldnameFromDef);
-                vals.Append(sep).Append(isNew ? "" : f.FieldnameFromDef + " = ").Append(f.getQueryString(dbp));
+                vals.Append(sep).Append(isNew ? "" : f.FieldnameFromDef + " = ").Append(par);
+                pars.Add(new SqlParameter(par, getParameterValue(f, (SWDataFieldDef)obj.Collection.MyDefs[f.Index], dbp)));
             }
 
             try
             {
-                if (isNew)
+                if (isNew || vals.Length > 0)
                 {
-                    string sql = "INSERT INTO " + table + " (" + cols + ") VALUES (" + vals + "); SELECT SCOPE_IDENTITY()";
+                    string sql = isNew ? "INSERT INTO " + table + " (" + cols + ") VALUES (" + vals + "); SELECT SCOPE_IDENTITY()"
+                        : "UPDATE " + table + " SET " + vals + " WHERE " + identity + " = @id";
                     log.Debug(sql);
                     using (SqlConnection con = dbp.openConnection())
                     using (SqlCommand cmd = new SqlCommand(sql, con))
                     {
-                        obj.getFieldByName(identity).putAsInteger(Convert.ToInt32(cmd.ExecuteScalar()));
+                        cmd.Parameters.AddRange((SqlParameter[])pars.ToArray(typeof(SqlParameter)));
+                        cmd.Parameters.AddWithValue("@id", obj.getFieldByName(identity).AsInteger);
+                        object id = cmd.ExecuteScalar();
+                        if (isNew)
+                            obj.getFieldByName(identity).putAsInteger(Convert.ToInt32(id));
                     }
-                }
-                else if (vals.Length > 0)
-                {
-                    string sql = "UPDATE " + table + " SET " + vals + " WHERE " + identity + " = " +
-                        obj.getFieldByName(identity).AsInteger;
-                    log.Debug(sql);
-                    dbp.execQuery(sql);
                 }
             }
             catch (Exception e)
@@ -136,6 +138,29 @@ namespace PelteLin.NET
                 f.setOrgData();
             obj.State = PelteLinObject.STATE_STORED;
             return true;
+        }
+
+        /// <summary>
+        /// The value of a field as a parameter, as <code>SWDataField.getQueryString</code> writes
+        /// it: NULL where that writes NULL, else the integer, the date in whole seconds or the
+        /// text, scrambled if coded or else cut to the field size.
+        /// </summary>
+        /// <param name="f">The field.</param>
+        /// <param name="def">The definition of the field.</param>
+        /// <param name="dbp">The database properties.</param>
+        /// <returns>The value of the parameter.</returns>
+        private static object getParameterValue(SWDataField f, SWDataFieldDef def, SJDBProperty dbp)
+        {
+            if (f.getQueryString(dbp) == "NULL")
+                return DBNull.Value;
+            if (def.Datatype == SWDataFieldDef.INTEGER)
+                return f.AsInteger;
+            if (def.Datatype == SWDataFieldDef.DATETIME)
+                return new DateTime(f.AsDate.Ticks - f.AsDate.Ticks % TimeSpan.TicksPerSecond);
+            string sVal = f.AsString ?? "";
+            if (def.Coded)
+                return SWsecurity.scramble(sVal);
+            return (def.Fieldsize > 0 && def.Fieldsize < sVal.Length) ? sVal.Substring(0, def.Fieldsize) : sVal;
         }
 
         /// <summary>

@@ -20,6 +20,9 @@ namespace PelteLin.NET
         ///<summary>The fields of the row</summary>
         private SWDataFields fields;
 
+        ///<summary>The state of the object, one of the STATE_ constants</summary>
+        private int fState;
+
         /// <summary>
         /// Default constructor; <code>initObject</code> must follow before the fields are used.
         /// </summary>
@@ -32,7 +35,11 @@ namespace PelteLin.NET
         /// <code>STATE_STORED</code> (stored or loaded), <code>STATE_DELETED</code> (removed;
         /// it is not stored again).
         /// </summary>
-        public int State { get; set; }
+        public int State
+        {
+            get { return fState; }
+            set { fState = value; }
+        }
 
         /// <summary>
         /// Public getter for the collection the object was initialized with.

@@ -10,16 +10,6 @@ namespace LPWAS.Tests {
     public class KeyToolsTests {
         const string Key = "[A-Z2-9]{5}(-[A-Z2-9]{5}){4}";
 
-        static Browser LoggedIn() {
-            var b = new Browser();
-            b.Login(Db.NewUser("pass123"), "pass123");
-            return b;
-        }
-
-        static object Act(string key, string column) {
-            return Db.Scalar("SELECT " + column + " FROM tblWASActivation WHERE Entrykey = @k", "@k", key);
-        }
-
         /// <summary>saves a manual activation (AK of MAIN) of a new entry key; returns the key</summary>
         static string SaveActivation(Browser b) {
             string key = "M" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpper();
@@ -36,7 +26,7 @@ namespace LPWAS.Tests {
 
         [Fact]
         public void ThreeSerialNumbersAreStoredAsActivationsAndNegativeDaysRefused() {
-            var b = LoggedIn();
+            var b = Browser.LoggedIn();
             b.Get("LPWASCreateSerialnumber.aspx");
             Assert.Equal("{\"value\":\"MAIN%20-%20Main%20module|EXTRA%20-%20Extra%20module##Amount:\",\"error\":null}",
                 b.Ajax("LPWASInterface.LPWASCreateSerialnumber", "DetermineModules", "[\"DEMO\"]"));
@@ -61,11 +51,11 @@ namespace LPWAS.Tests {
 
         [Fact]
         public void ManualActivationIsSavedOnceAndSaveAndShowOpensIt() {
-            var b = LoggedIn();
+            var b = Browser.LoggedIn();
             string key = SaveActivation(b);
             Assert.Contains("Saved successfully.", b.Html);
             Assert.Equal("MAIN 1", Db.Scalar("SELECT CONCAT(ModuleID, ' ', Keytype) FROM tblWASActivation WHERE Entrykey = @k", "@k", key));
-            Assert.Equal(DBNull.Value, Act(key, "MaxTries"));
+            Assert.Equal(DBNull.Value, Db.Act(key, "MaxTries"));
             b.PostBack("lbSave", new Dictionary<string, string> { { "tbEntrykey", key } });
             Assert.Contains("This key already exists.", b.Html);
 
@@ -74,17 +64,17 @@ namespace LPWAS.Tests {
             string key2 = key + "B";
             b.PostBack("lbSaveAndShow", new Dictionary<string, string> { { "tbEntrykey", key2 }, { "tbMaxTries", "5" }, { "tbCheckLicenceDays", "-1" } });
             Assert.Equal("EXTRA 2 5 -1", Db.Scalar("SELECT CONCAT(ModuleID, ' ', Keytype, ' ', MaxTries, ' ', CheckLicenceDays) FROM tblWASActivation WHERE Entrykey = @k", "@k", key2));
-            Assert.Contains("LPWASEditActivation.aspx?BrimeVikRF_idWASActivation=" + Act(key2, "idWASActivation"), b.Url.ToString());
+            Assert.Contains("LPWASEditActivation.aspx?BrimeVikRF_idWASActivation=" + Db.Act(key2, "idWASActivation"), b.Url.ToString());
             Assert.Contains(key2, b.Html);
         }
 
         [Fact]
         public void ManualRequestShowsTheKeysOrTheServiceError() {
-            var b = LoggedIn();
+            var b = Browser.LoggedIn();
             string key = SaveActivation(b);
             string keys = Regex.Match(Request(b, key), "<span id=\"lblKeys\">(.*?)</span>").Groups[1].Value;
             Assert.Matches("^" + Key + "$", keys);
-            Assert.Equal(1, Convert.ToInt32(Act(key, "Tries")));
+            Assert.Equal(1, Convert.ToInt32(Db.Act(key, "Tries")));
             Assert.Equal(keys, Db.Scalar("SELECT A.SentKey FROM tblAnswer A INNER JOIN tblWASRequest R ON A.idxWASRequest = R.idWASRequest WHERE R.TheKey = @k", "@k", key));
             Assert.Equal(0L, Convert.ToInt64(Db.Scalar("SELECT count(*) FROM tblToAcknowledge T INNER JOIN tblWASRequest R ON T.idxWASRequest = R.idWASRequest WHERE R.TheKey = @k", "@k", key)));
 
@@ -96,7 +86,7 @@ namespace LPWAS.Tests {
 
         [Fact]
         public void AdditionalKeyComesWithItsMailtoLink() {
-            var b = LoggedIn();
+            var b = Browser.LoggedIn();
             Assert.Contains("href=\"lpwascreateadditionalkey.aspx\"", b.Get("LPWASTools.aspx"));
             b.Get("lpwascreateadditionalkey.aspx");
             Assert.Contains("\"value\":\"MAIN%20-%20Main%20module|EXTRA%20-%20Extra%20module#1|2|3\"",

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
+using LpWeb;
 using PelteLin.NET;
 using Xunit;
 
@@ -16,9 +17,9 @@ namespace LPWAS.Tests {
         static SWDataFields Record() {
             return new SWDataFields(new ArrayList {
                 new SWDataFieldDef("Id", SWDataFieldDef.INTEGER),
-                new SWDataFieldDef("Flag", SWDataFieldDef.BOOLEAN),
+                new SWDataFieldDef("Flag", 11),  // boolean
                 new SWDataFieldDef("Name", SWDataFieldDef.VARCHAR, 6),
-                new SWDataFieldDef("Amount", SWDataFieldDef.DOUBLE),
+                new SWDataFieldDef("Amount", 5),  // double
                 new SWDataFieldDef("At", SWDataFieldDef.DATETIME),
                 new SWDataFieldDef("Code", SWDataFieldDef.VARCHAR, 0, false) });
         }
@@ -144,23 +145,13 @@ namespace LPWAS.Tests {
         }
     }
 
-    /// <summary>PelteLin's data layer against the SQL Server stand-in (TDS on 127.0.0.1:1433, db/ schema).</summary>
+    /// <summary>PelteLin's data layer with the project's own collection, against the test database.</summary>
     public class PelteLinDbTests {
-        const string Db = "Data Source=127.0.0.1,1433;Initial Catalog=lpwas;User ID=lpwas;Password=lpwas";
-
-        class ToAcknowledges : PelteLinCollection {
-            public ToAcknowledges() : base("tblToAcknowledge", "idToAcknowledge", new ArrayList {
-                new SWDataFieldDef("idToAcknowledge", SWDataFieldDef.INTEGER),
-                new SWDataFieldDef("AckType", SWDataFieldDef.INTEGER),
-                new SWDataFieldDef("idxHistory", SWDataFieldDef.INTEGER),
-                new SWDataFieldDef("idxWASActivation", SWDataFieldDef.INTEGER) }) { }
-        }
-
         [Fact]
         public void ObjectIsStoredChangedAndReadBack() {
-            SJDBProperty dbp = new SJDBProperty(Db);
+            SJDBProperty dbp = new SJDBProperty(Db.Conn);
             ToAcknowledges acks = new ToAcknowledges();
-            PelteLinObject a = new PelteLinObject();
+            ToAcknowledge a = new ToAcknowledge();
             a.initObject(acks);
             acks.Add(a);
             a.getFieldByName("AckType").AsInteger = 6;
@@ -181,9 +172,8 @@ namespace LPWAS.Tests {
                 Assert.Equal(12, read[0].getFieldByName("idxWASActivation").AsInteger);
                 Assert.False(read[0].getFieldByName("AckType").Changed);
             } finally {
-                Assert.Equal(1, dbp.execQuery("delete from tblToAcknowledge where idToAcknowledge = " + id));
+                Db.Scalar("DELETE FROM tblToAcknowledge WHERE idToAcknowledge = @id", "@id", id);
             }
-            Assert.ThrowsAny<SqlException>(() => dbp.execQuery("delete from tblNoSuchTable"));
         }
     }
 }

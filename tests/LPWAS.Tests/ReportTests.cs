@@ -6,12 +6,6 @@ using Xunit;
 namespace LPWAS.Tests {
     /// <summary>The report grids (LPWASReport.aspx), their PDF export and the list Reports.aspx, through HTTP.</summary>
     public class ReportTests {
-        static Browser LoggedIn() {
-            var b = new Browser();
-            b.Login(Db.NewUser("pass123"), "pass123");
-            return b;
-        }
-
         static string Tag() {
             return "R" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
         }
@@ -39,7 +33,7 @@ namespace LPWAS.Tests {
 
         [Fact]
         public void EveryReportOpensWithItsRowCount() {
-            var b = LoggedIn();
+            var b = Browser.LoggedIn();
             var reports = new Dictionary<string, string> {
                 { "activation", "Licence activations" }, { "requests", "Licence requests" }, { "addresslist", "Address list" },
                 { "erractivations", "Erroneous activations" }, { "errrequests", "Erroneous requests" }, { "lockedlicences", "Locked licences" },
@@ -53,7 +47,7 @@ namespace LPWAS.Tests {
 
         [Fact]
         public void ReportsPageListsTheReports() {
-            var b = LoggedIn();
+            var b = Browser.LoggedIn();
             b.Get("Reports.aspx");
             string table = Regex.Match(b.Html, "tblReports\".*?</table>", RegexOptions.Singleline).Value;
             Assert.Equal(12, Regex.Matches(table, "href=\"LPWASReport.aspx\\?openreport=\\w+\"").Count);
@@ -67,7 +61,7 @@ namespace LPWAS.Tests {
             Activation(tag + "-2", "OTHER");
             Request(tag + "-1", tag + "-JAN", new DateTime(2001, 1, 15, 10, 0, 0));
             Request(tag + "-2", tag + "-MAR", new DateTime(2001, 3, 15, 10, 0, 0));
-            var b = LoggedIn();
+            var b = Browser.LoggedIn();
             b.Get("LPWASReport.aspx?openreport=requests");
             Assert.Contains("AjaxCalendar.attach('TextBoxStartDate','dd/MM/yyyy')", b.Html);
             var f = new Dictionary<string, string> { { "tbCustomername", tag }, { "ddlProjects", "%" } };
@@ -99,7 +93,7 @@ namespace LPWAS.Tests {
         public void ReportGridPagesAndSorts() {
             string tag = Tag();
             for (int i = 0; i < 25; i++) Activation(tag + "-" + i.ToString("00"));
-            var b = LoggedIn();
+            var b = Browser.LoggedIn();
             b.Get("LPWASReport.aspx?openreport=activation");
             Search(b, new Dictionary<string, string> { { "tbEntrykey", tag } });
             Assert.Contains("Licence activations (25)", b.Html);
@@ -119,7 +113,7 @@ namespace LPWAS.Tests {
             string tag = Tag();
             Activation(tag + "-AK", keytype: 1);
             Activation(tag + "-MA", keytype: 2);
-            var b = LoggedIn();
+            var b = Browser.LoggedIn();
             b.Get("LPWASReport.aspx?openreport=activation");
             var f = new Dictionary<string, string> { { "tbEntrykey", tag }, { "ddlSearchField", "Keytype" }, { "ddlSearchCondition", "=" }, { "TextBoxSearchValue", "module activation" } };
             Search(b, f);
@@ -147,7 +141,7 @@ namespace LPWAS.Tests {
             string tag = Tag();
             Activation(tag + "-PDF");
             Db.Scalar("INSERT INTO tblCustomerInfo (CompanyName, LastName, City, Projectname) VALUES (@c, 'Smith', @t, 'DEMO')", "@c", tag + " Ltd", "@t", tag + "-CITY");
-            var b = LoggedIn();
+            var b = Browser.LoggedIn();
             string pdf = ExportPdf(b, "activation");
             Assert.StartsWith("%PDF", pdf);
             Assert.Contains("(" + tag + "-PDF)", pdf);

@@ -52,10 +52,6 @@ namespace LPWAS.Tests {
             return key;
         }
 
-        static object Act(string key, string column) {
-            return Db.Scalar("SELECT " + column + " FROM tblWASActivation WHERE Entrykey = @k", "@k", key);
-        }
-
         static object Hist(string key, string column) {
             return Db.Scalar("SELECT H." + column + " FROM tblHistory H INNER JOIN tblWASRequest R ON H.idxWASRequest = R.idWASRequest WHERE R.TheKey = @k", "@k", key);
         }
@@ -69,15 +65,15 @@ namespace LPWAS.Tests {
             Assert.Equal("3", Get(res, "NewWebActivationState"));
             string ack = Get(res, "Ack");
             Assert.True(int.Parse(ack) > 0);
-            Assert.Equal(1, Convert.ToInt32(Act(key, "Tries")));
+            Assert.Equal(1, Convert.ToInt32(Db.Act(key, "Tries")));
             Assert.Equal(0, Convert.ToInt32(Db.Scalar("SELECT Result FROM tblWASRequest WHERE TheKey = @k", "@k", key)));
             Assert.Equal("host1", Db.Scalar("SELECT Hostname FROM tblWASRequest WHERE TheKey = @k", "@k", key));
             Assert.Equal("HW123456", Db.Scalar("SELECT I.InstCode FROM tblInstCode I INNER JOIN tblWASRequest R ON I.idxWASRequest = R.idWASRequest WHERE R.TheKey = @k AND I.Code = 2", "@k", key));
             Assert.Equal(Get(res, "Keys").Split(';')[0], Db.Scalar("SELECT A.SentKey FROM tblAnswer A INNER JOIN tblWASRequest R ON A.idxWASRequest = R.idWASRequest WHERE R.TheKey = @k", "@k", key));
-            Assert.Equal(Act(key, "idWASActivation"), Hist(key, "idxWASActivation"));
+            Assert.Equal(Db.Act(key, "idWASActivation"), Hist(key, "idxWASActivation"));
 
             Assert.Equal(0, Acknowledge("", ack, true));
-            Assert.Equal(1, Convert.ToInt32(Act(key, "Tries")));
+            Assert.Equal(1, Convert.ToInt32(Db.Act(key, "Tries")));
             Assert.True(Convert.ToBoolean(Hist(key, "Active")));
             Assert.Equal(0, Convert.ToInt32(Db.Scalar("SELECT count(*) FROM tblToAcknowledge WHERE idToAcknowledge = @a", "@a", int.Parse(ack))));
             Assert.Equal(0, Acknowledge("", "-1", true));
@@ -89,12 +85,12 @@ namespace LPWAS.Tests {
             string key = NewActivation(1, 3);
             XElement res = Activate(key, 2);
             string ack = Get(res, "Ack");
-            Assert.Equal(2, Convert.ToInt32(Act(key, "Tries")));
+            Assert.Equal(2, Convert.ToInt32(Db.Act(key, "Tries")));
             Assert.Equal(3014, Acknowledge("20200101000000-00", ack, false));
-            Assert.Equal(2, Convert.ToInt32(Act(key, "Tries")));
+            Assert.Equal(2, Convert.ToInt32(Db.Act(key, "Tries")));
 
             Assert.Equal(0, Acknowledge(Get(res, "Ticket"), ack, false));
-            Assert.Equal(1, Convert.ToInt32(Act(key, "Tries")));
+            Assert.Equal(1, Convert.ToInt32(Db.Act(key, "Tries")));
             Assert.False(Convert.ToBoolean(Hist(key, "Active")));
             Assert.Equal(101, Convert.ToInt32(Hist(key, "Result")));
             Assert.Equal(3007, Acknowledge(Ticket(), ack, false));
@@ -110,10 +106,10 @@ namespace LPWAS.Tests {
             Assert.Equal(0, Acknowledge("", Get(Activate(key, 2), "Ack"), true));
             XElement res = Activate(key, 5);
             Assert.Equal("0", Get(res, "Returncode"));
-            Assert.Equal(1, Convert.ToInt32(Act(key, "Tries")));
+            Assert.Equal(1, Convert.ToInt32(Db.Act(key, "Tries")));
             Assert.Equal(0, ActiveHistory(key));
             Assert.Equal(0, Acknowledge(Get(res, "Ticket"), Get(res, "Ack"), false));
-            Assert.Equal(2, Convert.ToInt32(Act(key, "Tries")));
+            Assert.Equal(2, Convert.ToInt32(Db.Act(key, "Tries")));
             Assert.Equal(1, ActiveHistory(key));
 
             // no try to give back: nothing to acknowledge, a refusal changes nothing
@@ -122,7 +118,7 @@ namespace LPWAS.Tests {
             Assert.Equal("0", Get(res, "Returncode"));
             Assert.Equal("-1", Get(res, "Ack"));
             Assert.Equal(0, Acknowledge(Get(res, "Ticket"), Get(res, "Ack"), false));
-            Assert.Equal(0, Convert.ToInt32(Act(none, "Tries")));
+            Assert.Equal(0, Convert.ToInt32(Db.Act(none, "Tries")));
             Assert.Equal(0, ActiveHistory(none));
         }
 
@@ -131,9 +127,9 @@ namespace LPWAS.Tests {
             string key = "N" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpper();
             XElement res = Activate(key, 1);
             Assert.Equal("0", Get(res, "Returncode"));
-            Assert.Equal(1, Convert.ToInt32(Act(key, "Tries")));
+            Assert.Equal(1, Convert.ToInt32(Db.Act(key, "Tries")));
             Assert.Equal(0, Acknowledge(Ticket(), Get(res, "Ack"), false));
-            Assert.Null(Act(key, "Tries"));
+            Assert.Null(Db.Act(key, "Tries"));
             Assert.Equal(DBNull.Value, Hist(key, "idxWASActivation"));
         }
 
@@ -148,8 +144,8 @@ namespace LPWAS.Tests {
             Assert.Equal("3014", Get(res, "Returncode"));
             Assert.Equal("-1", Get(res, "Ack"));
             Assert.Equal("", Get(res, "Keys"));
-            Assert.Equal(3, Convert.ToInt32(Act(exhausted, "Tries")));
-            Assert.Equal(0, Convert.ToInt32(Act(open, "Tries")));
+            Assert.Equal(3, Convert.ToInt32(Db.Act(exhausted, "Tries")));
+            Assert.Equal(0, Convert.ToInt32(Db.Act(open, "Tries")));
             Assert.Equal(3004, Convert.ToInt32(Hist(locked, "Result")));
             Assert.False(Convert.ToBoolean(Hist(locked, "Active")));
         }

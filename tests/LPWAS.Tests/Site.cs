@@ -78,6 +78,13 @@ namespace LPWAS.Tests {
             return m.Success ? m.Groups[1].Value : "";
         }
 
+        /// <summary>a browser logged in as a new user with every right</summary>
+        public static Browser LoggedIn() {
+            var b = new Browser();
+            b.Login(Db.NewUser("pass123"), "pass123");
+            return b;
+        }
+
         /// <summary>logs in and lands on the page the login leads to</summary>
         public string Login(string user, string password) {
             Get("Login.aspx");
@@ -96,6 +103,11 @@ namespace LPWAS.Tests {
                 for (int i = 0; i < nameValues.Length; i += 2) cmd.Parameters.AddWithValue((string)nameValues[i], nameValues[i + 1]);
                 return cmd.ExecuteScalar();
             }
+        }
+
+        /// <summary>a column of the activation of the entry key</summary>
+        public static object Act(string key, string column) {
+            return Scalar("SELECT " + column + " FROM tblWASActivation WHERE Entrykey = @k", "@k", key);
         }
 
         /// <summary>a new user with every right and the given password; returns his name</summary>

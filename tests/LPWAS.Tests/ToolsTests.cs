@@ -13,12 +13,6 @@ namespace LPWAS.Tests {
     public class ToolsTests {
         static string Web(string path) { return Path.Combine(SiteTests.Root, "web", path); }
 
-        static Browser LoggedIn() {
-            var b = new Browser();
-            b.Login(Db.NewUser("pass123"), "pass123");
-            return b;
-        }
-
         /// <summary>posts the import form as a browser does (multipart, with the file); returns the page</summary>
         static string Import(Browser b, string type, string csv) {
             var form = new MultipartFormDataContent();
@@ -43,7 +37,7 @@ namespace LPWAS.Tests {
 
         [Fact]
         public void ImportStoresKeysAndListsTheDuplicateInErrorsCsv() {
-            var b = LoggedIn();
+            var b = Browser.LoggedIn();
             b.Get("LPWASImport.aspx");
             Assert.Contains("Select a file", Import(b, "key", null));
             string k1 = "K" + Guid.NewGuid().ToString("N"), k2 = "K" + Guid.NewGuid().ToString("N");
@@ -58,7 +52,7 @@ namespace LPWAS.Tests {
 
         [Fact]
         public void ImportRefusesBadRowsAndModulesWithoutModuleID() {
-            var b = LoggedIn();
+            var b = Browser.LoggedIn();
             b.Get("LPWASImport.aspx");
             string k = "K" + Guid.NewGuid().ToString("N");
             Assert.Contains("No entry key or module ID found", Import(b, "module", "EntryKey;ModuleID\n" + k + ";\n"));
@@ -73,7 +67,7 @@ namespace LPWAS.Tests {
 
         [Fact]
         public void RestartCreatesTheWorkerAgain() {
-            var b = LoggedIn();
+            var b = Browser.LoggedIn();
             int before = Regex.Matches(Log(), "creating WSWorker").Count;
             b.Get("LPWASRestartService.aspx");
             bool marker = File.Exists(Web("bin/lpwas.rs"));
@@ -88,7 +82,7 @@ namespace LPWAS.Tests {
 
         [Fact]
         public void LogFileIsDownloadedAndItsCopyRemoved() {
-            var b = LoggedIn();
+            var b = Browser.LoggedIn();
             string log = b.Get("LPWASTools.aspx?action=logfile");
             Assert.EndsWith("/lpwslfdwn.txt", b.Url.AbsolutePath);
             Assert.Contains("creating WSWorker", log);
@@ -104,7 +98,7 @@ namespace LPWAS.Tests {
             File.WriteAllText(newest, "newest");
             File.SetLastWriteTime(newest, DateTime.Now.AddHours(1));
             try {
-                var b = LoggedIn();
+                var b = Browser.LoggedIn();
                 Assert.Equal("newest", b.Get("LPWASTools.aspx?action=backup"));
                 Assert.EndsWith("/backup/" + Path.GetFileName(newest), b.Url.AbsolutePath);
             } finally {
@@ -119,7 +113,7 @@ namespace LPWAS.Tests {
             Db.Scalar("INSERT INTO tblWASActivation (Projectname, ModuleID, Keytype, Entrykey, IsLocked, Tries, CheckLicenceDays) VALUES ('DEMO', 'MAIN', 2, @k, 1, 1, 30)", "@k", key);
             Db.Scalar("INSERT INTO tblWASRequest (Projectname, TheKey, Customername, ModuleID, RequestTime, Requesttype, Result) VALUES ('DEMO', @k, 'LI Ltd', 'MAIN', getdate(), 2, 0)", "@k", key);
             Db.Scalar("INSERT INTO tblAnswer (idxWASRequest, SentKey) VALUES ((SELECT idWASRequest FROM tblWASRequest WHERE TheKey = @k), @s)", "@k", key, "@s", key + "-SENT");
-            var b = LoggedIn();
+            var b = Browser.LoggedIn();
             b.Get("LPWASLicenceInformation.aspx");
             b.Post(new Dictionary<string, string> { { "tbKey", key } }, "btnAnalyseKey");
             Assert.Contains("Key type:</td><td>Module activation</td>", b.Html);
@@ -135,7 +129,7 @@ namespace LPWAS.Tests {
 
         [Fact]
         public void ToolsInfoBoxesShowTheirTexts() {
-            var b = LoggedIn();
+            var b = Browser.LoggedIn();
             Assert.Contains("ajax/LPWASInterface.LPWASTools,LPWASInterface.ashx", b.Get("LPWASTools.aspx"));
             string path = Regex.Match(b.Ajax("LPWASInterface.LPWASTools", "XML4Link", "[\"Logfile\"]"), "\"value\":\"([^\"]+)\"").Groups[1].Value;
             string box = b.Get(path);

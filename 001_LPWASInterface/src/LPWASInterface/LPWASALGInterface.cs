@@ -104,6 +104,7 @@ namespace LPWASInterface
             // Return codes: 0 for success. 3012 when the generator finished but its key file is
             // missing or unreadable. 3013 when the generator exited non-zero or an exception
             // occurred.
+            // 3013 also when the order file could not be written.
             int iRetCode = 0;
             string sFileCommandLineArgument;
 

@@ -20,17 +20,11 @@ namespace LpWeb
 		LPW_ERR_Locked				= 3004,
 		/// <summary>Tries reached MaxTries (or the project's default)</summary>
 		LPW_ERR_TriesExhausted		= 3005,
-		LPW_ERR_NoProjectname		= 3006,
 		LPW_ERR_UnknownAck			= 3007,
 		/// <summary>the request has none of the project's installation code types</summary>
 		LPW_ERR_NoInstCode			= 3008,
 		/// <summary>the request is in progress (tblWASRequest.Result), or the database failed</summary>
 		LPW_ERR_Database			= 3009,
-		LPW_ERR_UnknownProject		= 3011,
-		/// <summary>the key generator wrote no readable key file</summary>
-		LPW_ERR_ALGNoOutput			= 3012,
-		/// <summary>the key generator failed</summary>
-		LPW_ERR_ALGFailed			= 3013,
 		/// <summary>the ticket is invalid or expired</summary>
 		LPW_ERR_AccessDenied		= 3014,
 		LPW_ERR_Unknown				= 3999

@@ -25,15 +25,16 @@ namespace LpWeb
 		public string ExternalId = "";
 		public bool IsLocked = false;
 		public string Notice = "";
-		private int? iMaxTries;
+		private int iMaxTries = 0;
+		private bool bMaxTries = false;
 
 		/// <summary>
 		/// unset, the activation takes the project's default (tblWASActivation.MaxTries NULL)
 		/// </summary>
 		public int MaxTries
 		{
-			get{return iMaxTries ?? 0;}
-			set{iMaxTries = value;}
+			get{return iMaxTries;}
+			set{iMaxTries = value; bMaxTries = true;}
 		}
 
 		/// <summary>
@@ -56,7 +57,7 @@ namespace LpWeb
 						"VALUES (@p, @m, @t, @k, @l, @max, @c, @g, @e, @n, 0, getdate(), @by); SELECT SCOPE_IDENTITY()";
 					cmd.Parameters.AddWithValue("@t", KeyType);
 					cmd.Parameters.AddWithValue("@l", IsLocked);
-					cmd.Parameters.AddWithValue("@max", iMaxTries.HasValue ? (object)iMaxTries.Value : DBNull.Value);
+					cmd.Parameters.AddWithValue("@max", bMaxTries ? (object)iMaxTries : DBNull.Value);
 					cmd.Parameters.AddWithValue("@c", CheckLicenceDays);
 					cmd.Parameters.AddWithValue("@g", ExternalGroup ?? "");
 					cmd.Parameters.AddWithValue("@e", ExternalId ?? "");

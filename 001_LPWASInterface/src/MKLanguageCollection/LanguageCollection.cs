@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Web;
@@ -20,19 +19,41 @@ namespace MKLanguageCollection
 	}
 
 	/// <summary>
+	/// The languages of the language file in the file's order.
+	/// </summary>
+	public class LanguageItems : CollectionBase
+	{
+		/// <summary>
+		/// The language at an index.
+		/// </summary>
+		public LanguageItem this[int index]
+		{
+			get { return (LanguageItem)List[index]; }
+		}
+
+		/// <summary>
+		/// Adds a language at the end.
+		/// </summary>
+		public void Add(LanguageItem item)
+		{
+			List.Add(item);
+		}
+	}
+
+	/// <summary>
 	/// The texts of the site in the languages of the language file (AppSetting "languagefile",
 	/// a path relative to the application root). The first language stands in for an unknown
 	/// language tag and for a text that a language lacks.
 	/// </summary>
 	public static class LanguageCollection
 	{
-		private static List<LanguageItem> languages = new List<LanguageItem>();
+		private static LanguageItems languages = new LanguageItems();
 		private static bool bRead = false;
 
 		/// <summary>
 		/// The languages of the file. The file is read on first use when no page has read it yet.
 		/// </summary>
-		public static List<LanguageItem> Languages
+		public static LanguageItems Languages
 		{
 			get
 			{
@@ -61,7 +82,7 @@ namespace MKLanguageCollection
 				path = Path.Combine(HttpRuntime.AppDomainAppPath ?? "", path);
 			XmlDocument doc = new XmlDocument();
 			doc.Load(path);
-			List<LanguageItem> list = new List<LanguageItem>();
+			LanguageItems list = new LanguageItems();
 			foreach (XmlElement eLanguage in doc.DocumentElement.SelectNodes("language"))
 			{
 				LanguageItem item = new LanguageItem();
@@ -89,7 +110,7 @@ namespace MKLanguageCollection
 		/// </summary>
 		internal static string getText(string language, string key)
 		{
-			List<LanguageItem> list = Languages;
+			LanguageItems list = Languages;
 			foreach (LanguageItem item in list)
 			{
 				if (String.Equals(item.TagName, language, StringComparison.OrdinalIgnoreCase) && item.Texts.ContainsKey(key))

@@ -97,6 +97,9 @@ namespace BrimeVik {
         /// least one row of the current bind showed an image.
         /// </summary>
         private bool bDisplayImage;
+        /// <summary>
+        /// The item font size of a BoundField column; only the fontsize constructors set it.
+        /// </summary>
         private fontsize fsFontSize = fontsize.Normal;
 
 
@@ -477,9 +480,44 @@ namespace BrimeVik {
         /// <param name="field">The field.</param>
         /// <param name="type">The type.</param>
         /// <param name="datatype">The datatype.</param>
+        public DataField(string text, string field, eGridFieldType type, TypeCode datatype)
+            : this(text, field, (int)type, datatype) {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="DataField"/> class as a BoundField.
+        /// </summary>
+        /// <param name="text">The text.</param>
+        /// <param name="field">The field.</param>
+        /// <param name="type">The type.</param>
+        /// <param name="datatype">The datatype.</param>
         /// <param name="visible">if set to <c>true</c> [visible].</param>
         /// <param name="requested">if set to <c>true</c> [requested].</param>
-        public DataField(string text, string field, eGridFieldType type, TypeCode datatype, bool visible = true, bool requested = false)
+        public DataField(string text, string field, eGridFieldType type, TypeCode datatype, bool visible, bool requested)
+            : this(text, field, (int)type, datatype, visible, requested) {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="DataField"/> class.
+        /// </summary>
+        /// <param name="text">The text.</param>
+        /// <param name="field">The field.</param>
+        /// <param name="type">The type.</param>
+        /// <param name="datatype">The datatype.</param>
+        public DataField(string text, string field, DataControlFieldType type, TypeCode datatype)
+            : this(text, field, (int)type, datatype) {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="DataField"/> class.
+        /// </summary>
+        /// <param name="text">The text.</param>
+        /// <param name="field">The field.</param>
+        /// <param name="type">The type.</param>
+        /// <param name="datatype">The datatype.</param>
+        /// <param name="visible">if set to <c>true</c> [visible].</param>
+        /// <param name="requested">if set to <c>true</c> [requested].</param>
+        public DataField(string text, string field, DataControlFieldType type, TypeCode datatype, bool visible, bool requested)
             : this(text, field, (int)type, datatype, visible, requested) {
         }
 
@@ -495,8 +533,19 @@ namespace BrimeVik {
         /// <param name="lookupSQL">The lookup SQL.</param>
         /// <param name="navigationURL">The navigation URL.</param>
         /// <param name="infoBox">if set to <c>true</c> has an infobox.</param>
-        public DataField(string text, string field, DataControlFieldType type, TypeCode datatype, bool visible = true, bool requested = false, string lookupSQL = "", string navigationURL = "", bool infoBox = false)
+        public DataField(string text, string field, DataControlFieldType type, TypeCode datatype, bool visible, bool requested, string lookupSQL, string navigationURL, bool infoBox)
             : this(text, field, (int)type, datatype, visible, requested, lookupSQL, navigationURL, infoBox) {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="DataField"/> class as a BoundField with the given item font size.
+        /// </summary>
+        /// <param name="text">The text.</param>
+        /// <param name="field">The field.</param>
+        /// <param name="size">The item font size.</param>
+        /// <param name="datatype">The datatype.</param>
+        public DataField(string text, string field, fontsize size, TypeCode datatype)
+            : this(text, field, size, datatype, true, false) {
         }
 
         /// <summary>
@@ -508,7 +557,7 @@ namespace BrimeVik {
         /// <param name="datatype">The datatype.</param>
         /// <param name="visible">if set to <c>true</c> [visible].</param>
         /// <param name="requested">if set to <c>true</c> [requested].</param>
-        public DataField(string text, string field, fontsize size, TypeCode datatype, bool visible = true, bool requested = false)
+        public DataField(string text, string field, fontsize size, TypeCode datatype, bool visible, bool requested)
             : this(text, field, DataField.ControlType_Textfield, datatype, visible, requested) {
             this.fsFontSize = size;
         }

@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections;
 using System.Data;
 using System.Globalization;
 
@@ -13,7 +13,7 @@ namespace ZaldeTro {
         /// <summary>
         /// Holds per DB value (matched case-insensitively) its display value and its image text.
         /// </summary>
-        private Dictionary<string, string[]> dMappings = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
+        private Hashtable htMappings = new Hashtable(StringComparer.OrdinalIgnoreCase);
         private string sDataField;
         private string sFieldCaption;
         private string sDependingField;
@@ -56,7 +56,7 @@ namespace ZaldeTro {
         /// </summary>
         /// <value>The count.</value>
         public int Count {
-            get { return this.dMappings.Count + (String.IsNullOrEmpty(this.sDateFormat) ? 0 : 1); }
+            get { return this.htMappings.Count + (String.IsNullOrEmpty(this.sDateFormat) ? 0 : 1); }
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace ZaldeTro {
         /// <param name="displayValue">The display text, or the image file name of an image column.</param>
         /// <param name="imageText">The image's alternate text.</param>
         public void Add(string dbValue, string displayValue, string imageText) {
-            this.dMappings[dbValue] = new string[] { displayValue, imageText };
+            this.htMappings[dbValue] = new string[] { displayValue, imageText };
         }
 
         /// <summary>
@@ -132,8 +132,8 @@ namespace ZaldeTro {
         /// <param name="dbValue">The DB value.</param>
         /// <returns>The image text.</returns>
         public string DB2ImageText(string dbValue) {
-            string[] m;
-            if (dbValue != null && this.dMappings.TryGetValue(dbValue.Trim(), out m))
+            string[] m = (dbValue != null) ? (string[])this.htMappings[dbValue.Trim()] : null;
+            if (m != null)
                 return m[1];
             return dbValue;
         }
@@ -164,7 +164,8 @@ namespace ZaldeTro {
 
             if (dbValue == null)
                 return "";
-            if (this.dMappings.TryGetValue(dbValue.Trim(), out m))
+            m = (string[])this.htMappings[dbValue.Trim()];
+            if (m != null)
                 return m[0];
             if (!String.IsNullOrEmpty(this.sDateFormat)
                 && (DateTime.TryParseExact(dbValue.Trim(), new string[] { "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out dt)
