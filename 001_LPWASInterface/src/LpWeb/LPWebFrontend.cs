@@ -52,7 +52,6 @@ namespace LpWeb
 				LogError("projects configuration could not be read: ", ex);
 				projects = new WebProjects();
 			}
-			luUsers = ReadUsers();
 		}
 
 		/// <summary>
