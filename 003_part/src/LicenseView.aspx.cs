@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using LPWASInterface;
 using LpWeb;
 
@@ -255,6 +256,7 @@ public partial class LicenseView : System.Web.UI.Page, System.Web.SessionState.I
                     accessOK = false;
             }
         }
+        catch (ThreadAbortException) { throw; }
         catch (Exception)
         {
             this.Server.Transfer("Login.aspx?timeout=true");

@@ -160,6 +160,8 @@ namespace LPWASInterface
             catch (Exception exception)
             {
                 LPWebFrontend.LogError("error while reading user data: ", exception);
+                this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 0xe5);
+                this.lblError.Visible = true;
             }
             finally
             {
@@ -177,7 +179,7 @@ namespace LPWASInterface
                 for (int i = 0; i < 10; i++)
                 {
                     random.GetBytes(buffer);
-                    int num2 = (int)(BitConverter.ToUInt32(buffer, 0) % 0x33);
+                    int num2 = (int)(BitConverter.ToUInt32(buffer, 0) % 0x34);
                     if (num2 > 0x19)
                     {
                         str = str + LPWebFrontend.GetLetterByPosition(num2 - 0x1a).ToUpper();
@@ -384,7 +386,7 @@ namespace LPWASInterface
                     strNewPassword = FormsAuthentication.HashPasswordForStoringInConfigFile(this.tbPassword.Text, "sha1");
                 }
                 string selectCommand = "SELECT IsActive, Alias FROM " + strQuery +
-                    " WHERE Username=@Username AND (Password=@Password OR Password is null)";
+                    " WHERE Username=@Username AND IsNull(Password, '')=@Password";
                 System.Data.SqlClient.SqlDataAdapter adapter = new System.Data.SqlClient.SqlDataAdapter(selectCommand, this.sqlConn);
                 adapter.SelectCommand.Parameters.AddWithValue("@Username", this.tbUsername.Text);
                 adapter.SelectCommand.Parameters.AddWithValue("@Password", strNewPassword);
@@ -406,7 +408,7 @@ namespace LPWASInterface
                             };
                             try
                             {
-                                command3.CommandText = "UPDATE tblUser set LastLogin=getdate() WHERE Username=@Username AND Password=@Password";
+                                command3.CommandText = "UPDATE tblUser set LastLogin=getdate() WHERE Username=@Username AND IsNull(Password, '')=@Password";
                                 command3.Parameters.AddWithValue("@Username", this.tbUsername.Text);
                                 command3.Parameters.AddWithValue("@Password", strNewPassword);
                                 command3.ExecuteNonQuery();

@@ -11,6 +11,7 @@ using System.Data.SqlClient;
 using System.Web.Security;
 using MKLanguageCollection;
 using System.Configuration;
+using System.Threading;
 using LpWeb;
 
 namespace LPWASInterface
@@ -88,7 +89,7 @@ namespace LPWASInterface
 				if(TextBoxOldPassword.Text != "")
 					strPassword = FormsAuthentication.HashPasswordForStoringInConfigFile(TextBoxOldPassword.Text, "sha1");
 
-				String strQuery = "SELECT count(*) FROM tblUser WHERE Username=@Username AND Password=@Password";
+				String strQuery = "SELECT count(*) FROM tblUser WHERE Username=@Username AND IsNull(Password, '')=@Password";
 				SqlConnection cnUsers = new SqlConnection(connect);
 				SqlDataAdapter cmd = new SqlDataAdapter(strQuery, cnUsers);
 				cmd.SelectCommand.Parameters.AddWithValue("@Username", lpwebfrontend.user4settings.Username ?? "");
@@ -178,6 +179,10 @@ namespace LPWASInterface
 					lblError.Text = ex.Message;
 					lblError.Visible = true;
 				}
+				finally
+				{
+					cnUsers.Close();
+				}
 			}
 			else
 			{
@@ -254,6 +259,7 @@ namespace LPWASInterface
 					Server.Transfer("Login.aspx?timeout=true");
 				}
 			}
+			catch (ThreadAbortException) { throw; }
 			catch (Exception)
 			{
 				Server.Transfer("Login.aspx?timeout=true");

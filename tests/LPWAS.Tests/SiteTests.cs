@@ -45,6 +45,17 @@ namespace LPWAS.Tests {
             b.Login(inactive, "right12");
             Assert.Contains("Access denied", b.Html);
             Assert.EndsWith("Login.aspx", b.Url.AbsolutePath);
+
+            // no stored password: in only with an empty one, to set it
+            string unset = Db.NewUser("");
+            Db.Scalar("UPDATE tblUser SET Password = NULL WHERE Username = @u", "@u", unset);
+            b.Login(unset, "any1234");
+            Assert.Contains("wrong user name or password", b.Html);
+            b.Login(unset, "");
+            Assert.Contains("LPWASChangePassword.aspx", b.Url.ToString());
+            Assert.IsType<DateTime>(Db.Scalar("SELECT LastLogin FROM tblUser WHERE Username = @u", "@u", unset));
+            b.PostBack("lbSave", new Dictionary<string, string> { { "TextBoxOldPassword", "" }, { "TextBoxNewPassword", "secret1" }, { "TextBoxRepetition", "secret1" } });
+            Assert.IsType<string>(Db.Scalar("SELECT Password FROM tblUser WHERE Username = @u", "@u", unset));
         }
 
         [Fact]

@@ -168,10 +168,9 @@ namespace LPWASInterface
 					log.Debug("try to clear user directory...");
 					for(int i=0; i<uDirs.Length; i++)
 					{
-						// A directory is kept when the year, month and day of its last access are
-						// each at least today's values; every other directory is deleted with its
-						// contents.
-						if(uDirs[i].LastAccessTime.Year >= DateTime.Now.Year && uDirs[i].LastAccessTime.Month >= DateTime.Now.Month && uDirs[i].LastAccessTime.Day >= DateTime.Now.Day)
+						// A directory is kept when its last access is less than one day ago; every
+						// other directory is deleted with its contents.
+						if(uDirs[i].LastAccessTime > DateTime.Now.AddDays(-1))
 						{
 							continue;
 						}

@@ -143,8 +143,7 @@ namespace LPWASInterface
                         sFileConfig = sFileOrder.Replace("lpwasorder.xml", "config-autogen.xml");
                         if (!WriteConfigFile(wpProject, sFileConfig, type))
                         {
-                            sFileConfig = "";
-                            LPWebFrontend.LogError("Unable to write config file!");
+                            throw new Exception("Unable to write config file!");
                         }
                     }
                     else
@@ -265,6 +264,7 @@ namespace LPWASInterface
                             myProcess.Kill();
                         }
                     }
+                    myProcess.Close();
 			    }
 			    else
 			    {
@@ -638,7 +638,7 @@ namespace LPWASInterface
 		    // still holds whatever an earlier run left.
 		    mailText = mailText.Replace("[GeneratedKey]", sKeys);
 		    mailText = LPWebFrontend.String2EmailBody(mailText);
-            return "mailto:" + mailTo + "?subject=" + projectInfo + "&body=" + mailText;
+            return "mailto:" + mailTo + "?subject=" + Uri.EscapeDataString(projectInfo) + "&body=" + mailText;
 	    }
     }
 }

@@ -492,6 +492,7 @@ namespace LPWASInterface
 								case "alias":sqlStr+="Alias = @Alias";sqlParams.Add(SqlParam("@Alias",this.Alias));break;
 								case "email":sqlStr+="email = @Email";sqlParams.Add(SqlParam("@Email",this.Email));break;						
 								case "language":sqlStr+="Language = @Language";sqlParams.Add(SqlParam("@Language",this.Language));break;
+								case "lastlogin":sqlStr+="LastLogin = @LastLogin";sqlParams.Add(SqlParam("@LastLogin",this.Lastlogin));break;
 								case "dateformat":sqlStr+="DateFormat = @DateFormat";sqlParams.Add(SqlParam("@DateFormat",this.DateFormat));break;
 								case "displayfieldswasrequest":sqlStr+="DisplayFieldsWASRequest = @DisplayFieldsWASRequest";sqlParams.Add(SqlParam("@DisplayFieldsWASRequest",this.DisplayFieldsWASRequest));break;
 								case "displayfieldswasactivation":sqlStr+="DisplayFieldsWASActivation = @DisplayFieldsWASActivation";sqlParams.Add(SqlParam("@DisplayFieldsWASActivation",this.DisplayFieldsWASActivation));break;

@@ -111,9 +111,9 @@ namespace LPWASInterface
 			strSQL="UPDATE tblUser SET GridRowCount = "+user.GridRowCount+", DateFormat = @DateFormat, DefaultProject = @DefaultProject, Language = @Language WHERE idUser="+user.IDUser;						
 			
 			string connStr = ConfigurationManager.AppSettings["db"]; 
+			SqlConnection conn=new SqlConnection(connStr); 
 			
 			try{ 
-				SqlConnection conn=new SqlConnection(connStr); 
 			
 				SqlCommand objCommand=new SqlCommand(strSQL,conn); 
 				// Null strings are stored as empty strings rather than DBNull.
@@ -131,6 +131,10 @@ namespace LPWASInterface
 				LpWeb.LPWebFrontend.LogError("Error in USer.UpdateUserSettings: ",ex);
 				return false;
 			} 
+			finally
+			{
+				conn.Close(); 
+			}
 			return true;
 		}
 		public bool UpdateUserDisplayFields(string acts, string reqs, LPWASUser user)
@@ -148,8 +152,8 @@ namespace LPWASInterface
 			strSQL+="DisplayFieldsWASRequest=@DisplayFieldsWASRequest where idUser="+luser.IDUser;
 			
 			string connStr = ConfigurationManager.AppSettings["db"]; 
+			SqlConnection conn=new SqlConnection(connStr); 
 			try{ 
-				SqlConnection conn=new SqlConnection(connStr); 
 			
 				SqlCommand objCommand=new SqlCommand(strSQL,conn); 
 				objCommand.Parameters.AddWithValue("@DisplayFieldsWASActivation", (object)luser.DisplayFieldsWASActivation ?? "");
@@ -162,6 +166,10 @@ namespace LPWASInterface
 			{ 
 				return false;
 			} 
+			finally
+			{
+				conn.Close(); 
+			}
 			return true;			
 		}
 		private int New(LPWASUser user, string loggedinuser)
