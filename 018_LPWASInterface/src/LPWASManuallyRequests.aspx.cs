@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Threading;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -363,7 +364,7 @@ namespace LPWASInterface
                                         {
                                             for (int l = 0; l < LPWebFrontend.ListOfLocalInstCodes.Count; l++)
                                             {
-                                                if (LPWebFrontend.ListOfLocalInstCodes[l].ToString() == instCodeType)
+                                                if (LPWebFrontend.ListOfLocalInstCodes[l].ToString() == (j + 1).ToString())
                                                 {
                                                     isLocalInstCode = true;
                                                     break;
@@ -928,6 +929,10 @@ namespace LPWASInterface
                         isAccessed = false;
                     }
                 }
+            }
+            catch (ThreadAbortException)
+            {
+                throw;
             }
             catch (Exception)
             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.Data;
+using System.Threading;
 using System.Drawing;
 using System.Web;
 using System.Web.SessionState;
@@ -848,6 +849,12 @@ namespace LPWASInterface
                                                     break;
                                             }
 
+                                            // only the columns of these fields may stand before the '='
+                                            if (Array.IndexOf(new string[] { "keytype", "requesttype", "result" }, sTextBoxSearchValue.Split(',')[j].Split('=')[0].Trim().ToLower()) == -1)
+                                            {
+                                                throw new FormatException("Unknown field " + sTextBoxSearchValue.Split(',')[j].Split('=')[0].Trim());
+                                            }
+
                                             sFieldPrefix = sFieldPrefix + sTextBoxSearchValue.Split(',')[j].Split('=')[0].Trim();
 
                                             lngTextBoxSearchValue = System.Convert.ToInt32(sTextBoxSearchValue.Split(',')[j].Split('=')[1].Trim());
@@ -918,6 +925,10 @@ namespace LPWASInterface
                                     if ((sGRO != "") && (sKLE != ""))
                                     {
                                         sGRO = "(" + sGRO + ") OR (" + sKLE + ")";
+                                    }
+                                    else if (sGRO == "")
+                                    {
+                                        sGRO = sKLE;
                                     }
 
                                     prepareSearchCondition();
@@ -1040,7 +1051,7 @@ namespace LPWASInterface
                             if (((ddlSearchValue == "not like") || (ddlSearchValue == "<>")))
                             {
                                 prepareSearchCondition();
-                                sSearchCondition = sSearchCondition + "(" + sSearch + "!='' OR " + sSearch + " is not null)";
+                                sSearchCondition = sSearchCondition + "(" + sSearch + "!='' AND " + sSearch + " is not null)";
                             }
                             else
                             {
@@ -1142,7 +1153,7 @@ namespace LPWASInterface
                             if (((ddlSearchValue == "not like") || (ddlSearchValue == "<>")))
                             {
                                 prepareSearchCondition();
-                                sSearchCondition = sSearchCondition + "(" + sSearch + "!='' OR " + sSearch + " is not null)";
+                                sSearchCondition = sSearchCondition + "(" + sSearch + "!='' AND " + sSearch + " is not null)";
                             }
                             else
                             {
@@ -1163,7 +1174,7 @@ namespace LPWASInterface
                                 LPWebFrontend.LogError("Error while searching for field " + sSearchField + ": ", ex);
                             }
 
-                            if (((ArrayList)arrprojects).Count > 0)
+                            if (arrprojects != null && ((ArrayList)arrprojects).Count > 0)
                             {
                                 prepareSearchCondition();
                                 sSearchCondition = sSearchCondition + "(";
@@ -1316,6 +1327,9 @@ namespace LPWASInterface
                     {
                         bAllowReports = false;
                     }
+            } catch (ThreadAbortException)
+            {
+                throw;
             } catch (Exception)
             {
                 Server.Transfer("Login.aspx?timeout=true");

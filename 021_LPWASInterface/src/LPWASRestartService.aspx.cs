@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
@@ -70,6 +71,10 @@ namespace LPWASInterface
                 {
                     AccessGranted = false;
                 }
+            }
+            catch (ThreadAbortException)
+            {
+                throw;
             }
             catch (Exception)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Configuration;
 using System.Web;
 using System.Web.Security;
@@ -117,7 +118,7 @@ namespace LPWASInterface
 		private void LogFile()
 		{
 			string strFileToDownload = Server.MapPath("logs")+"\\lpws.log";
-			string strFileToDownloadDWN = Server.MapPath("")+"\\lpwslfdwn.txt";
+			string strFileToDownloadDWN = Server.MapPath("logs")+"\\lpwslfdwn.txt";
 			if (File.Exists(strFileToDownload))
 			{
 				try
@@ -127,10 +128,13 @@ namespace LPWASInterface
 				catch(Exception exp)
 				{
 					LPWebFrontend.LogError("Tools: ",exp);
-
+					return;
 				}
+				// the copy lies beside the log in logs, which web.config keeps from being served, and is sent from here
 				Response.ContentType = "download";
-				Response.Redirect("lpwslfdwn.txt");
+				Response.AddHeader("Content-Disposition", "attachment; filename=lpwslfdwn.txt");
+				Response.WriteFile(strFileToDownloadDWN);
+				Response.End();
 			}
 		}
 
@@ -231,6 +235,10 @@ namespace LPWASInterface
 					Server.Transfer("Login.aspx?timeout=true");
 				}
 			}
+			catch(ThreadAbortException)
+			{
+				throw;
+			}
 			catch(Exception)
 			{
 				Server.Transfer("Login.aspx?timeout=true");
@@ -249,7 +257,12 @@ namespace LPWASInterface
 			{
 				if(Request.Params["action"] != null)
 				{
-					if(Request.Params["action"]=="logfile")
+					if(!lpwebfrontend.userloggedin.CanTools)
+					{
+						lblError.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,228);
+						lblError.Visible = true;
+					}
+					else if(Request.Params["action"]=="logfile")
 					{
 						LogFile();
 					}
@@ -268,9 +281,9 @@ namespace LPWASInterface
 					this.TextBoxAction.Text = "";
 					try
 					{
-						if(File.Exists(Server.MapPath("")+"\\lpwslfdwn.txt"))
+						if(File.Exists(Server.MapPath("logs")+"\\lpwslfdwn.txt"))
 						{
-							File.Delete(Server.MapPath("")+"\\lpwslfdwn.txt");											
+							File.Delete(Server.MapPath("logs")+"\\lpwslfdwn.txt");											
 						}
 					}
 					catch(Exception exp)

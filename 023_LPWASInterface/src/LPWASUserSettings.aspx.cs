@@ -1,6 +1,7 @@
 using System;
 
 using System.Drawing;
+using System.Threading;
 using System.Web;
 using System.Web.Security;
 using System.Web.SessionState;
@@ -265,6 +266,10 @@ namespace LPWASInterface
 					Server.Transfer("Login.aspx?timeout=true");
 				}
 			}
+			catch (ThreadAbortException)
+			{
+				throw;
+			}
 			catch (Exception)
 			{
 				Server.Transfer("Login.aspx?timeout=true");
@@ -278,6 +283,12 @@ namespace LPWASInterface
 			if(!IsPostBack)
 			{
 				FillLabels();
+				// managing and other users' settings are for administrators, as on the manage-users pages
+				if(!lpwebfrontend.userloggedin.IsAdmininstrator && (Request.Params["action"] == "manage" || Request.Params["idUser"] != lpwebfrontend.userloggedin.IDUser.ToString()))
+				{
+					LPWebFrontend.LogDebug("Access Denied!");
+					Server.Transfer("LPWASTools.aspx?access=denied");
+				}
 				if(Request.Params["action"] == "manage")
 				{
 					bManageUser = true;

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -131,14 +132,18 @@ public class Reports : System.Web.UI.Page, System.Web.SessionState.IRequiresSess
             // to login.
             if (Session["Username"].ToString() == "")                           // if not logged in yet
             {
-                // Server.Transfer ends the request by throwing; that exception is caught below and
-                // transfers to login once more.
+                // Server.Transfer ends the request by throwing ThreadAbortException, which the
+                // first catch below passes on.
                 Server.Transfer("Login.aspx?timeout=true");
             }
             else if (!lpwebfrontend.userloggedin.CanReports)
             {
                 b_menuallowed = false;
             }
+        }
+        catch (ThreadAbortException)
+        {
+            throw;
         }
         catch (Exception)
         {
@@ -149,11 +154,11 @@ public class Reports : System.Web.UI.Page, System.Web.SessionState.IRequiresSess
         if (b_menuallowed)
         {
 	
-		    // Rows, labels and the picker are built only on the first request; later postbacks
-		    // depend on view state, since the table rows are added dynamically.
+		    // The table rows are added dynamically and kept in no view state, so they are built on
+		    // every request; labels and the picker only on the first, later postbacks keep them.
+		    FillTable();
 		    if (!IsPostBack)
 		    {
-			    FillTable();
 			    FillLabels();
 			    FillCombo();
 			    // Reselects the project remembered in the session, for example one set earlier

@@ -983,6 +983,8 @@ namespace PelteLin.NET
                                                     fIntValue = 0;
                                                     log.Error("Division by Zero!" + " Not raised.");
                                                 }
+                                                else
+                                                    fIntValue /= iTemp;
                                                 break;
                                             case FKTTYPE_ADD:
                                                 fIntValue += iTemp;
@@ -1008,10 +1010,8 @@ namespace PelteLin.NET
                                         switch (((SWDataFieldDef)collection.MyDefs[Index]).FktType)
                                         {
                                             case FKTTYPE_INVERT:
-                                                // Invert takes the previous holder state, not the
-                                                // column, so a holder of 1 gives true and any other
-                                                // value gives false.
-                                                bTemp = (fIntValue == 1);
+                                                // Invert gives the opposite of the column value.
+                                                bTemp = !bTemp;
                                                 break;
                                             case FKTTYPE_AND:
                                                 bTemp = ((fIntValue == 1) ? bTemp : false);
@@ -1099,6 +1099,8 @@ namespace PelteLin.NET
                                                     fDoubleValue = 0.0;
                                                     log.Error("Division by Zero!" + " Not raised.");
                                                 }
+                                                else
+                                                    fDoubleValue /= fTemp;
                                                 break;
                                             case FKTTYPE_ADD:
                                                 fDoubleValue += fTemp;
@@ -1198,7 +1200,7 @@ namespace PelteLin.NET
                             }
                             else
                             {
-                                sTemp = "";
+                                sTemp = "''";
                                 break;
                             }
 
@@ -1268,7 +1270,7 @@ namespace PelteLin.NET
                             }
                             else
                             {
-                                sTemp = "";
+                                sTemp = "''";
                                 break;
                             }
                         if (fStringValue.Equals("") && ((SWDataFieldDef)collection.MyDefs[Index]).AllowedNULL)

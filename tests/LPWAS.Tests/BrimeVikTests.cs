@@ -57,6 +57,16 @@ namespace LPWAS.Tests {
             gvf.GenerateColumns();
             Assert.Same(kept, gvf.Grid.Columns[3]);
             Assert.False(gvf.Grid.Columns[3].Visible);
+
+            // The placeholders count the requested fields, the URL fields, not the list positions.
+            DataField type = gvf.DataFields.Get(4);
+            type.Requested = true;
+            Assert.Equal(new[] { "idUser", "Type" }, gvf.DataFields.DataNavigateUrlFields);
+            Assert.Equal("LPWASManageUser.aspx?BrimeVikRF_idUser={0}&BrimeVikRF_Type={1}", gvf.DataFields.Get(1).GetURL());
+            type.NavigationURL = "{VALUE}";
+            Assert.Equal("{1}", type.GetURL());
+            Assert.Equal(SqlDbType.Float, new DataField("Amount", "Amount", DataField.fontsize.Normal, TypeCode.Double).SQLDataType);
+            Assert.Equal(SqlDbType.BigInt, new DataField("Count", "Count", DataField.fontsize.Normal, TypeCode.Int64).SQLDataType);
         }
 
         [Fact]
@@ -70,6 +80,7 @@ namespace LPWAS.Tests {
             gvf.DataFields.Add(new DataField("Other", "Other", "img", YesNo()));
             gvf.DataFields.Add(new DataField("tblHistory_Result", "tblHistory_Result", DataField.fontsize.Normal, TypeCode.String, false, false));
             gvf.GenerateColumns();
+            gv.Columns.Add(new ButtonField { Text = "Edit" });
 
             DataTable dt = new DataTable();
             dt.Columns.Add("Result");
@@ -181,6 +192,7 @@ namespace LPWAS.Tests {
             Assert.Equal("The input is not a valid date!<br />The input contains forbidden data(',&gt,&lt)!", v.GetErrors(false));
 
             Assert.Equal("100%25%20sure%21%0D%0A%E4%DF", clValidate.ValidateEmailBody("100% sure!\r\näß"));
+            Assert.Equal("Tom%20%26%20Jerry%0A", clValidate.ValidateEmailBody("Tom & Jerry\n"));
         }
     }
 }

@@ -59,6 +59,8 @@ namespace LPWAS.Tests {
             r.getFieldByName("Code").putAsString("", false);
             Assert.Equal("NULL", r.getFieldByName("Name").getQueryString(Dbp));
             Assert.Equal("''", r.getFieldByName("Code").getQueryString(Dbp));
+            r.getFieldByName("Code").putAsString(null, false);
+            Assert.Equal("''", r.getFieldByName("Code").getQueryString(Dbp));
         }
 
         [Fact]
@@ -174,6 +176,24 @@ namespace LPWAS.Tests {
             } finally {
                 Db.Scalar("DELETE FROM tblToAcknowledge WHERE idToAcknowledge = @id", "@id", id);
             }
+
+            // Function types combine the column with what the field holds: divide, invert.
+            SWDataFields r = new SWDataFields(new ArrayList {
+                new SWDataFieldDef("Id", SWDataFieldDef.INTEGER) { FktType = 5 },
+                new SWDataFieldDef("Flag", 11) { FktType = 1 },
+                new SWDataFieldDef("Amount", 5) { FktType = 5 } });
+            r.getFieldByName("Id").AsInteger = 40;
+            r.getFieldByName("Amount").AsDouble = 5.0;
+            using (var c = new SqlConnection(Db.Conn)) {
+                c.Open();
+                SqlDataReader rd = new SqlCommand("SELECT 8 AS Id, 0 AS Flag, 2.0 AS Amount", c).ExecuteReader();
+                Assert.True(rd.Read());
+                foreach (string f in new[] { "Id", "Flag", "Amount" })
+                    r.getFieldByName(f).readFromRecord(rd);
+            }
+            Assert.Equal(5, r.getFieldByName("Id").AsInteger);
+            Assert.True(r.getFieldByName("Flag").AsBoolean);
+            Assert.Equal(2.5, r.getFieldByName("Amount").AsDouble);
         }
     }
 }

@@ -52,6 +52,9 @@ namespace LPWAS.Tests {
             string table = Regex.Match(b.Html, "tblReports\".*?</table>", RegexOptions.Singleline).Value;
             Assert.Equal(12, Regex.Matches(table, "href=\"LPWASReport.aspx\\?openreport=\\w+\"").Count);
             Assert.Contains(">Reactivations<", table);
+            b.Post(new Dictionary<string, string>());
+            table = Regex.Match(b.Html, "tblReports\".*?</table>", RegexOptions.Singleline).Value;
+            Assert.Equal(12, Regex.Matches(table, "href=\"LPWASReport.aspx\\?openreport=\\w+\"").Count);
         }
 
         [Fact]
@@ -120,6 +123,13 @@ namespace LPWAS.Tests {
             Assert.Contains("Licence activations (1)", b.Html);
             Assert.Contains(tag + "-MA", b.Html);
             f["TextBoxSearchValue"] = "no such type";
+            Search(b, f);
+            Assert.Contains("'Keytype' is not a valid integer", b.Html);
+            f["TextBoxSearchValue"] = "Keytype=1,Keytype=2";
+            Search(b, f);
+            Assert.Contains("Licence activations (2)", b.Html);
+            // a name before '=' is one of the code fields' columns, no other
+            f["TextBoxSearchValue"] = "2,Tries=0";
             Search(b, f);
             Assert.Contains("'Keytype' is not a valid integer", b.Html);
         }

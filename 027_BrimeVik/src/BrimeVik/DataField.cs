@@ -170,12 +170,12 @@ namespace BrimeVik {
                     case TypeCode.Char: { return SqlDbType.Char; }
                     case TypeCode.DateTime: { return SqlDbType.DateTime; }
                     case TypeCode.Decimal: { return SqlDbType.Decimal; }
-                    case TypeCode.Double: { return SqlDbType.Money; }
+                    case TypeCode.Double: { return SqlDbType.Float; }
                     case TypeCode.Int16:
-                    case TypeCode.Int32:
-                    case TypeCode.Int64: { return SqlDbType.Int; }
+                    case TypeCode.Int32: { return SqlDbType.Int; }
                     case TypeCode.SByte: { return SqlDbType.Binary; }
                     case TypeCode.String: { return SqlDbType.VarChar; }
+                    case TypeCode.Int64:
                     case TypeCode.UInt16:
                     case TypeCode.UInt32:
                     case TypeCode.UInt64: { return SqlDbType.BigInt; }
@@ -674,19 +674,23 @@ namespace BrimeVik {
         /// </summary>
         /// <returns>An URL string.</returns>
         public string GetURL() {
-            // "{VALUE}" yields just "{i}", where i is this field's position in its parent list, or
-            // "" if the field is not in that list.
+            // "{VALUE}" yields just "{n}", where n is this field's position among the requested
+            // fields of its parent list (the URL fields), or "" if it is not requested there.
+            int n = 0;
             if (this.sNavigationURL == "{VALUE}") {
                 for (int i = 0; i < this.dfsParent.Count; i++) {
-                    if (this.dfsParent.Get(i).Field == this.Field)
-                        return "{" + i + "}";
+                    if (this.dfsParent.Get(i).Field == this.Field && this.dfsParent.Get(i).Requested)
+                        return "{" + n + "}";
+                    if (this.dfsParent.Get(i).Requested)
+                        n++;
                 }
 
                 return "";
             } else {
                 // Otherwise each requested field adds a query pair. With NavigationURL
                 // "Detail.aspx" and requested fields Id and Name at positions 0 and 1, the result
-                // is "Detail.aspx?BrimeVikRF_Id={0}&BrimeVikRF_Name={1}". With none requested it is
+                // is "Detail.aspx?BrimeVikRF_Id={0}&BrimeVikRF_Name={1}", and so at any positions,
+                // as the placeholders count the requested fields. With none requested it is
                 // "Detail.aspx?".
                 string s = "";
 
@@ -694,7 +698,7 @@ namespace BrimeVik {
                     if (this.dfsParent.Get(i).Requested) {
                         if (s.Length > 0)
                             s += "&";
-                        s += "BrimeVikRF_" + this.dfsParent.Get(i).Field + "={" + i + "}";
+                        s += "BrimeVikRF_" + this.dfsParent.Get(i).Field + "={" + n++ + "}";
                     }
                 }
 

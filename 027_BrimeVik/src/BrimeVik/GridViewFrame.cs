@@ -167,6 +167,10 @@ namespace BrimeVik {
                     else
                         dfield = this.dfColumns.Get(e.Row.DataItem.ToString());
 
+                    // a cell of no field, e.g. an added command column, is left as it is
+                    if (dfield == null)
+                        continue;
+
                     if (dfield.Manipulate) {
                         // An image cell holds the Image from the ImageField, whose URL is still
                         // the raw DB value. It becomes ImageURL plus the display name, with

@@ -144,6 +144,7 @@ namespace DraveMex {
             // "%" has to be escaped first. Done later, it would re-escape the codes added by the
             // other lines, turning " " into "%2520". A null message throws.
             message = message.Replace("%", "%25");
+            message = message.Replace("&", "%26");
             message = message.Replace("\n", "%0A");
             message = message.Replace("\r", "%0D");
             message = message.Replace(" ", "%20");
