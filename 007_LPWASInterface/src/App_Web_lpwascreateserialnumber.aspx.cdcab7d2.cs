@@ -1,6 +1,7 @@
 using System;
 using System.Web;
 using System.Web.Security;
+using System.Threading;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Data.OleDb;
@@ -138,7 +139,7 @@ namespace LPWASInterface
 			else
 				this.trModule.Style.Add(HtmlTextWriterStyle.Display,"");
 			string displayed = this.DisplayAmount(this.ddlProjects.SelectedValue, LPWebFrontend.AcquireModuleID(this.ddlModules.SelectedValue));
-			if (displayed.StartsWith("none"))
+			if (displayed == "" || displayed.StartsWith("none"))
 			{
 				this.trAmount.Style.Add(HtmlTextWriterStyle.Display, "none");
 				this.lblAmount.Text = "";
@@ -149,12 +150,14 @@ namespace LPWASInterface
 				this.lblAmount.Text = displayed.Split('#')[1];
 			}
 			// If the project requires stored keys, the store option is forced on and cannot be
-			// unchecked.
+			// unchecked; otherwise the user may change it.
 			if (this.lpwebfrontend.projects.getProjectByIdOrDesc(this.ddlProjects.SelectedValue).StoreKey == true)
 			{
 				this.chkStoreInDB.Checked = true;
 				this.chkStoreInDB.Enabled = false;
 			}
+			else
+				this.chkStoreInDB.Enabled = true;
 		}
 
 		private string DisplayAmount(string project, string moduleid)
@@ -186,8 +189,8 @@ namespace LPWASInterface
 			catch (Exception ex)
 			{
 				LPWebFrontend.LogError("Error in LPWASCreateSerialnumber.NeedAmount: ", ex);
-				// An empty result has no '#'. A caller doing Split('#')[1] will then throw, and
-				// CheckInput catches that as an input error.
+				// An empty result has no '#'. InitForm hides the amount row for it; a caller doing
+				// Split('#')[1] on it throws.
 				displayAmount = "";
 			}
 			return displayAmount;
@@ -418,6 +421,7 @@ namespace LPWASInterface
 						hasAccess = false;
 				}
 			}
+			catch(ThreadAbortException) { throw; }
 			catch(Exception)
 			{
 				Server.Transfer("Login.aspx?timeout=true");

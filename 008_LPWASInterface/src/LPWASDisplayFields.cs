@@ -2,6 +2,7 @@ namespace LPWASInterface {
     using Ajax;
     using System;
     using System.Collections;
+    using System.Threading;
     using System.Web;
     using System.Web.Caching;
     using System.Web.Profile;
@@ -625,6 +626,7 @@ namespace LPWASInterface {
                     Server.Transfer("Login.aspx?timeout=true");
                 }
             }
+            catch (ThreadAbortException) { throw; }
             catch (System.Exception exc) {
                 Server.Transfer("Login.aspx?timeout=true");
             }
@@ -635,7 +637,6 @@ namespace LPWASInterface {
 
             if (!IsPostBack) {
                 FillLabels();
-                FillCombos();
                 FillLabelsActivation();
                 FillLabelsRequest();
 
@@ -648,6 +649,7 @@ namespace LPWASInterface {
                     ddlUsers.Visible = false;
                 }
                 this.UserId = Request.Params["idUser"];
+                FillCombos();
                 CheckTheBoxes();
             }
         }

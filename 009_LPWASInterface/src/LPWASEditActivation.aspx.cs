@@ -2,6 +2,7 @@ using System;
 using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
+using System.Threading;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
@@ -94,6 +95,7 @@ namespace LPWASInterface
 					comm.ExecuteNonQuery();
 
 					t1.Commit();
+					SQLConn.Close();
 				}
 				catch (Exception e1)
 				{
@@ -163,6 +165,7 @@ namespace LPWASInterface
 						LPWebFrontend.LogDebug("EditActs.Save successful!");
 						Server.Transfer("LPWASViewAndModify.aspx?showgrid=activations&PI=" + hfPageCount.Value);
 					}
+					catch(ThreadAbortException) { throw; }
 					catch(Exception ex1)
 					{
 						LPWebFrontend.LogError("Error while saving changes: ", ex1);
@@ -178,6 +181,7 @@ namespace LPWASInterface
 					}
 				}
 			}
+			catch(ThreadAbortException) { throw; }
 			catch(Exception ex2)
 			{
 				LPWebFrontend.LogError("Error while saving changes: ", ex2);
@@ -555,6 +559,7 @@ namespace LPWASInterface
 						bAccessAllowed = false;
 				}
 			}
+			catch(ThreadAbortException) { throw; }
 			catch(Exception)
 			{
 				Server.Transfer("Login.aspx?timeout=true");

@@ -8,6 +8,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
+using System.Threading;
 using BrimeVik;
 using LpWeb;
 
@@ -166,6 +167,7 @@ namespace LPWASInterface
 						command.ExecuteNonQuery();
 						Server.Transfer("LPWASViewAndModify.aspx?showgrid=requests&PI=" + this.hfPageCount.Value);
 					}
+					catch (ThreadAbortException) { throw; }
 					catch (Exception ex)
 					{
 						LPWebFrontend.LogError("Error while saving changes: ", ex);
@@ -180,6 +182,7 @@ namespace LPWASInterface
 					}
 				}
 			}
+			catch (ThreadAbortException) { throw; }
 			catch (Exception ex)
 			{
 				LPWebFrontend.LogError("Error while saving changes: ", ex);
@@ -207,7 +210,7 @@ namespace LPWASInterface
 					// MaxTries must be between 0 and 999999999.
 					if (i > 999999999 || i < 0) 
 					{
-						lblError.Text = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "invalid.range", MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 36), "-1", "999999999");
+						lblError.Text = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "invalid.range", MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 36), "0", "999999999");
 						lblError.Visible = true;
 						entrieschecked = false;
 					}
@@ -455,7 +458,7 @@ namespace LPWASInterface
 								this.lblResultTxt.Text = lpwebfrontend.DataManipulation.RequestResult.DB2DisplayValue(DBDataSet.Tables[0].Rows[0].ItemArray.GetValue(cntr).ToString(), "");
 								break;
 							case "moduleid":
-							case "tblwasrequest_moduleidD":
+							case "tblwasrequest_moduleid":
 								this.lblModuleIdTxt.Text = DBDataSet.Tables[0].Rows[0].ItemArray.GetValue(cntr).ToString();
 								break;
 							case "email":
@@ -622,6 +625,7 @@ namespace LPWASInterface
 				if (!lpwebfrontend.userloggedin.CanViewAndModify)
 					userloggedin = false;
 			}
+			catch (ThreadAbortException) { throw; }
 			catch (Exception)
 			{
 				Server.Transfer("Login.aspx?timeout=true");

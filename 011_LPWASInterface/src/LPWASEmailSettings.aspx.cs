@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
@@ -73,6 +74,7 @@ namespace LPWASInterface
                     Server.Transfer("Login.aspx?timeout=true");
                 }
             }
+            catch (ThreadAbortException) { throw; }
             catch (Exception)
             {
                 Server.Transfer("Login.aspx?timeout=true");

@@ -10,6 +10,7 @@ namespace LPWASInterface {
     using System.Drawing;
     using System.IO;
     using System.Resources;
+    using System.Threading;
     using System.Web;
     using System.Web.Mail;
     using System.Web.Profile;
@@ -89,6 +90,7 @@ namespace LPWASInterface {
                 // DoReport takes such an id as reportId.
                 this.hfReportId.Value = this.Request.Params["id"];
             }
+            catch (ThreadAbortException) { throw; }
             catch (System.Exception ) {
                 this.Server.Transfer("Login.aspx?timeout=true");
             }
@@ -300,9 +302,9 @@ namespace LPWASInterface {
                 con.Close();
                 con.Dispose();
             }
-            // Any empty result sets ErrorString to the generic text 164. This replaces the text
-            // 240 or 301 set above, and the exception message added in the catch block.
-            if ((report_front == "")) {
+            // An empty result without an error text of its own gets the generic text 164; the
+            // text 240 or 301 set above, or the exception message of the catch block, stays.
+            if ((report_front == "") && (this.lpwebfrontend.ErrorString == "")) {
                 this.lpwebfrontend.ErrorString = LanguageCollection.getTextForID(lpwebfrontend.Language, 164);
             }
             return report_front;

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
+using System.Threading;
 using System.Web;
 using System.Web.UI.WebControls;
 using LpWeb;
@@ -136,14 +137,15 @@ namespace LPWASInterface {
             string errorsfile = "";
             string lastchar = "" + exportpath[exportpath.Length - 1];
             //check for '\' at the end by substracting last character from exportpath string and comparing it with '\'
+            if (lastchar != "\\") exportpath += "\\"; //slashes in .net are '\ or '/'
 
             string errors = "";
 
             char[] slashes = {'\\'};
             string[] tempstr = exportpath.Split(slashes);
-            // With a trailing backslash the last split element is empty, so the second-to-last is
-            // the folder name: C:\web\exports\ gives "exports", and the link becomes the relative
-            // URL exports/errors.csv.
+            // The path now ends in a backslash, so the last split element is empty and the
+            // second-to-last is the folder name: C:\web\exports gives "exports", and the link
+            // becomes the relative URL exports/errors.csv.
             string baseurl = tempstr.GetValue(tempstr.Length - 2).ToString(); //slashes in .net are '\ or '/'
             // A path ending in two backslashes leaves two empty elements, so the folder name is
             // the third-to-last.
@@ -151,7 +153,6 @@ namespace LPWASInterface {
             {
                 baseurl = tempstr.GetValue(tempstr.Length - 3).ToString(); //oder das drittletztes :-D
             }
-            if (lastchar != "\\") exportpath += "\\"; //slashes in .net are '\ or '/'
             baseurl += "/errors.csv"; //im html ist das slash immer "/"
             // The uploaded copy (import.csv) and the error report (errors.csv) share this folder.
             // import.csv is replaced by every import; errors.csv is rewritten only when the
@@ -376,13 +377,14 @@ namespace LPWASInterface {
                                         default:
                                             // An unknown header column rejects the row only when
                                             // its cell is filled, and it also sets the page-level
-                                            // error text.
+                                            // error text. An empty cell is written as NULL.
                                             if (list.GetValue(a).ToString() != "")
                                             {
                                                 myerror += MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,153) + " ";
                                                 lblError.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,153);
                                                 lblError.Visible = true;
                                             }
+                                            else filevalues += "NULL";
                                             break;
                                     }
                                 }
@@ -469,7 +471,7 @@ namespace LPWASInterface {
                                     DataSet myChkData = new DataSet();
                                     // The adapter opens and closes the connection itself for the
                                     // lookup. Any hit means the key is already stored, and the row
-                                    // is reported as a duplicate.
+                                    // is reported as a duplicate unless the checks rejected it.
                                     myChecker.Fill(myChkData);
 
                                     if (myChkData.Tables[0].Rows.Count == 0)
@@ -504,7 +506,7 @@ namespace LPWASInterface {
                                             }
                                         }
                                     }
-                                    else
+                                    else if (queryarray[a].ToString() != "")
                                     {
                                         errorarray.Add(entryarray[a + 1].ToString() + ";" + MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,20));
                                     }
@@ -645,6 +647,7 @@ namespace LPWASInterface {
                     haspermission = false;
                 }
             }
+            catch(ThreadAbortException) { throw; }
             catch(Exception)
             {
                 Server.Transfer("Login.aspx?timeout=true");

@@ -1,6 +1,7 @@
 namespace LPWASInterface
 {
     using System;
+using System.Threading;
     using System.Configuration;
     using System.Data.SqlClient;
     using System.Text;
@@ -163,6 +164,7 @@ namespace LPWASInterface
                 else if (!this.lpwebfrontend.userloggedin.IsAdmininstrator)  // Security
                     hasAccess = false;
             }
+            catch (ThreadAbortException) { throw; }
             catch (System.Exception)
             {
                 Server.Transfer("Login.aspx?timeout=true");

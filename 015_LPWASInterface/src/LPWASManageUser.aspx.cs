@@ -11,6 +11,7 @@ namespace LPWASInterface {
     using System.Web.UI.WebControls.WebParts;
     using System.Web.UI.HtmlControls;
     using System.Drawing;
+    using System.Threading;
     using LpWeb;
     
     
@@ -169,7 +170,8 @@ namespace LPWASInterface {
                     newuser.DefaultProject = this.ddlDefaultProject.SelectedValue;
                     // AddNew returns the new id, and the code takes -1 as failure. Going through
                     // the property updates the settings links for the new id. If the add fails,
-                    // UserId stays "-1" and the next save tries to add again.
+                    // UserId stays "-1", the form keeps what was entered and the next save tries
+                    // to add again.
                     UserId = lpwebfrontend.Users.AddNew(newuser, lpwebfrontend.userloggedin.Alias).ToString();
                     if (this.UserId != "-1") {
                         lblInfo.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 241);
@@ -184,7 +186,7 @@ namespace LPWASInterface {
                     lpwebfrontend.user4settings = newuser;
                     // FillTextBoxes also writes the new id into hfUserId. The next postback then
                     // edits this record instead of creating a second one.
-                    FillTextBoxes();
+                    if (this.UserId != "-1") FillTextBoxes();
                     TableLinks.Visible = true;
                 }
                 else {
@@ -442,9 +444,9 @@ namespace LPWASInterface {
                 this.ddlLanguages.Items.Add(item);
             }
             // A language that is not in the list leaves the selection unchanged; the exception is
-            // ignored on purpose.
+            // ignored on purpose. A new user stays on the first entry.
             try {
-                this.ddlLanguages.SelectedValue = lpwebfrontend.user4settings.Language;
+                if (UserId != "-1") this.ddlLanguages.SelectedValue = lpwebfrontend.user4settings.Language;
             }
             catch (Exception) {
             }
@@ -482,6 +484,7 @@ namespace LPWASInterface {
                     ok = false;
                 }
             }
+            catch (ThreadAbortException) { throw; }
             catch (Exception) {
                 Server.Transfer("Login.aspx?timeout=true");
             }

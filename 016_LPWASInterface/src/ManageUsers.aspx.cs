@@ -9,6 +9,7 @@ using System.Web.Security;
 using System.Web.UI.HtmlControls;
 using System.Web.Profile;
 using System.Web.SessionState;
+using System.Threading;
 using BrimeVik;
 using Ajax;
 using LpWeb;
@@ -170,6 +171,7 @@ namespace LPWASInterface
                     }
                 }
             }
+            catch (ThreadAbortException) { throw; }
             catch (Exception) 
             {
                 Server.Transfer("Login.aspx?timeout=true");

@@ -7,6 +7,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
+using System.Threading;
 using Ajax;
 using PelteLin.NET;
 using LpWeb;
@@ -671,6 +672,7 @@ namespace LPWASInterface
 					canCreateKeys = false;
 				}
 			}
+			catch (ThreadAbortException) { throw; }
 			catch (Exception) { Server.Transfer("Login.aspx?timeout=true"); }
 
 			LPWebFrontend.LogPaging("LPWASManuallyActivation.aspx");

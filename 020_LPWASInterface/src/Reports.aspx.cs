@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Web;
 using System.Web.Profile;
 using System.Web.UI;
@@ -136,6 +137,7 @@ namespace LPWASInterface
 					}
 				}				
 			}
+			catch (ThreadAbortException) { throw; }
 			catch (Exception)
 			{
 				Server.Transfer("Login.aspx?timeout=true");

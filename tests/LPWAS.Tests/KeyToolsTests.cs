@@ -47,6 +47,18 @@ namespace LPWAS.Tests {
             b.PostBack("lbSave", form);
             Assert.Contains("Creating the order file failed.", b.Html);
             Assert.DoesNotMatch(Key, Regex.Match(b.Html, "<span id=\"lblKeys\">(.*?)</span>").Groups[1].Value);
+
+            // a project without modules: the page still comes back after choosing it
+            string projects = Path.Combine(SiteTests.Root, "web/App_Data/LPWASProjects.xml"), saved = File.ReadAllText(projects);
+            try {
+                File.WriteAllText(projects, saved.Replace("</projects>", "\t<project id=\"NOMOD\" description=\"No modules\" generatorpath=\"bin/alg\" generatorapp=\"KeyGenerator.exe\" generatorconfig=\"../../App_Data/DEMO-generator.xml\" />\n</projects>"));
+                var c = Browser.LoggedIn();
+                c.Get("LPWASCreateSerialnumber.aspx");
+                c.Ajax("LPWASInterface.LPWASCreateSerialnumber", "DetermineModules", "[\"NOMOD\"]");
+                Assert.Contains("<span id=\"lblKeys\">", c.PostBack("lbSave", new Dictionary<string, string> { { "ddlProjects", "NOMOD" } }));
+            } finally {
+                File.WriteAllText(projects, saved);
+            }
         }
 
         [Fact]
@@ -66,6 +78,13 @@ namespace LPWAS.Tests {
             Assert.Equal("EXTRA 2 5 -1", Db.Scalar("SELECT CONCAT(ModuleID, ' ', Keytype, ' ', MaxTries, ' ', CheckLicenceDays) FROM tblWASActivation WHERE Entrykey = @k", "@k", key2));
             Assert.Contains("LPWASEditActivation.aspx?BrimeVikRF_idWASActivation=" + Db.Act(key2, "idWASActivation"), b.Url.ToString());
             Assert.Contains(key2, b.Html);
+
+            // a session whose user name is empty gets the login page once
+            Db.Scalar("UPDATE tblUser SET Username = '' WHERE Username = @u", "@u", Db.NewUser("pass123"));
+            var e = new Browser();
+            e.Login("", "pass123");
+            Db.Scalar("DELETE FROM tblUser WHERE Username = ''");
+            Assert.Single(Regex.Matches(e.Get("LPWASManuallyActivation.aspx"), "id=\"tbUsername\""));
         }
 
         [Fact]
@@ -99,7 +118,7 @@ namespace LPWAS.Tests {
             form["tbValidUntilDay"] = "2030-12-31";
             string key = Regex.Match(b.PostBack("lbSave", form), "<span id=\"lblKeys\">(" + Key + ")<br/></span>").Groups[1].Value;
             Assert.NotEqual("", key);
-            Assert.Contains("href=\"mailto:the.customer@company.example?subject=DEMO: Additional key&amp;body=Your%20additional%20key:%0A" + key + "%0D%0A\"", b.Html);
+            Assert.Contains("href=\"mailto:the.customer@company.example?subject=DEMO%3A%20Additional%20key&amp;body=Your%20additional%20key:%0A" + key + "%0D%0A\"", b.Html);
         }
     }
 }

@@ -35,6 +35,16 @@ namespace LPWAS.Tests {
                 return new StreamReader(s).ReadToEnd();
         }
 
+        /// <summary>starts the application again, as a change of web.config does, and waits for it</summary>
+        static void Restart() {
+            int before = Regex.Matches(Log(), "creating WSWorker").Count;
+            File.SetLastWriteTime(Web("web.config"), DateTime.Now);
+            for (int i = 0; i < 30 && Regex.Matches(Log(), "creating WSWorker").Count == before; i++) {
+                Thread.Sleep(1000);
+                new Browser().Get("Login.aspx");
+            }
+        }
+
         [Fact]
         public void ImportStoresKeysAndListsTheDuplicateInErrorsCsv() {
             var b = Browser.LoggedIn();
@@ -48,6 +58,21 @@ namespace LPWAS.Tests {
             Assert.Equal(3, Db.Scalar("SELECT MaxTries FROM tblWASActivation WHERE Entrykey = @k", "@k", k2));
             string errors = new Browser().Get(Regex.Match(html, "href=\"([^\"]*errors.csv)\"").Groups[1].Value);
             Assert.Equal("ProjectName;EntryKey;IsLocked;MaxTries;Errors\nX;" + k1 + ";no;5;The entry already exists.\n", errors);
+            // an empty cell of a column the import does not know
+            Assert.Contains("1 entries imported&nbsp;&nbsp;0 errors", Import(b, "key", "EntryKey;Notice\nK" + Guid.NewGuid().ToString("N") + ";\n"));
+
+            // an export folder set without its closing backslash is still the folder of the link
+            string local = Web("App_Data/local.config"), config = File.ReadAllText(local);
+            try {
+                File.WriteAllText(local, config.Replace("</appSettings>", "\t<add key=\"exportpath\" value=\"" + Web("exports").Replace('/', '\\') + "\" />\n</appSettings>"));
+                Restart();
+                b = Browser.LoggedIn();
+                b.Get("LPWASImport.aspx");
+                Assert.Contains("href=\"exports/errors.csv\"", Import(b, "key", "EntryKey\n" + k1 + "\n"));
+            } finally {
+                File.WriteAllText(local, config);
+                Restart();
+            }
         }
 
         [Fact]
@@ -84,11 +109,22 @@ namespace LPWAS.Tests {
         public void LogFileIsDownloadedAndItsCopyRemoved() {
             var b = Browser.LoggedIn();
             string log = b.Get("LPWASTools.aspx?action=logfile");
-            Assert.EndsWith("/lpwslfdwn.txt", b.Url.AbsolutePath);
             Assert.Contains("creating WSWorker", log);
+            // the copy is for the user who asked, not at a URL for anyone
+            Assert.DoesNotContain("creating WSWorker", new Browser().Get("lpwslfdwn.txt"));
+            Assert.DoesNotContain("creating WSWorker", new Browser().Get("logs/lpwslfdwn.txt"));
+            Assert.DoesNotContain("creating WSWorker", new Browser().Get("logs/lpws.log"));
             b.Get("LPWASTools.aspx");
             b.Post(new Dictionary<string, string> { { "TextBoxAction", "cleanup" } });
-            Assert.False(File.Exists(Web("lpwslfdwn.txt")));
+            Assert.False(File.Exists(Web("logs/lpwslfdwn.txt")));
+
+            // a user without the tools right does not get the log
+            string user = Db.NewUser("pass123");
+            Db.Scalar("UPDATE tblUser SET Tools = 0 WHERE Username = @u", "@u", user);
+            var c = new Browser();
+            c.Login(user, "pass123");
+            Assert.DoesNotContain("creating WSWorker", c.Get("LPWASTools.aspx?action=logfile"));
+            Assert.Contains("Access denied.", c.Html);
         }
 
         [Fact]

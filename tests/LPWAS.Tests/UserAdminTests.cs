@@ -167,6 +167,14 @@ namespace LPWAS.Tests {
             Assert.Equal(33, Col("GridRowCount", third));
             Assert.Equal("", Col("DefaultProject", third));
             Assert.Equal(20, Col("GridRowCount", other));
+
+            // a user who is no administrator manages no one
+            Db.Scalar("UPDATE tblUser SET IsAdministrator = 0 WHERE Username = @u", "@u", other);
+            var c = new Browser();
+            c.Login(other, "x12345");
+            c.Get("LPWASUserSettings.aspx?action=manage&idUser=" + Id(third));
+            Assert.DoesNotContain(third, c.Html);
+            Assert.DoesNotContain("ddlUsers", c.Html);
         }
 
         [Fact]
@@ -183,6 +191,10 @@ namespace LPWAS.Tests {
             Assert.Contains("The settings have been saved.", b.Html);
             Assert.Equal("70", Col("DisplayFieldsWASActivation", other));
             Assert.Equal("99;39", Col("DisplayFieldsWASRequest", other));
+            // the user asked for, not the one opened before
+            string third = Db.NewUser("x12345");
+            b.Get("LPWASDisplayFields.aspx?action=manage&idUser=" + Id(third));
+            Assert.Equal(third, Selected(b.Html, "ddlUsers"));
 
             b.Get("LPWASChangePassword.aspx?action=manage&idUser=" + Id(other));
             b.PostBack("lbSave", new Dictionary<string, string> { { "TextBoxOldPassword", "old1234" }, { "TextBoxNewPassword", "new1234" }, { "TextBoxRepetition", "new1234" } });

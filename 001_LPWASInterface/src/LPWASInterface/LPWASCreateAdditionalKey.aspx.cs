@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -280,6 +281,7 @@ namespace LPWASInterface
 				else if (!this.lpwebfrontend.userloggedin.CanCreateKeys)
 					hasAccess = false;
 			}
+			catch (ThreadAbortException) { throw; }
 			catch (Exception)
 			{
 				Server.Transfer("Login.aspx?timeout=true");

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -104,6 +105,7 @@ namespace LPWASInterface
                     }
                 }
             }
+            catch (ThreadAbortException) { throw; }
             catch (Exception)
             {
                 Server.Transfer("Login.aspx?timeout=true");
