@@ -35,14 +35,20 @@ namespace LPWAS.Tests {
                 return new StreamReader(s).ReadToEnd();
         }
 
-        /// <summary>starts the application again, as a change of web.config does, and waits for it</summary>
-        static void Restart() {
-            int before = Regex.Matches(Log(), "creating WSWorker").Count;
-            File.SetLastWriteTime(Web("web.config"), DateTime.Now);
+        /// <summary>waits until the log holds more workers than before, and returns their count</summary>
+        static int WaitForWorker(int before) {
             for (int i = 0; i < 30 && Regex.Matches(Log(), "creating WSWorker").Count == before; i++) {
                 Thread.Sleep(1000);
                 new Browser().Get("Login.aspx");
             }
+            return Regex.Matches(Log(), "creating WSWorker").Count;
+        }
+
+        /// <summary>starts the application again, as a change of web.config does, and waits for it</summary>
+        static void Restart() {
+            int before = Regex.Matches(Log(), "creating WSWorker").Count;
+            File.SetLastWriteTime(Web("web.config"), DateTime.Now);
+            WaitForWorker(before);
         }
 
         [Fact]
@@ -98,11 +104,7 @@ namespace LPWAS.Tests {
             bool marker = File.Exists(Web("bin/lpwas.rs"));
             b.Post(new Dictionary<string, string>(), "ButtonRestart");
             Assert.NotEqual(marker, File.Exists(Web("bin/lpwas.rs")));
-            for (int i = 0; i < 30 && Regex.Matches(Log(), "creating WSWorker").Count == before; i++) {
-                Thread.Sleep(1000);
-                new Browser().Get("Login.aspx");
-            }
-            Assert.Equal(before + 1, Regex.Matches(Log(), "creating WSWorker").Count);
+            Assert.Equal(before + 1, WaitForWorker(before));
         }
 
         [Fact]
