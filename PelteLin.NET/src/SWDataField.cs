@@ -447,7 +447,7 @@ namespace PelteLin.NET
                             // The loop makes at most two parse attempts with the same input; the
                             // first failure continues, the second gives the zero date and leaves
                             // the loop.
-                            for (int zz = 1; ; zz++)
+                            for (int attempt = 1; ; attempt++)
                             {
                                 try
                                 {
@@ -461,7 +461,7 @@ namespace PelteLin.NET
                                 }
                                 catch
                                 {
-                                    if (zz > 1)
+                                    if (attempt > 1)
                                     {
                                         dtTemp = new DateTime(0);
                                         break;
