@@ -1545,7 +1545,7 @@ namespace PelteLin.NET
                 case DATATYPE_SINGLE:
                 case DATATYPE_DOUBLE:
                 case DATATYPE_NUMERIC:
-                    fDoubleValue = (double)iVal;
+                    fDoubleValue = iVal;
                     break;
                 case DATATYPE_DATE:
                 case DATATYPE_TIME:
