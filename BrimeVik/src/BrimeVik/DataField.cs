@@ -631,8 +631,7 @@ namespace BrimeVik {
                 HyperLinkField hlf = new HyperLinkField();
                 hlf.HeaderText = this.sCaption;
                 hlf.DataTextField = this.sField;
-                string[] s = this.dfsParent.DataNavigateUrlFields;
-                hlf.DataNavigateUrlFields = s;
+                hlf.DataNavigateUrlFields = this.dfsParent.DataNavigateUrlFields;
                 hlf.Visible = this.bVisibleInGrid;
                 hlf.SortExpression = this.sField;
                 hlf.DataNavigateUrlFormatString = this.GetURL();
