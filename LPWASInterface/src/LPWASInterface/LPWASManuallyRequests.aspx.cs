@@ -943,7 +943,7 @@ namespace LPWASInterface
             if (isAccessed == true)
             {
 
-                tabs.Initialize(2);
+                tabs.Initialize(LPWASTabulators.Scope_Tools);
                 sidebar.Initialize(lpwebfrontend.ToolsMenu);
 
                 // The field definitions are loaded once per session, in the language active at

@@ -1346,7 +1346,7 @@ namespace LPWASInterface
                 lblError.Visible = false;
                 lblError.Text = "";
 
-                tabs.Initialize(0);
+                tabs.Initialize(LPWASTabulators.Scope_Report);
                 sidebar.Initialize(lpwebfrontend.ReportsMenu);
 
                 if (!IsPostBack)

@@ -147,7 +147,7 @@ namespace LPWASInterface
 
 			if (bAccessGranted)
 			{
-				tabs.Initialize(0);
+				tabs.Initialize(LPWASTabulators.Scope_Report);
 				sidebar.Initialize(lpwebfrontend.ReportsMenu, true, true);
 
 				if (!this.IsPostBack)

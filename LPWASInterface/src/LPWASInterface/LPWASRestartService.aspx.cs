@@ -85,7 +85,7 @@ namespace LPWASInterface
             if (AccessGranted)
             {
                 //default settings                     
-                tabs.Initialize((int)LPWASTabs.tools);
+                tabs.Initialize(LPWASTabulators.Scope_Tools);
                 sidebar.Initialize(lpwebfrontend.ToolsMenu);
 
                 // Labels are filled on the first request only; on postback the controls keep their

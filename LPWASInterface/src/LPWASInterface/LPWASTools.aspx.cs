@@ -250,7 +250,7 @@ namespace LPWASInterface
 				lblError.Visible = true;
 			}
 
-			tabs.Initialize(2);
+			tabs.Initialize(LPWASTabulators.Scope_Tools);
 			sidebar.Initialize(lpwebfrontend.ToolsMenu, true, true);
 
 			if(!IsPostBack)

@@ -277,7 +277,7 @@ namespace LPWASInterface
 
 			LPWebFrontend.LogPaging("LPWASUserSettings.aspx");
 
-			tabs.Initialize(2);
+			tabs.Initialize(LPWASTabulators.Scope_Tools);
 			sidebar.Initialize(lpwebfrontend.ToolsMenu);
 			
 			if(!IsPostBack)
