@@ -88,7 +88,7 @@ public class Reports : System.Web.UI.Page, System.Web.SessionState.IRequiresSess
     {
         LPWebFrontend.LogDebug("Reports.FillLabels called");
 
-        lblHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 33);
+        lblHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, MKLanguageCollection.textIDs.REPORTS);
 
         Label2Help.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 296);
         HyperLink2Help.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 297);

@@ -92,7 +92,7 @@ namespace LPWASInterface
 		{
 			LPWebFrontend.LogDebug("Reports.FillLabels called");
 
-			lblReportHeader.Text = LanguageCollection.getTextForID(lpwebfrontend.Language, 33);
+			lblReportHeader.Text = LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.REPORTS);
 			
 			Label2Help.Text = LanguageCollection.getTextForID(lpwebfrontend.Language, 296);
 			HyperLink2Help.Text = LanguageCollection.getTextForID(lpwebfrontend.Language, 297);

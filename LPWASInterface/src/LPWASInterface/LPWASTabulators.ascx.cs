@@ -83,7 +83,7 @@ namespace LPWASInterface
 			link.ID="HyperLinkReports";
 			link.CssClass="TabLink";
 			link.NavigateUrl="../LPWASReports.aspx";
-			link.Text=LanguageCollection.getTextForID(lpwebfrontend.Language,33); // Berichte
+			link.Text=LanguageCollection.getTextForID(lpwebfrontend.Language,textIDs.REPORTS); // Berichte
 			// When disabled, the link still renders with its text but cannot be followed.
 			link.Enabled=enabled;
 			tc.Controls.Add(link);

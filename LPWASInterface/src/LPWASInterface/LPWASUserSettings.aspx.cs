@@ -95,7 +95,7 @@ namespace LPWASInterface
 			catch (Exception e)
 			{
 				LPWebFrontend.LogError("Error converting " + TextBoxGridItemsCount.Text + " to int32: ", e);
-				lblError.Text = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 79), MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 61));
+				lblError.Text = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 79), MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, MKLanguageCollection.textIDs.WRONGTYPEINT));
 				lblError.Visible = true;
 			}
 
