@@ -120,7 +120,7 @@ namespace LPWASInterface
                 sendData.Modulename = LPWebFrontend.AcquireModuleID(ddlModules.SelectedValue);
                 // Request type 2 is sent here and is passed again below to turn the result code
                 // into text.
-                sendData.Requesttype = 2;
+                sendData.Requesttype = (int)RequestType.LockApplication;
                 lpwebservice = new LicenceProtectorASPNetWebService();
                 lpwebservice.Url = ConfigurationManager.AppSettings.Get("WebServiceURL");
 
