@@ -661,9 +661,6 @@ namespace LPWASInterface
                     lblError.Text = err;
                     lblError.Visible = true;
                 }
-                // ProjectChanged looks up the selected project itself. This lookup must still not
-                // throw, or the module and type combos are never filled.
-                LpWeb.WebProject project = lpwebfrontend.projects.getProjectByIdOrDesc(ddlProjects.SelectedValue);
                 ProjectChanged();
             }
             catch (Exception exc)

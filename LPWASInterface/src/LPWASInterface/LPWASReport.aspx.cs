@@ -147,9 +147,7 @@ namespace LPWASInterface
         {
             LPWebFrontend.LogDebug("Report.IntegrateSearchNSortInSQL called");
 
-            string sSQL = lpwebfrontend.IntegrateSearchNSortInSQL(sql, search, expression, pageIndexChanged);
-
-            return sSQL;
+            return lpwebfrontend.IntegrateSearchNSortInSQL(sql, search, expression, pageIndexChanged);
         }
 
         /// <summary>
@@ -1118,9 +1116,7 @@ namespace LPWASInterface
 
                                 curTime = lpwebfrontend.GetDateFromFormated(sTextBoxSearchValue);
 
-                                DateTime curTime3 = curTime;
-
-                                curTime3 = curTime3.AddDays(1);
+                                DateTime curTime3 = curTime.AddDays(1);
 
                                 if ((ddlSearchValue == "=") || (ddlSearchValue == "like"))
                                 {

@@ -169,8 +169,7 @@ namespace LPWASInterface
 			try
 			{       
 				lpwebfrontend = (LPWebFrontend)Session["LPWebFrontend"];
-				string strValueForAjax = CreateXML(link);
-				return strValueForAjax;
+				return CreateXML(link);
 			}
 			catch(Exception exp)
 			{
