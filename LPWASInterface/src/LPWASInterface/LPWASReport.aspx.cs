@@ -1170,16 +1170,16 @@ namespace LPWASInterface
                                 LPWebFrontend.LogError("Error while searching for field " + sSearchField + ": ", ex);
                             }
 
-                            if (arrprojects != null && ((ArrayList)arrprojects).Count > 0)
+                            if (arrprojects != null && arrprojects.Count > 0)
                             {
                                 prepareSearchCondition();
                                 sSearchCondition = sSearchCondition + "(";
-                                for (int i = 0; i < ((ArrayList)arrprojects).Count; i++)
+                                for (int i = 0; i < arrprojects.Count; i++)
                                 {
                                     if (i > 0)
                                         sSearchCondition = sSearchCondition + " OR ";
 
-                                    sSearchCondition = sSearchCondition + sSearch + " = '" + (((ArrayList)arrprojects)[i] as WebProject).ProjectID + "'";
+                                    sSearchCondition = sSearchCondition + sSearch + " = '" + arrprojects[i].ProjectID + "'";
                                 }
 
                                 sSearchCondition = sSearchCondition + ")";
