@@ -199,11 +199,11 @@ namespace LPWASInterface
 					toolTableRow.Cells.Add(toolTableCell);
 
 					HtmlTableCell toolTableCell2 = new HtmlTableCell("td");
-					HyperLink label = new HyperLink();
-					label.Text = tmpMenuItem.Text;
-					label.NavigateUrl = tmpMenuItem.Url;
-					label.Target = tmpMenuItem.Target;
-					toolTableCell2.Controls.Add(label);
+					HyperLink link = new HyperLink();
+					link.Text = tmpMenuItem.Text;
+					link.NavigateUrl = tmpMenuItem.Url;
+					link.Target = tmpMenuItem.Target;
+					toolTableCell2.Controls.Add(link);
 					toolTableRow.Cells.Add(toolTableCell2);
 
 					HtmlTableCell toolTableCell3 = new HtmlTableCell("td");
