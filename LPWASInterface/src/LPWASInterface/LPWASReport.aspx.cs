@@ -795,8 +795,8 @@ namespace LPWASInterface
                             {
                                 sTextBoxSearchValue = lpwebfrontend.GetSearchValueForUpdatedField(sSearchField, sTextBoxSearchValue);
 
-                                string sKLE = "";
-                                string sGRO = "";
+                                string sNamedFieldConditions = "";
+                                string sSearchFieldConditions = "";
 
                                 if (sTextBoxSearchValue.IndexOf(',') != -1)
                                 {
@@ -857,31 +857,31 @@ namespace LPWASInterface
 
                                             lngTextBoxSearchValue = System.Convert.ToInt32(sTextBoxSearchValue.Split(',')[j].Split('=')[1].Trim());
 
-                                            if (sKLE != "")
+                                            if (sNamedFieldConditions != "")
                                             {
                                                 if ((ddlSearchValue == "<>") || (ddlSearchValue == "not like"))
                                                 {
-                                                    sKLE += " AND ";
+                                                    sNamedFieldConditions += " AND ";
                                                 }
                                                 else
                                                 {
-                                                    sKLE += " OR ";
+                                                    sNamedFieldConditions += " OR ";
                                                 }
                                             }
 
                                             if ((ddlSearchValue == "=") || (ddlSearchValue == "like"))
                                             {
                                                 prepareSearchCondition();
-                                                sKLE = sKLE + sFieldPrefix + "=" + lngTextBoxSearchValue;
+                                                sNamedFieldConditions = sNamedFieldConditions + sFieldPrefix + "=" + lngTextBoxSearchValue;
                                             }
                                             else if ((ddlSearchValue == "<>") || (ddlSearchValue == "not like"))
                                             {
                                                 prepareSearchCondition();
-                                                sKLE = sKLE + sFieldPrefix + "!=" + lngTextBoxSearchValue;
+                                                sNamedFieldConditions = sNamedFieldConditions + sFieldPrefix + "!=" + lngTextBoxSearchValue;
                                             }
                                             else
                                             {
-                                                sKLE = sKLE + sFieldPrefix + ddlSearchValue + lngTextBoxSearchValue;
+                                                sNamedFieldConditions = sNamedFieldConditions + sFieldPrefix + ddlSearchValue + lngTextBoxSearchValue;
                                             }
                                         }
                                         else
@@ -890,47 +890,47 @@ namespace LPWASInterface
 
                                             lngTextBoxSearchValue = System.Convert.ToInt32(sTextBoxSearchValue.Split(',')[j]);
 
-                                            if (sGRO != "")
+                                            if (sSearchFieldConditions != "")
                                             {
                                                 if ((ddlSearchValue == "<>") || (ddlSearchValue == "not like"))
                                                 {
-                                                    sGRO += " AND ";
+                                                    sSearchFieldConditions += " AND ";
                                                 }
                                                 else
                                                 {
-                                                    sGRO += " OR ";
+                                                    sSearchFieldConditions += " OR ";
                                                 }
                                             }
 
                                             if ((ddlSearchValue == "=") || (ddlSearchValue == "like"))
                                             {
                                                 prepareSearchCondition();
-                                                sGRO = sGRO + sFieldPrefix + "=" + lngTextBoxSearchValue;
+                                                sSearchFieldConditions = sSearchFieldConditions + sFieldPrefix + "=" + lngTextBoxSearchValue;
                                             }
                                             else if ((ddlSearchValue == "<>") || (ddlSearchValue == "not like"))
                                             {
                                                 prepareSearchCondition();
-                                                sGRO = sGRO + sFieldPrefix + "!=" + lngTextBoxSearchValue;
+                                                sSearchFieldConditions = sSearchFieldConditions + sFieldPrefix + "!=" + lngTextBoxSearchValue;
                                             }
                                             else
                                             {
-                                                sGRO = sGRO + sFieldPrefix + ddlSearchValue + lngTextBoxSearchValue;
+                                                sSearchFieldConditions = sSearchFieldConditions + sFieldPrefix + ddlSearchValue + lngTextBoxSearchValue;
                                             }
                                         }
 
                                     }
 
-                                    if ((sGRO != "") && (sKLE != ""))
+                                    if ((sSearchFieldConditions != "") && (sNamedFieldConditions != ""))
                                     {
-                                        sGRO = "(" + sGRO + ") OR (" + sKLE + ")";
+                                        sSearchFieldConditions = "(" + sSearchFieldConditions + ") OR (" + sNamedFieldConditions + ")";
                                     }
-                                    else if (sGRO == "")
+                                    else if (sSearchFieldConditions == "")
                                     {
-                                        sGRO = sKLE;
+                                        sSearchFieldConditions = sNamedFieldConditions;
                                     }
 
                                     prepareSearchCondition();
-                                    sSearchCondition = sSearchCondition + "(" + sGRO + ")";
+                                    sSearchCondition = sSearchCondition + "(" + sSearchFieldConditions + ")";
                                 }
                                 else
                                 {
