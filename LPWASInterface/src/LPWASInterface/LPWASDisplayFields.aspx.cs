@@ -203,92 +203,92 @@ namespace LPWASInterface {
         private void Save() {
             System.Collections.ArrayList faActivations = new System.Collections.ArrayList();
             if ((this.chkCheckLicenceDays.Checked == true)) {
-                faActivations.Add((int)(71));
+                faActivations.Add(71);
             }
             if ((this.chkEntrykey.Checked == true)) {
-                faActivations.Add((int)(39));
+                faActivations.Add(39);
             }
             if ((this.chkExternalGroup.Checked == true)) {
-                faActivations.Add((int)(87));
+                faActivations.Add(87);
             }
             if ((this.chkExternalID.Checked == true)) {
-                faActivations.Add((int)(88));
+                faActivations.Add(88);
             }
             if ((this.chkIsLocked.Checked == true)) {
-                faActivations.Add((int)(35));
+                faActivations.Add(35);
             }
             if ((this.chkKeytype.Checked == true)) {
-                faActivations.Add((int)(37));
+                faActivations.Add(37);
             }
             if ((this.chkMaxTries.Checked == true)) {
-                faActivations.Add((int)(36));
+                faActivations.Add(36);
             }
             if ((this.chkModuleIDAct.Checked == true)) {
-                faActivations.Add((int)(46));
+                faActivations.Add(46);
             }
             if ((this.chkProjectnameAct.Checked == true)) {
-                faActivations.Add((int)(85));
+                faActivations.Add(85);
             }
             if ((this.chkTries.Checked == true)) {
-                faActivations.Add((int)(70));
+                faActivations.Add(70);
             }
             if ((this.chkCustomerNameAct.Checked == true)) {
-                faActivations.Add((int)(38));
+                faActivations.Add(38);
             }
             if ((this.chkEmailAct.Checked == true)) {
-                faActivations.Add((int)(45));
+                faActivations.Add(45);
             }
             if ((this.chkCreated.Checked == true)) {
-                faActivations.Add((int)(89));
+                faActivations.Add(89);
             }
 
             LPWebFrontend.LogDebug("DispFlds.Save: Activations wrote to List");
 
             System.Collections.ArrayList faRequests = new System.Collections.ArrayList();
             if ((this.chkRequestTime.Checked == true)) {
-                faRequests.Add((int)(100));
+                faRequests.Add(100);
             }
             if ((this.chkCustomername.Checked == true)) {
-                faRequests.Add((int)(38));
+                faRequests.Add(38);
             }
             if ((this.chkEMail.Checked == true)) {
-                faRequests.Add((int)(45));
+                faRequests.Add(45);
             }
             if ((this.chkFileDate.Checked == true)) {
-                faRequests.Add((int)(96));
+                faRequests.Add(96);
             }
             if ((this.chkFileVersion.Checked == true)) {
-                faRequests.Add((int)(95));
+                faRequests.Add(95);
             }
             if ((this.chkIPAddress.Checked == true)) {
-                faRequests.Add((int)(47));
+                faRequests.Add(47);
             }
             if ((this.chkLicenceID.Checked == true)) {
-                faRequests.Add((int)(44));
+                faRequests.Add(44);
             }
             if ((this.chkLPVersion.Checked == true)) {
-                faRequests.Add((int)(97));
+                faRequests.Add(97);
             }
             if ((this.chkModuleID.Checked == true)) {
-                faRequests.Add((int)(46));
+                faRequests.Add(46);
             }
             if ((this.chkOEMname.Checked == true)) {
-                faRequests.Add((int)(98));
+                faRequests.Add(98);
             }
             if ((this.chkProjectname.Checked == true)) {
-                faRequests.Add((int)(85));
+                faRequests.Add(85);
             }
             if ((this.chkRequesttype.Checked == true)) {
-                faRequests.Add((int)(68));
+                faRequests.Add(68);
             }
             if ((this.chkResult.Checked == true)) {
-                faRequests.Add((int)(69));
+                faRequests.Add(69);
             }
             if ((this.chkRunNo.Checked == true)) {
-                faRequests.Add((int)(99));
+                faRequests.Add(99);
             }
             if ((this.chkTheKey.Checked == true)) {
-                faRequests.Add((int)(39));
+                faRequests.Add(39);
             }
 
             LPWebFrontend.LogDebug("DispFlds.Save: Requests wrote to List");
@@ -332,7 +332,7 @@ namespace LPWASInterface {
             }
 
             ddlUsers.Items.Clear();
-            for (int i = 0; (i < ((System.Collections.CollectionBase)(this.lpwebfrontend.Users)).Count); i = (i + 1)) {
+            for (int i = 0; (i < this.lpwebfrontend.Users.Count); i = (i + 1)) {
                 this.ddlUsers.Items.Add(this.lpwebfrontend.Users.Get(i).Username);
             }
 
