@@ -533,7 +533,7 @@ namespace LPWASInterface
 								activation.ModuleId = LPWebFrontend.AcquireModuleID(this.ddlModules.SelectedValue);
 								activation.Key = LPWebFrontend.AcquireKey(theSerial);
 								// Every key created on this page is stored with key type 2.
-								activation.KeyType = 2;
+								activation.KeyType = PelteLin.NET.SWConst.myKeyType.MAKey;
 								activation.ExternalGroup = this.tbExternalGroup.Text;
 								activation.ExternalId = this.tbExternalID.Text;
 								activation.IsLocked = this.chkIsLocked.Checked;

@@ -198,11 +198,11 @@ namespace LPWASInterface {
                         // and the only other item FillCombos offers is "module".
                         if (ddlImporttype.SelectedValue == "key")
                         {
-                            keytype = 1;
+                            keytype = PelteLin.NET.SWConst.myKeyType.AKey;
                         }
                         else
                         {
-                            keytype = 2;
+                            keytype = PelteLin.NET.SWConst.myKeyType.MAKey;
                         }
 
                         HttpPostedFile myFile = (HttpPostedFile)uploadCSV.PostedFile;
