@@ -134,7 +134,6 @@ namespace LPWASInterface {
             // The export folder comes from application settings and must be non-empty, since its
             // last character is read before any error handling.
             string exportpath = System.Configuration.ConfigurationManager.AppSettings["exportpath"];
-            string errorsfile = "";
             string lastchar = "" + exportpath[exportpath.Length - 1];
             //check for '\' at the end by substracting last character from exportpath string and comparing it with '\'
             if (lastchar != "\\") exportpath += "\\"; //slashes in .net are '\ or '/'
@@ -142,22 +141,21 @@ namespace LPWASInterface {
             string errors = "";
 
             char[] slashes = {'\\'};
-            string[] tempstr = exportpath.Split(slashes);
+            string[] pathparts = exportpath.Split(slashes);
             // The path now ends in a backslash, so the last split element is empty and the
             // second-to-last is the folder name: C:\web\exports gives "exports", and the link
             // becomes the relative URL exports/errors.csv.
-            string baseurl = tempstr.GetValue(tempstr.Length - 2).ToString(); //slashes in .net are '\ or '/'
+            string baseurl = pathparts.GetValue(pathparts.Length - 2).ToString(); //slashes in .net are '\ or '/'
             // A path ending in two backslashes leaves two empty elements, so the folder name is
             // the third-to-last.
             if (baseurl == "")
             {
-                baseurl = tempstr.GetValue(tempstr.Length - 3).ToString(); //oder das drittletztes :-D
+                baseurl = pathparts.GetValue(pathparts.Length - 3).ToString(); //oder das drittletztes :-D
             }
             baseurl += "/errors.csv"; //im html ist das slash immer "/"
-            // The uploaded copy (import.csv) and the error report (errors.csv) share this folder.
+            // The uploaded copy (import.csv) and the error report (errors.csv) share exportpath.
             // import.csv is replaced by every import; errors.csv is rewritten only when the
             // current import has rejected rows.
-            errorsfile = exportpath;
 
             //check if everything is alright. if not pass back error message
 
@@ -186,7 +184,7 @@ namespace LPWASInterface {
                         string username = Session["Username"].ToString();
 
                         ArrayList queryarray = new ArrayList();
-                        ArrayList valuesarray = new ArrayList();
+                        ArrayList checkarray = new ArrayList();
                         ArrayList fieldarray = new ArrayList();
                         ArrayList paramsarray = new ArrayList();
 
@@ -205,16 +203,16 @@ namespace LPWASInterface {
                             keytype = PelteLin.NET.SWConst.myKeyType.MAKey;
                         }
 
-                        HttpPostedFile myFile = (HttpPostedFile)uploadCSV.PostedFile;
+                        HttpPostedFile myFile = uploadCSV.PostedFile;
 
                         //try to read and write file
-                        System.IO.File.Delete(errorsfile + "import.csv");
+                        System.IO.File.Delete(exportpath + "import.csv");
 
                         // The previous copy was deleted just above, so a file from an earlier
                         // upload is never the one read when this upload can't be saved.
                         if (myFile.InputStream.CanRead)
                         {
-                            myFile.SaveAs(errorsfile + "import.csv");
+                            myFile.SaveAs(exportpath + "import.csv");
                         }
                         else
                         {
@@ -224,7 +222,7 @@ namespace LPWASInterface {
 
                         // Only field 0 of each record is used and it is split on ';' below, so the
                         // columns are semicolon-separated within that field.
-                        CSVReader reader = new CSVReader(errorsfile + "import.csv");
+                        CSVReader reader = new CSVReader(exportpath + "import.csv");
                         string[] record;
                         char[] separator;
                         string[] list;
@@ -395,7 +393,7 @@ namespace LPWASInterface {
                                 filevalues += ", " + AddParameter(rowparams, projectname) + ", " + keytype;
 
                                 //begin action
-                                valuesarray.Add("SELECT * FROM tblWASActivation WHERE " + whereclause);
+                                checkarray.Add("SELECT * FROM tblWASActivation WHERE " + whereclause);
                                 // paramsarray holds a reference to this same list, so the
                                 // CreatedBy parameter added when the INSERT is built is also bound
                                 // to the duplicate check, whose SELECT text never uses it.
@@ -464,7 +462,7 @@ namespace LPWASInterface {
 
                                 for(int a = 0 ;a < queryarray.Count;a++)
                                 {
-                                    string mychk = valuesarray[a].ToString();
+                                    string mychk = checkarray[a].ToString();
                                     ArrayList rowparams = (ArrayList)paramsarray[a];
                                     SqlDataAdapter myChecker = new SqlDataAdapter(mychk, myConnection);
                                     AddParameters(myChecker.SelectCommand, rowparams);
@@ -478,7 +476,7 @@ namespace LPWASInterface {
                                     {
                                         if (queryarray[a].ToString() != "")
                                         {
-                                            myCommand.CommandText = "" + queryarray[a].ToString() + "";
+                                            myCommand.CommandText = queryarray[a].ToString();
                                             myCommand.Parameters.Clear();
                                             AddParameters(myCommand, rowparams);
                                             // Each row is inserted on its own, with the connection
@@ -535,7 +533,7 @@ namespace LPWASInterface {
                                 errors += errorarray[a].ToString() + "\n";
                             }
 
-                            using (System.IO.FileStream fs = System.IO.File.Create(errorsfile + "errors.csv"))
+                            using (System.IO.FileStream fs = System.IO.File.Create(exportpath + "errors.csv"))
                             {
                                 Byte[] myinfo = new System.Text.UTF8Encoding(true).GetBytes(errors);
                                 fs.Write(myinfo, 0, myinfo.Length);
