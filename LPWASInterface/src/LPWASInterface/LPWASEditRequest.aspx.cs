@@ -303,11 +303,11 @@ namespace LPWASInterface
 			gvAnswers.Grid.FooterStyle.CssClass = "View_Footer";
 			gvAnswers.Grid.PagerStyle.CssClass = "View_Pager";
 
-			DataField datafield = new DataField("idWASRequest", "idWASRequest", 5, TypeCode.Int32, false, false);
+			DataField datafield = new DataField("idWASRequest", "idWASRequest", DataField.ControlType_Label, TypeCode.Int32, false, false);
 			gvAnswers.DataFields.Add(datafield);
-			datafield = new DataField("idAnswer", "idAnswer", 5, TypeCode.Int32, false, false);
+			datafield = new DataField("idAnswer", "idAnswer", DataField.ControlType_Label, TypeCode.Int32, false, false);
 			gvAnswers.DataFields.Add(datafield);
-			datafield = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 110), "SentKey", 5, TypeCode.String);
+			datafield = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 110), "SentKey", DataField.ControlType_Label, TypeCode.String);
 			gvAnswers.DataFields.Add(datafield);
 			// The last argument is true only when the requested page differs from the grid's
 			// current page.
@@ -338,13 +338,13 @@ namespace LPWASInterface
 			gvInstCodes.Grid.FooterStyle.CssClass = "View_Footer";
 			gvInstCodes.Grid.PagerStyle.CssClass = "View_Pager";
 
-			datafield = new DataField("idWASRequest", "idWASRequest", 5, TypeCode.Int32, false, false);
+			datafield = new DataField("idWASRequest", "idWASRequest", DataField.ControlType_Label, TypeCode.Int32, false, false);
 			gvInstCodes.DataFields.Add(datafield);
-			datafield = new DataField("idInstCode", "idInstCode", 5, TypeCode.Int32, false, false);
+			datafield = new DataField("idInstCode", "idInstCode", DataField.ControlType_Label, TypeCode.Int32, false, false);
 			gvInstCodes.DataFields.Add(datafield);
-			datafield = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 166), "Code", 5, TypeCode.Int32);
+			datafield = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 166), "Code", DataField.ControlType_Label, TypeCode.Int32);
 			gvInstCodes.DataFields.Add(datafield);
-			datafield = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 139), "InstCode", 5, TypeCode.String);
+			datafield = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 139), "InstCode", DataField.ControlType_Label, TypeCode.String);
 			gvInstCodes.DataFields.Add(datafield);
 			this.sqlData = new SqlDataAdapter(lpwebfrontend.IntegrateSearchNSortInSQL(this.sInstCodesSQL, "", sortExpressionInstCodes, !(pageIndexInstCodes == this.GridViewInstCodes.PageIndex)) , this.sqlConn);
 			this.sqlData.SelectCommand.Parameters.AddWithValue("@idWASRequest", this.idWASRequest);
