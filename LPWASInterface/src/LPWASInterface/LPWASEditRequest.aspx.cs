@@ -492,7 +492,7 @@ namespace LPWASInterface
 						this.lblActivationHeader.Visible = true;
 						ShowActivationDetail = true;
 
-						int licenceType = -1;
+						int keyType = -1;
 						for (cntr = 0; cntr <= DBDataSet.Tables[0].Columns.Count - 1; cntr++) 
 						{
 							switch (DBDataSet.Tables[0].Columns[cntr].Caption.ToLower()) 
@@ -505,10 +505,10 @@ namespace LPWASInterface
 									break;
 								case "keytype":
 									lblKeytypeTxt.Text = lpwebfrontend.DataManipulation.KeyType.DB2DisplayValue(DBDataSet.Tables[0].Rows[0].ItemArray.GetValue(cntr).ToString(), "");
-									// A key type that is not numeric leaves licenceType at -1.
+									// A key type that is not numeric leaves keyType at -1.
 									try
 									{
-										licenceType = System.Convert.ToInt32(DBDataSet.Tables[0].Rows[0].ItemArray.GetValue(cntr).ToString());
+										keyType = System.Convert.ToInt32(DBDataSet.Tables[0].Rows[0].ItemArray.GetValue(cntr).ToString());
 									}
 									catch (Exception)
 									{}
@@ -522,7 +522,7 @@ namespace LPWASInterface
 								case "maxtries":
 									tbMaxTries.Text = DBDataSet.Tables[0].Rows[0].ItemArray.GetValue(cntr).ToString();
 									if (tbMaxTries.Text == "")
-										tbMaxTries.Text = lpwebfrontend.getMaxTries(this.lblProjectnameTxt.Text, licenceType);
+										tbMaxTries.Text = lpwebfrontend.getMaxTries(this.lblProjectnameTxt.Text, keyType);
 
 									break;													
 								case "moduleid":
@@ -612,7 +612,7 @@ namespace LPWASInterface
 			lblError.Visible = false;
 			lblError.Text = "";
 
-			bool userloggedin = true;
+			bool hasAccess = true;
 			try
 			{
 				// A missing session entry throws, and the catch sends the user to the login page
@@ -623,7 +623,7 @@ namespace LPWASInterface
 				// Users without view-and-modify rights are sent to the tools page with
 				// access=denied.
 				if (!lpwebfrontend.userloggedin.CanViewAndModify)
-					userloggedin = false;
+					hasAccess = false;
 			}
 			catch (ThreadAbortException) { throw; }
 			catch (Exception)
@@ -631,7 +631,7 @@ namespace LPWASInterface
 				Server.Transfer("Login.aspx?timeout=true");
 			}
 			LPWebFrontend.LogPaging("LPWASEditRequest.aspx");
-			if (userloggedin) 
+			if (hasAccess) 
 			{
 				//init tabs
 				this.tabs.Initialize(1);
