@@ -160,9 +160,8 @@ namespace LPWASInterface
         protected void lbSave_Click(object sender, EventArgs e)
         {
             LPWebFrontend.LogAction("EmailSets.Cancel called");
-            // Despite its name, err stays true while all input is valid; any input error sets it
-            // to false and stops the write below.
-            bool err = true;
+            // Any input error sets inputValid to false and stops the write below.
+            bool inputValid = true;
 
             // Fields are copied into the session object one by one as they are checked, so after a
             // failed check the earlier fields are already changed in the session object even
@@ -189,7 +188,7 @@ namespace LPWASInterface
                     // An unparsable port is reset to the not-set value so the old number is not
                     // kept alongside the error.
                     this.esObj.Port = -1;
-                    err = false;
+                    inputValid = false;
                 }
 
             }
@@ -212,13 +211,13 @@ namespace LPWASInterface
                     // On a mismatch the stored password is left as it was and nothing is written.
                     this.lblError.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 29);
                     this.lblError.Visible = true;
-                    err = false;
+                    inputValid = false;
                 }
 
             }
             this.esObj.Sender = this.tbSender.Text;
 
-            if (err)
+            if (inputValid)
             {
                 // Success is shown in green; the red set in Page_Load applies to every other
                 // message.
