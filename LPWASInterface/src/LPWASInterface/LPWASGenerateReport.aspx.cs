@@ -112,7 +112,6 @@ namespace LPWASInterface {
             string report_front = "";
             LPWebFrontend.LogDebug(("GenReport.Generate called for " + this.reportData.ReportName));
             string reportpath = ConfigurationManager.AppSettings["reportpath"];
-            string exepath = "";
             string[] reppath;
             string path;
             string temppdfname;
@@ -145,30 +144,29 @@ namespace LPWASInterface {
                 // URL form with a forward slash. Only the last folder name is kept, never the full
                 // physical path.
                 path = path + "/" + temppdfname;
-                exepath = reportpath;
                 rep = new J4L.RReport.Report();
                 new J4L.RReport.RReportWindow(rep);
                 // The template is chosen by comparing the report's display name, ignoring case,
                 // with texts in the user's current language. ReportName must therefore be in that
                 // same language. Each group of text ids shares one template file.
                 if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 137).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 292).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 86).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 286).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 288).ToLower()) {
-                    reportfile = (exepath + "ReportSuccErrMoved.rep");
+                    reportfile = (reportpath + "ReportSuccErrMoved.rep");
                 }
                 else {
                     if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 128).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 217).ToLower()) {
-                        reportfile = (exepath + "ReportLoLicsLicVerChk.rep");
+                        reportfile = (reportpath + "ReportLoLicsLicVerChk.rep");
                     }
                     else {
                         if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 76).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 179).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 180).ToLower()) {
-                            reportfile = (exepath + "ReportActivations.rep");
+                            reportfile = (reportpath + "ReportActivations.rep");
                         }
                         else {
                             if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 116).ToLower()) {
-                                reportfile = (exepath + "ReportRequests.rep");
+                                reportfile = (reportpath + "ReportRequests.rep");
                             }
                             else {
                                 if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 214).ToLower()) {
-                                    reportfile = (exepath + "ReportAddressList.rep");
+                                    reportfile = (reportpath + "ReportAddressList.rep");
                                 }
                             }
                         }
@@ -179,11 +177,9 @@ namespace LPWASInterface {
                 if (File.Exists(reportfile)) {
                     // If importReport returns false, text 301 is reported and no query is run.
                     if (rep.importReport(reportfile)) {
-                        string SQLstat;
-                        SQLstat = this.reportData.SQL4Report;
                         // The SQL text comes from reportData unchanged and is the only data source
                         // for the report rows.
-                        adap = new SqlDataAdapter(SQLstat, con);
+                        adap = new SqlDataAdapter(this.reportData.SQL4Report, con);
                         DataTable dt;
                         dt = new DataTable();
                         adap.Fill(dt);
@@ -222,7 +218,7 @@ namespace LPWASInterface {
                         if ((this.lpwebfrontend.projects.Count > 0)) {
                             try {
                                 userinfo = (userinfo + (", " 
-                                                + ((WebProject)(this.lpwebfrontend.projects[0])).Manufacturers.Split(';')[0]));
+                                                + this.lpwebfrontend.projects[0].Manufacturers.Split(';')[0]));
                             }
                             catch (System.Exception ) {
                             }
@@ -232,11 +228,11 @@ namespace LPWASInterface {
                         // Dispatch compares reportfile with the same strings built above. The file
                         // names must stay identical in both places, or no fill method runs and a
                         // report with only its header is exported.
-                        if ((reportfile == (exepath + "ReportSuccErrMoved.rep"))) {
+                        if ((reportfile == (reportpath + "ReportSuccErrMoved.rep"))) {
                             rep = this.ReportSuccErrMoved(rep, dt);
                         }
                         else {
-                            if ((reportfile == (exepath + "ReportLoLicsLicVerChk.rep"))) {
+                            if ((reportfile == (reportpath + "ReportLoLicsLicVerChk.rep"))) {
                                 // Text 128 passes true; text 217, the other name mapped to this
                                 // template, passes false.
                                 if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 128).ToLower()) {
@@ -247,15 +243,15 @@ namespace LPWASInterface {
                                 }
                             }
                             else {
-                                if ((reportfile == (exepath + "ReportRequests.rep"))) {
+                                if ((reportfile == (reportpath + "ReportRequests.rep"))) {
                                     rep = this.ReportRequests(rep, dt);
                                 }
                                 else {
-                                    if ((reportfile == (exepath + "ReportActivations.rep"))) {
+                                    if ((reportfile == (reportpath + "ReportActivations.rep"))) {
                                         rep = this.ReportActivations(rep, dt);
                                     }
                                     else {
-                                        if ((reportfile == (exepath + "ReportAddressList.rep"))) {
+                                        if ((reportfile == (reportpath + "ReportAddressList.rep"))) {
                                             rep = this.ReportAddressList(rep, dt);
                                         }
                                     }
@@ -267,7 +263,7 @@ namespace LPWASInterface {
                         rep.endReport();
                         System.DateTime prevTime;
                         prevTime = System.DateTime.Now;
-                        rep.exportPDF((exepath + temppdfname));
+                        rep.exportPDF((reportpath + temppdfname));
                         System.DateTime curTime;
                         curTime = System.DateTime.Now;
                         int duration;
