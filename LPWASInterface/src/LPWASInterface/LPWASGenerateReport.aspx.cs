@@ -339,10 +339,8 @@ namespace LPWASInterface {
             detail1 = report.getAreaByName("Detail_1");
             J4L.RReport.RArea detail2;
             detail2 = report.getAreaByName("Detail_2");
-            J4L.RReport.RArea other;
-            other = report.getAreaByName("ReportHeader");
             // The filter description goes into ReportHeader before prepare.
-            this.reportData.SetReportFilter(other);
+            this.reportData.SetReportFilter(report.getAreaByName("ReportHeader"));
             // Column captions come from language texts 2100 to 2124. The template must contain
             // every F item named here.
             header.getItemByName("FCompanyName").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2100));
@@ -614,9 +612,7 @@ namespace LPWASInterface {
             header = report.getAreaByName("Header");
             J4L.RReport.RArea detail;
             detail = report.getAreaByName("Detail");
-            J4L.RReport.RArea other;
-            other = report.getAreaByName("ReportHeader");
-            this.reportData.SetReportFilter(other);
+            this.reportData.SetReportFilter(report.getAreaByName("ReportHeader"));
             header.getItemByName("FCustomername").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2125));
             header.getItemByName("FKeytype").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2126));
             header.getItemByName("FModuleID").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2127));
@@ -731,9 +727,7 @@ namespace LPWASInterface {
             header = report.getAreaByName("Header");
             J4L.RReport.RArea detail;
             detail = report.getAreaByName("Detail");
-            J4L.RReport.RArea other;
-            other = report.getAreaByName("ReportHeader");
-            this.reportData.SetReportFilter(other);
+            this.reportData.SetReportFilter(report.getAreaByName("ReportHeader"));
             header.getItemByName("FProjectname").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2123));
             header.getItemByName("FModuleID").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2127));
             header.getItemByName("FKeytype").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2126));
@@ -838,9 +832,7 @@ namespace LPWASInterface {
             header = report.getAreaByName("Header");
             J4L.RReport.RArea detail;
             detail = report.getAreaByName("Detail");
-            J4L.RReport.RArea other;
-            other = report.getAreaByName("ReportHeader");
-            this.reportData.SetReportFilter(other);
+            this.reportData.SetReportFilter(report.getAreaByName("ReportHeader"));
             header.getItemByName("FCustomername").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2125));
             header.getItemByName("FKeytype").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2126));
             header.getItemByName("FModuleID").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2127));
@@ -967,9 +959,7 @@ namespace LPWASInterface {
             header = report.getAreaByName("Header");
             J4L.RReport.RArea detail;
             detail = report.getAreaByName("Detail");
-            J4L.RReport.RArea other;
-            other = report.getAreaByName("ReportHeader");
-            this.reportData.SetReportFilter(other);
+            this.reportData.SetReportFilter(report.getAreaByName("ReportHeader"));
             header.getItemByName("FCustomername").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2125));
             header.getItemByName("FKeytype").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2126));
             header.getItemByName("FModuleID").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2127));
