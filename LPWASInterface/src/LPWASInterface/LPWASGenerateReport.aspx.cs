@@ -109,7 +109,7 @@ namespace LPWASInterface {
         /// lpwebfrontend.ErrorString.
         /// </summary>
         private string Generate() {
-            string report_front = "";
+            string reportUrl = "";
             LPWebFrontend.LogDebug(("GenReport.Generate called for " + this.reportData.ReportName));
             string reportpath = ConfigurationManager.AppSettings["reportpath"];
             string[] reppath;
@@ -276,8 +276,8 @@ namespace LPWASInterface {
                         }
                         LPWebFrontend.LogDebug(((("REPORT: generated " + dt.Rows.Count) 
                                         + (" rows in " + (duration + (" seconds, rows per second " + (dt.Rows.Count / duration)))))));
-                        // The only place report_front is set, so every other path returns "".
-                        report_front = path;
+                        // The only place reportUrl is set, so every other path returns "".
+                        reportUrl = path;
                     }
                     else {
                         this.lpwebfrontend.ErrorString = LanguageCollection.getTextForID(lpwebfrontend.Language, 301);
@@ -300,10 +300,10 @@ namespace LPWASInterface {
             }
             // An empty result without an error text of its own gets the generic text 164; the
             // text 240 or 301 set above, or the exception message of the catch block, stays.
-            if ((report_front == "") && (this.lpwebfrontend.ErrorString == "")) {
+            if ((reportUrl == "") && (this.lpwebfrontend.ErrorString == "")) {
                 this.lpwebfrontend.ErrorString = LanguageCollection.getTextForID(lpwebfrontend.Language, 164);
             }
-            return report_front;
+            return reportUrl;
         }
         
         /// <summary>
@@ -554,11 +554,11 @@ namespace LPWASInterface {
             }
             // The flag only alternates the shading: row 0 gets 238,238,238, row 1 gets
             // 221,221,221, and so on.
-            bool blue;
-            blue = false;
+            bool darkRow;
+            darkRow = false;
             int j;
             for (j = 0; (j < dt.Rows.Count); j = (j + 1)) {
-                if (blue) {
+                if (darkRow) {
                     detail1.setBackground(Color.FromArgb(221, 221, 221));
                     detail2.setBackground(Color.FromArgb(221, 221, 221));
                 }
@@ -566,7 +566,7 @@ namespace LPWASInterface {
                     detail1.setBackground(Color.FromArgb(238, 238, 238));
                     detail2.setBackground(Color.FromArgb(238, 238, 238));
                 }
-                blue = !(blue);
+                darkRow = !(darkRow);
                 // The same area objects are refilled for every row and printed again. DBNull
                 // values print as "".
                 detail1.getItemByName("TCompanyName").setruntimeValue(dt.Rows[j].ItemArray.GetValue(companynameColNr).ToString());
@@ -647,8 +647,8 @@ namespace LPWASInterface {
             projectnameColNr = 0;
             int requesttimeColNr;
             requesttimeColNr = 0;
-            int varColNr;
-            varColNr = 0;
+            int requesttypeColNr;
+            requesttypeColNr = 0;
             int i;
             for (i = 0; (i < dt.Columns.Count); i = (i + 1)) {
                 // Captions are matched exactly and case-sensitively here. Table-prefixed names
@@ -687,21 +687,21 @@ namespace LPWASInterface {
                         break;
                     // The Requesttype column fills the item named TVar, under header text 2132.
                     case "Requesttype":
-                        varColNr = i;
+                        requesttypeColNr = i;
                         break;
                 }
             }
-            bool blue;
-            blue = false;
+            bool darkRow;
+            darkRow = false;
             int j;
             for (j = 0; (j < dt.Rows.Count); j = (j + 1)) {
-                if (blue) {
+                if (darkRow) {
                     detail.setBackground(Color.FromArgb(221, 221, 221));
                 }
                 else {
                     detail.setBackground(Color.FromArgb(238, 238, 238));
                 }
-                blue = !(blue);
+                darkRow = !(darkRow);
                 detail.getItemByName("TCustomername").setruntimeValue(dt.Rows[j].ItemArray.GetValue(customernameColNr).ToString());
                 detail.getItemByName("TKeytype").setruntimeValue(dt.Rows[j].ItemArray.GetValue(keytypeColNr).ToString());
                 detail.getItemByName("TModuleID").setruntimeValue(dt.Rows[j].ItemArray.GetValue(moduleidColNr).ToString());
@@ -712,7 +712,7 @@ namespace LPWASInterface {
                 detail.getItemByName("TEmail").setruntimeValue(dt.Rows[j].ItemArray.GetValue(emailColNr).ToString());
                 detail.getItemByName("TProjectname").setruntimeValue(dt.Rows[j].ItemArray.GetValue(projectnameColNr).ToString());
                 detail.getItemByName("TRequestTime").setruntimeValue(dt.Rows[j].ItemArray.GetValue(requesttimeColNr).ToString());
-                detail.getItemByName("TVar").setruntimeValue(dt.Rows[j].ItemArray.GetValue(varColNr).ToString());
+                detail.getItemByName("TVar").setruntimeValue(dt.Rows[j].ItemArray.GetValue(requesttypeColNr).ToString());
                 report.printArea(detail);
             }
             return report;
@@ -797,17 +797,17 @@ namespace LPWASInterface {
                         break;
                 }
             }
-            bool blue;
-            blue = false;
+            bool darkRow;
+            darkRow = false;
             int j;
             for (j = 0; (j < dt.Rows.Count); j = (j + 1)) {
-                if (blue) {
+                if (darkRow) {
                     detail.setBackground(Color.FromArgb(221, 221, 221));
                 }
                 else {
                     detail.setBackground(Color.FromArgb(238, 238, 238));
                 }
-                blue = !(blue);
+                darkRow = !(darkRow);
                 detail.getItemByName("TProjectname").setruntimeValue(dt.Rows[j].ItemArray.GetValue(projectColNr).ToString());
                 detail.getItemByName("TKeytype").setruntimeValue(dt.Rows[j].ItemArray.GetValue(keytypeColNr).ToString());
                 detail.getItemByName("TModuleID").setruntimeValue(dt.Rows[j].ItemArray.GetValue(moduleColNr).ToString());
@@ -920,17 +920,17 @@ namespace LPWASInterface {
                         break;
                 }
             }
-            bool blue;
-            blue = false;
+            bool darkRow;
+            darkRow = false;
             int j;
             for (j = 0; (j < dt.Rows.Count); j = (j + 1)) {
-                if (blue) {
+                if (darkRow) {
                     detail.setBackground(Color.FromArgb(221, 221, 221));
                 }
                 else {
                     detail.setBackground(Color.FromArgb(238, 238, 238));
                 }
-                blue = !(blue);
+                darkRow = !(darkRow);
                 detail.getItemByName("TCustomername").setruntimeValue(dt.Rows[j].ItemArray.GetValue(customernameColNr).ToString());
                 detail.getItemByName("TKeytype").setruntimeValue(dt.Rows[j].ItemArray.GetValue(keytypeColNr).ToString());
                 detail.getItemByName("TModuleID").setruntimeValue(dt.Rows[j].ItemArray.GetValue(moduleidColNr).ToString());
@@ -1049,17 +1049,17 @@ namespace LPWASInterface {
                         break;
                 }
             }
-            bool blue;
-            blue = false;
+            bool darkRow;
+            darkRow = false;
             int j;
             for (j = 0; (j < dt.Rows.Count); j = (j + 1)) {
-                if (blue) {
+                if (darkRow) {
                     detail.setBackground(Color.FromArgb(221, 221, 221));
                 }
                 else {
                     detail.setBackground(Color.FromArgb(238, 238, 238));
                 }
-                blue = !(blue);
+                darkRow = !(darkRow);
                 detail.getItemByName("TCustomername").setruntimeValue(dt.Rows[j].ItemArray.GetValue(customernameColNr).ToString());
                 detail.getItemByName("TKeytype").setruntimeValue(dt.Rows[j].ItemArray.GetValue(keytypeColNr).ToString());
                 detail.getItemByName("TModuleID").setruntimeValue(dt.Rows[j].ItemArray.GetValue(moduleidColNr).ToString());
