@@ -40,8 +40,7 @@ namespace LPWASInterface
 			try
 			{
 				//connection... commands to execute on save (col Hostname contains CustomerNumbers...)
-				string mVerbindung = ConfigurationManager.AppSettings["db"];		
-				SqlConnection SQLConn = new SqlConnection(mVerbindung);
+				SqlConnection SQLConn = new SqlConnection(ConfigurationManager.AppSettings["db"]);
 				string sSelect = "SELECT H.idHistory, A.idWASActivation, A.Tries, R.Projectname, R.Customername, R.Hostname, R.LicenceID, R.TheKey, R.Requesttype, R.RequestTime, H.Active " 
 					+ "FROM tblWASRequest R INNER JOIN tblHistory H ON R.idWASRequest=H.idxWASRequest " 
 					+ "INNER JOIN tblWASActivation A ON H.idxWASActivation=A.idWASActivation AND A.Keytype=3 "
@@ -121,8 +120,7 @@ namespace LPWASInterface
 				if (CheckEntries())
 				{
 					//connection... commands to execute on save
-					string mVerbindung = ConfigurationManager.AppSettings["db"];		
-					SqlConnection SQLConn = new SqlConnection(mVerbindung);
+					SqlConnection SQLConn = new SqlConnection(ConfigurationManager.AppSettings["db"]);
 
 					try
 					{
@@ -414,9 +412,8 @@ namespace LPWASInterface
 			
 			try
 			{
-				String mVerbindung = ConfigurationManager.AppSettings["db"];
 				string sql = "SELECT A.*, CI.CompanyName, CI.eMail FROM tblWASActivation A LEFT JOIN tblCustomerInfo CI ON A.idWASActivation = CI.idxWASActivation WHERE A.idWASActivation=@idWASActivation";
-				SqlConnection SQLConn = new SqlConnection(mVerbindung);
+				SqlConnection SQLConn = new SqlConnection(ConfigurationManager.AppSettings["db"]);
 				SqlDataAdapter SQLAdapter = new SqlDataAdapter(sql, SQLConn);
 				SQLAdapter.SelectCommand.Parameters.AddWithValue("@idWASActivation", this.hfIdWASActivation.Value);
 				DataSet myDataSet = new DataSet();
