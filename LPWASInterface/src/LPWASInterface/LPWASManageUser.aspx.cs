@@ -115,8 +115,7 @@ namespace LPWASInterface {
         /// page; on failure it shows delete.failed and keeps the form.
         /// </summary>
         private void DeleteUser() {
-            string ConnectionString = System.Configuration.ConfigurationManager.AppSettings["db"];
-            SqlConnection dbc = new SqlConnection(ConnectionString);
+            SqlConnection dbc = new SqlConnection(System.Configuration.ConfigurationManager.AppSettings["db"]);
             try {
                 string SQLString = "DELETE FROM tblUser WHERE idUser=@idUser";
                 // RemoveByID and the DELETE share one try block, so a failure in either ends in
@@ -242,7 +241,7 @@ namespace LPWASInterface {
         }
 
         /// <summary>
-        /// Every field is checked rather than stopping at the first gap. Only the last failing
+        /// Every field is checked rather than stopping at the first empty one. Only the last failing
         /// field's message stays in lblError, so a missing e-mail hides a missing alias.
         /// </summary>
         private bool CheckRequired() {
@@ -279,11 +278,11 @@ namespace LPWASInterface {
             LPWebFrontend.LogDebug("MngUsr.CheckUsername called");
             bool result = true;
             SqlConnection dbc = new SqlConnection(System.Configuration.ConfigurationManager.AppSettings["db"]);
-            SqlDataAdapter myCommand = new SqlDataAdapter("SELECT * FROM tblUser WHERE Username=@Username AND idUser!=@idUser", dbc);
-            myCommand.SelectCommand.Parameters.AddWithValue("@Username", LPWebFrontend.ValidateString(this.tbUsername.Text));
-            myCommand.SelectCommand.Parameters.AddWithValue("@idUser", Convert.ToInt32(UserId, 10));
+            SqlDataAdapter myAdapter = new SqlDataAdapter("SELECT * FROM tblUser WHERE Username=@Username AND idUser!=@idUser", dbc);
+            myAdapter.SelectCommand.Parameters.AddWithValue("@Username", LPWebFrontend.ValidateString(this.tbUsername.Text));
+            myAdapter.SelectCommand.Parameters.AddWithValue("@idUser", Convert.ToInt32(UserId, 10));
             DataSet myDataSet = new DataSet();
-            myCommand.Fill(myDataSet);
+            myAdapter.Fill(myDataSet);
             if (myDataSet.Tables[0].Rows.Count > 0) {
                 lblError.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 237);
                 lblError.Visible = true;
@@ -298,8 +297,7 @@ namespace LPWASInterface {
         /// </summary>
         private void ResetPassword() {
             LPWebFrontend.LogDebug("MngUsr.ResetPassword called");
-            string ConnectionString = System.Configuration.ConfigurationManager.AppSettings["db"];
-            SqlConnection dbc = new SqlConnection(ConnectionString);
+            SqlConnection dbc = new SqlConnection(System.Configuration.ConfigurationManager.AppSettings["db"]);
             try {
                 string SQLString = "UPDATE tblUser set ChangePassword = 1, Password='' WHERE idUser=@idUser";
                 SqlCommand dbcmd = new SqlCommand(SQLString, dbc);
