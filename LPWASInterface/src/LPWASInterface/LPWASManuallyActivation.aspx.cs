@@ -403,7 +403,7 @@ namespace LPWASInterface
 		private void Save(bool show)
 		{
 			ManualActivation ma;
-			int updated = -1;
+			int result = -1;
 			if (CheckFields() != false)
 			{
 				ma = new ManualActivation();
@@ -439,20 +439,20 @@ namespace LPWASInterface
 					ma.MaxTries = Convert.ToInt32(tbMaxTries.Text, 10);
 				}
 				ma.Notice = tbNotice.Text;
-				updated = ma.InsertIntoDB(lpwebfrontend.userloggedin.Alias);
+				result = ma.InsertIntoDB(lpwebfrontend.userloggedin.Alias);
 				// A positive result is the new record's id and is used to open it for editing. -1
 				// and -2 map to error texts. Every other result, including a positive id when show
 				// is false, reports success.
-				if (updated > 0 && show)
+				if (result > 0 && show)
 				{
-					Response.Redirect("LPWASEditActivation.aspx?BrimeVikRF_idWASActivation=" + updated  + "&PI=0");
+					Response.Redirect("LPWASEditActivation.aspx?BrimeVikRF_idWASActivation=" + result  + "&PI=0");
 				}
-				else if (updated == -1)
+				else if (result == -1)
 				{
 					lblError.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 127);
 					lblError.Visible = true;
 				}
-				else if (updated == -2)
+				else if (result == -2)
 				{
 					lblError.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 347);
 					lblError.Visible = true;
