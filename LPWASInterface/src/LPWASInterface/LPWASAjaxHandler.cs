@@ -333,7 +333,7 @@ public class LPWASRequestInfo
     if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "85") == -1)
     {
       xmlsw.WriteLine("<tr>");
-      xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 85) + ":</td>");
+      xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.PROJECT) + ":</td>");
       xmlsw.WriteLine("<td>" + EncodeText(sProjectname) + "</td>");
       xmlsw.WriteLine("</tr>");
       xmlsw.WriteLine("<tr class='InfoBoxLine'><td colspan='2'></td></tr>");
@@ -388,7 +388,7 @@ public class LPWASRequestInfo
     if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "38") == -1)
     {
       xmlsw.WriteLine("<tr>");
-      xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 38) + ":</td>");
+      xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.CUSTOMERNAME) + ":</td>");
       xmlsw.WriteLine("<td>" + EncodeText(sCustomername) + "</td>");
       xmlsw.WriteLine("</tr>");
       xmlsw.WriteLine("<tr class='InfoBoxLine'><td colspan='2'></td></tr>");
@@ -478,7 +478,7 @@ public class LPWASRequestInfo
     if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASRequest.Split(';'), "69") == -1)
     {
       xmlsw.WriteLine("<tr>");
-      xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 69) + ":</td>");
+      xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.RESULT) + ":</td>");
       xmlsw.WriteLine("<td>" + lpwebfrontend.DataManipulation.RequestResult.DB2DisplayValue(sResult, sHistoryResult) + "</td>");
       xmlsw.WriteLine("</tr>");
       countVisibleFields++;
@@ -650,7 +650,7 @@ public class LPWASActivationInfo
     if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASActivation.Split(';'), "85") == -1)
     {
       xmlsw.WriteLine("<tr>");
-      xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 85) + ":</td>");
+      xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.PROJECT) + ":</td>");
       xmlsw.WriteLine("<td>" + EncodeText(sProjectname) + "</td>");
       xmlsw.WriteLine("</tr>");
       xmlsw.WriteLine("<tr class='InfoBoxLine'><td colspan='2'></td></tr>");
@@ -694,7 +694,7 @@ public class LPWASActivationInfo
     if (Array.IndexOf(lpwebfrontend.userloggedin.DisplayFieldsWASActivation.Split(';'), "35") == -1)
     {
       xmlsw.WriteLine("<tr>");
-      xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, 35) + ":</td>");
+      xmlsw.WriteLine("<td>" + LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.ISLOCKED) + ":</td>");
       xmlsw.WriteLine("<td>" + lpwebfrontend.DataManipulation.IsLocked.DB2DisplayValue(sIsLocked,"") + "</td>");
       xmlsw.WriteLine("</tr>");
       xmlsw.WriteLine("<tr class='InfoBoxLine'><td colspan='2'></td></tr>");

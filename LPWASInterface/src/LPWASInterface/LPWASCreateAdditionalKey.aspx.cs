@@ -74,7 +74,7 @@ namespace LPWASInterface
 			this.lblToolHeader.Text = this.GetText(28);
 			this.lblHeader.Text = this.GetText(500);
 			this.lblInformation.Text = this.GetText(501);
-			this.lblProjectname.Text = this.GetText(85) + ":";
+			this.lblProjectname.Text = this.GetText(textIDs.PROJECT) + ":";
 			this.lblModuleID.Text = this.GetText(46) + ":";
 			this.lblRegistrationName.Text = this.GetText(517) + ":";
 			this.lblOrderID.Text = this.GetText(518) + ":";
@@ -200,15 +200,15 @@ namespace LPWASInterface
 			if (this.tbRegistrationName.Text == "")
 				error = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "specify.field", this.GetText(517));
 			else if (!Int32.TryParse(this.tbLicences.Text, out i))
-				error = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", this.GetText(519), this.GetText(61));
+				error = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", this.GetText(519), this.GetText(textIDs.WRONGTYPEINT));
 			else if (i < -23328 || i > 23328)
 				error = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "invalid.range", this.GetText(519), "-23328", "23328");
 			else if (this.tbAdditionalDays.Text != "" && !Int32.TryParse(this.tbAdditionalDays.Text, out i))
-				error = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", this.GetText(377), this.GetText(61));
+				error = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", this.GetText(377), this.GetText(textIDs.WRONGTYPEINT));
 			else if (this.tbAdditionalDays.Text != "" && i < 0)
 				error = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "must.be.greater.then", this.GetText(377), "-1");
 			else if (this.tbValidUntilDay.Text != "" && SWUtil.parseISO(this.tbValidUntilDay.Text).Ticks == 0)
-				error = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", this.GetText(520), this.GetText(389));
+				error = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", this.GetText(520), this.GetText(textIDs.WRONGTYPEDATE));
 			else if (!LPWebFrontend.IsValidInstCode(this.tbInstCode.Text))
 				error = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", this.GetText(366), this.GetText(258));
 			this.lblError.Text = error;

@@ -68,7 +68,7 @@ namespace LPWASInterface
             gvViewAndModify.Grid.PageIndex = pageIndex;
             gvViewAndModify.Grid.DataBind();
 
-            LabelViewHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, bActivations ? 76 : 116);
+            LabelViewHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, bActivations ? MKLanguageCollection.textIDs.MENU_LICENCE_ACTIVATION : MKLanguageCollection.textIDs.MENU_LICENCE_REQUESTS);
             LabelStatus.Text = dtViewAndModify.Rows.Count + " " + MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, bActivations ? 470 : 73);
 
             gvViewAndModify.Grid.EditRowStyle.CssClass = "View_EditItem";

@@ -125,7 +125,7 @@ namespace LpWeb
 		{
 			ManipulationField mf = new ManipulationField("Status", "Status");
 			mf.Add("error", "error.gif", LanguageCollection.getTextForID(Language, 472));
-			mf.Add("locked", "locked.gif", LanguageCollection.getTextForID(Language, 35));
+			mf.Add("locked", "locked.gif", LanguageCollection.getTextForID(Language, textIDs.ISLOCKED));
 			return mf;
 		}
 
