@@ -223,7 +223,7 @@ namespace LPWASInterface
 		private void FillLabels()
 		{
 			LPWebFrontend.LogDebug("ChngPwd: FillLabels");
-			lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 28);
+			lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, (int)LPMessages.lp_tool_header);
 			hlUserSettings2.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 82);
 			hlCustomizeViewAndModifyScreen.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 84);
 			LabelOldPwd.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 23) + ":";

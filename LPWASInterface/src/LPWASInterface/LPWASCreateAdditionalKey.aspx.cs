@@ -71,7 +71,7 @@ namespace LPWASInterface
 		private void FillLabels()
 		{
 			LPWebFrontend.LogDebug("CreaAK: FillLabels");
-			this.lblToolHeader.Text = this.GetText(28);
+			this.lblToolHeader.Text = this.GetText((int)LPMessages.lp_tool_header);
 			this.lblHeader.Text = this.GetText(500);
 			this.lblInformation.Text = this.GetText(501);
 			this.lblProjectname.Text = this.GetText(textIDs.PROJECT) + ":";

@@ -44,7 +44,7 @@ namespace LPWASInterface
         private void FillLabels()
         {
             LPWebFrontend.LogDebug("RestartService.FillLabels called");
-            lblToolHeader.Text = LanguageCollection.getTextForID(lpwebfrontend.Language, (int)LPMessages.lp_tool_tool_userconfiglog);
+            lblToolHeader.Text = LanguageCollection.getTextForID(lpwebfrontend.Language, (int)LPMessages.lp_tool_header);
             lblInformation.Text = LanguageCollection.getTextForID(lpwebfrontend.Language, (int)LPMessages.lp_tool_text_restart_service_info);
             ButtonRestart.Text = LanguageCollection.getTextForID(lpwebfrontend.Language, (int)LPMessages.lp_tool_tool_restart_service);
         }
