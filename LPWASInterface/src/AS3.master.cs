@@ -32,7 +32,7 @@ public class AS3 : System.Web.UI.MasterPage
         // Session["LPWebFrontend"] is read with no null check, so the menu calls below throw if it
         // is absent; for Theme 0, 1 or 2 this entry must already be in the session.
         lpwebfrontend = (LPWebFrontend)Session["LPWebFrontend"];
-        // The sidebar defaults to shown; line 46 reads this entry with ToString(), so it must be
+        // The sidebar defaults to shown; the Scope_ViewAndModify case reads this entry with ToString(), so it must be
         // set before that point.
         if (Session["ShowLPWASSidebar"] == null)
             Session.Add("ShowLPWASSidebar", "true");
@@ -40,11 +40,11 @@ public class AS3 : System.Web.UI.MasterPage
         // Theme values other than 0, 1 and 2 leave the sidebar uninitialized.
         switch (Theme)
         {
-            case 0:
+            case LPWASTabulators.Scope_Report:
                 sidebar.Initialize(lpwebfrontend.ReportsMenu, true, true);
                 break;
 
-            case 1:
+            case LPWASTabulators.Scope_ViewAndModify:
                 // The state is compared as the exact string "false"; any other value, including
                 // "False", keeps the sidebar expanded.
                 if (Session["ShowLPWASSidebar"].ToString() == "false")
@@ -67,7 +67,7 @@ public class AS3 : System.Web.UI.MasterPage
                 }
                 break;
 
-            case 2:
+            case LPWASTabulators.Scope_Tools:
                 sidebar.Initialize(lpwebfrontend.ToolsMenu, true, true);
                 break;
         }

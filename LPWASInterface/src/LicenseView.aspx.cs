@@ -244,7 +244,7 @@ public partial class LicenseView : System.Web.UI.Page, System.Web.SessionState.I
 
         this.lpwebfrontend = (LPWebFrontend)Session["LPWebFrontend"];
 
-        this.Master.Theme = 1;
+        this.Master.Theme = LPWASTabulators.Scope_ViewAndModify;
 
         try
         {

@@ -148,7 +148,7 @@ namespace LPWASInterface
 								{
 									hlUserSettings2.Enabled = true;
 									hlCustomizeViewAndModifyScreen.Enabled = true;
-									tabs.Initialize(2, !lpwebfrontend.IsPasswordRequired);
+									tabs.Initialize(LPWASTabulators.Scope_Tools, !lpwebfrontend.IsPasswordRequired);
 
 									tabs.Generate((Request.Browser.Browser.ToLower().IndexOf("ie") == -1) ? false : true);
 									sidebar.Initialize(lpwebfrontend.ToolsMenu, !lpwebfrontend.IsPasswordRequired,false);
@@ -269,7 +269,7 @@ namespace LPWASInterface
 
 			hlUserSettings2.Enabled = !(lpwebfrontend.IsPasswordRequired);
 			hlCustomizeViewAndModifyScreen.Enabled = !(lpwebfrontend.IsPasswordRequired);
-			tabs.Initialize(2, !lpwebfrontend.IsPasswordRequired);
+			tabs.Initialize(LPWASTabulators.Scope_Tools, !lpwebfrontend.IsPasswordRequired);
 			sidebar.Initialize(lpwebfrontend.ToolsMenu, !lpwebfrontend.IsPasswordRequired, false);
 
 			if (!IsPostBack)

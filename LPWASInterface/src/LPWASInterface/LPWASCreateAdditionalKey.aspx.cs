@@ -292,7 +292,7 @@ namespace LPWASInterface
 			this.ckInfo = Session["CreateAdditionalKeyInfo"] as CreateAdditionalKeyInfo;
 			if (hasAccess)
 			{
-				this.tabs.Initialize(2);
+				this.tabs.Initialize(LPWASTabulators.Scope_Tools);
 				this.sidebar.Initialize(this.lpwebfrontend.ToolsMenu);
 				if (!this.IsPostBack)
 				{

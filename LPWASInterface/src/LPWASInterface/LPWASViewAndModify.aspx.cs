@@ -115,7 +115,7 @@ namespace LPWASInterface
 
             if (showPage)
             {
-                tabs.Initialize(1);
+                tabs.Initialize(LPWASTabulators.Scope_ViewAndModify);
                 sidebar.Initialize(lpwebfrontend.ManageMenu);
                 InitAttributes();
                 // without showgrid the grid shown last; a postback keeps the URL's showgrid. The
