@@ -175,7 +175,7 @@ public partial class LicenseView : System.Web.UI.Page, System.Web.SessionState.I
             this.dsModuleDetail.SelectCommand = sqlString;
             this.dsModuleDetail.SelectParameters.Clear();
             this.dsModuleDetail.SelectParameters.Add("Id", this.hfId.Value);
-            this.dsModuleDetail.SelectParameters.Add("Parttype", "1");
+            this.dsModuleDetail.SelectParameters.Add("Parttype", ((uint)LPConstants.LPLVSPart.LP_LVS_PART_LICENSE).ToString());
             this.dsModuleDetail.SelectParameters.Add("Grouptype", ((uint)LPConstants.LPLVSGroup.LP_LVS_GROUP_MODULE).ToString());
             this.dsModuleDetail.SelectParameters.Add("LVG", this.dgModules.Items[this.dgModules.EditItemIndex].Cells[1].Text);
             this.dgModuleDetail.DataBind();

@@ -305,7 +305,7 @@ namespace LpWeb
                 wasr.getFieldByName("RequestTime").AsDate = DateTime.Now;
                 wasr.getFieldByName("Requesttype").AsInteger = Requesttype;
                 // The request is recorded before its outcome is known, with Result 3009.
-                wasr.getFieldByName("Result").AsInteger = 3009;
+                wasr.getFieldByName("Result").AsInteger = (int)LpWebErrorCodes.LPW_ERR_Database;
 
                 wasr.insertInstcodes(InstCodes);
 

@@ -54,7 +54,7 @@ namespace LpWeb
 				// gets an answer.
 				res = new LPResult();
 				// Failure
-				res.Returncode = 3999;
+				res.Returncode = (int)LpWebErrorCodes.LPW_ERR_Unknown;
 			} 
 			// Debugging	
 			log.Debug("ActivateModule returns with code " + Convert.ToString(res.Returncode));
@@ -67,7 +67,7 @@ namespace LpWeb
 		{
 			// Stays 3999 only if no value is returned. With no try block here, an exception
 			// reaches the client as a SOAP fault instead.
-			int returncode = 3999;
+			int returncode = (int)LpWebErrorCodes.LPW_ERR_Unknown;
 
 			// Caution: Public Interface - the client will call this method and expect a result, even 
 			// at errors.
@@ -87,7 +87,7 @@ namespace LpWeb
 		[WebMethod]
 		public int Refresh(string ticket)
 		{
-			int returncode = 3999;
+			int returncode = (int)LpWebErrorCodes.LPW_ERR_Unknown;
 
 			// Caution: Public Interface - the client will call this method and expect a result, even 
 			// at errors.
@@ -151,7 +151,7 @@ namespace LpWeb
 		[ WebMethod ]
 		public int SendCustomerinfo(LPCustomerinfo cust)
 		{
-			int returncode = 3999;
+			int returncode = (int)LpWebErrorCodes.LPW_ERR_Unknown;
 			try 	
 			{ 
 				// Caution: Public Interface - the client will call this method and expect a result, even 
@@ -169,7 +169,7 @@ namespace LpWeb
 				log.Error("SendCustomerinfo fails.", e);
 
 				// Exceptions map to 3999, which is the same code as the initial value.
-				returncode = 3999;
+				returncode = (int)LpWebErrorCodes.LPW_ERR_Unknown;
 			} 
 			// Debugging	
 			log.Debug("SendCustomerinfo returns with code " + Convert.ToString(returncode));

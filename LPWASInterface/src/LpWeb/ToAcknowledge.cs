@@ -122,7 +122,7 @@ namespace LpWeb
         log.Error("doRollback failed", e);
         // The statements in a case are not in one transaction, so a failure after the first query
         // leaves the history update applied.
-        ErrorCode = 3009;
+        ErrorCode = (int)LpWebErrorCodes.LPW_ERR_Database;
       }
       
       return ErrorCode;
@@ -142,14 +142,14 @@ namespace LpWeb
         dbp.execQuery("delete from tblToAcknowledge where idToAcknowledge = "+
           getFieldByName("idToAcknowledge").AsInteger);  
 
-        // State 4 is set only after the delete succeeded. On failure the object keeps its previous
+        // STATE_DELETED is set only after the delete succeeded. On failure the object keeps its previous
         // state.
-        State = 4;
+        State = STATE_DELETED;
       }
       catch(Exception e)
       {
         log.Error("doRollback failed", e);
-        ErrorCode = 3009;
+        ErrorCode = (int)LpWebErrorCodes.LPW_ERR_Database;
       }
 
       return ErrorCode;
