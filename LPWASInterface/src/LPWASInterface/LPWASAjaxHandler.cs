@@ -63,7 +63,7 @@ namespace LPWASInterface
       try
       {
      	  // get the idWASRequest / idWASActivation from the url
-        AUrlParameter = url.Split('?')[1].ToString().Split('&');
+        AUrlParameter = url.Split('?')[1].Split('&');
         for (int i = 0; i < AUrlParameter.Length; i++)
         {
           // IndexOf matches the name anywhere in the pair, not only as the key. The first pair
@@ -73,13 +73,13 @@ namespace LPWASInterface
           {
             // Keeps only the text between the first and second '='. A pair with no '=' throws, and
             // "BrimeVikRF_idWASRequest=" yields an empty id rather than "-1".
-            ActiveParameter = AUrlParameter[i].ToString().Split('=')[1];
+            ActiveParameter = AUrlParameter[i].Split('=')[1];
             number = 0;
             break;
           }
           else if (AUrlParameter[i].IndexOf("BrimeVikRF_idWASActivation") != -1 )
           {
-            ActiveParameter = AUrlParameter[i].ToString().Split('=')[1];
+            ActiveParameter = AUrlParameter[i].Split('=')[1];
             number = 1;
             break;
           }

@@ -150,7 +150,7 @@ namespace LPWASInterface
 									hlCustomizeViewAndModifyScreen.Enabled = true;
 									tabs.Initialize(LPWASTabulators.Scope_Tools, !lpwebfrontend.IsPasswordRequired);
 
-									tabs.Generate((Request.Browser.Browser.ToLower().IndexOf("ie") == -1) ? false : true);
+									tabs.Generate(Request.Browser.Browser.ToLower().IndexOf("ie") != -1);
 									sidebar.Initialize(lpwebfrontend.ToolsMenu, !lpwebfrontend.IsPasswordRequired,false);
 									sidebar.Generate();
 

@@ -608,7 +608,7 @@ namespace LPWASInterface
 		private static SqlParameter SqlParam(string name, string value)
 		{
 			// Null values are sent as empty strings.
-			return new SqlParameter(name, (object)value ?? "");
+			return new SqlParameter(name, value ?? "");
 		}
 		#endregion
 	}

@@ -117,9 +117,9 @@ namespace LPWASInterface
 			
 				SqlCommand objCommand=new SqlCommand(strSQL,conn); 
 				// Null strings are stored as empty strings rather than DBNull.
-				objCommand.Parameters.AddWithValue("@DateFormat", (object)user.DateFormat ?? "");
-				objCommand.Parameters.AddWithValue("@DefaultProject", (object)user.DefaultProject ?? "");
-				objCommand.Parameters.AddWithValue("@Language", (object)user.Language ?? "");
+				objCommand.Parameters.AddWithValue("@DateFormat", user.DateFormat ?? "");
+				objCommand.Parameters.AddWithValue("@DefaultProject", user.DefaultProject ?? "");
+				objCommand.Parameters.AddWithValue("@Language", user.Language ?? "");
 				conn.Open(); 
 				objCommand.ExecuteNonQuery(); 
 				conn.Close(); 
@@ -156,8 +156,8 @@ namespace LPWASInterface
 			try{ 
 			
 				SqlCommand objCommand=new SqlCommand(strSQL,conn); 
-				objCommand.Parameters.AddWithValue("@DisplayFieldsWASActivation", (object)luser.DisplayFieldsWASActivation ?? "");
-				objCommand.Parameters.AddWithValue("@DisplayFieldsWASRequest", (object)luser.DisplayFieldsWASRequest ?? "");
+				objCommand.Parameters.AddWithValue("@DisplayFieldsWASActivation", luser.DisplayFieldsWASActivation ?? "");
+				objCommand.Parameters.AddWithValue("@DisplayFieldsWASRequest", luser.DisplayFieldsWASRequest ?? "");
 				conn.Open(); 
 				objCommand.ExecuteNonQuery(); 
 				conn.Close(); 

@@ -116,7 +116,7 @@ namespace LpWeb
 			log.Debug("TestConfiguration("+project+", "+moduleID+") called from " + Context.Request.UserHostAddress.ToString()+"...");
 				
 			// Processing order   
-			if((WSWorker)Application["wsworker"]!=null)
+			if(Application["wsworker"]!=null)
 				returncodestr = ((WSWorker)Application["wsworker"]).TestConfiguration(project, moduleID);
 			else
 				returncodestr = "no worker object";
