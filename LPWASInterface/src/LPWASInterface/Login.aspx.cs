@@ -94,39 +94,39 @@ namespace LPWASInterface
 
         private void GeneratePasswordMail()
         {
-            string str2;
-            string str3;
-            string str4;
-            string str = "SELECT idUser, Lastname FROM tblUser WHERE eMail = @eMail";
+            string mailText;
+            string newPassword;
+            string idUser;
+            string sql = "SELECT idUser, Lastname FROM tblUser WHERE eMail = @eMail";
             try
             {
                 this.sqlConn.Open();
-                System.Data.SqlClient.SqlDataAdapter dataAdapter = new System.Data.SqlClient.SqlDataAdapter(str, this.sqlConn);
+                System.Data.SqlClient.SqlDataAdapter dataAdapter = new System.Data.SqlClient.SqlDataAdapter(sql, this.sqlConn);
                 dataAdapter.SelectCommand.Parameters.AddWithValue("@eMail", this.tbEmail.Text);
-                System.Data.DataSet set = new System.Data.DataSet();
-                dataAdapter.Fill(set);
+                System.Data.DataSet ds = new System.Data.DataSet();
+                dataAdapter.Fill(ds);
                 try
                 {
-                    if (set.Tables[0].Rows.Count > 0)
+                    if (ds.Tables[0].Rows.Count > 0)
                     {
-                        if (set.Tables[0].Rows.Count == 1)
+                        if (ds.Tables[0].Rows.Count == 1)
                         {
-                            str3 = this.GetNewPassword();
-                            str2 = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 0x3e8);
-                            str2 = str2.Replace("[Lastname]", set.Tables[0].Rows[0].ItemArray.GetValue(1).ToString());
-                            str2 = str2.Replace("[Password]", str3);
-                            str4 = set.Tables[0].Rows[0].ItemArray.GetValue(0).ToString();
-                            if (this.SendMail(str2))
+                            newPassword = this.GetNewPassword();
+                            mailText = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 1000);
+                            mailText = mailText.Replace("[Lastname]", ds.Tables[0].Rows[0].ItemArray.GetValue(1).ToString());
+                            mailText = mailText.Replace("[Password]", newPassword);
+                            idUser = ds.Tables[0].Rows[0].ItemArray.GetValue(0).ToString();
+                            if (this.SendMail(mailText))
                             {
-                                if (this.ResetPassword(str4, str3))
+                                if (this.ResetPassword(idUser, newPassword))
                                 {
-                                    this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 0x137);
+                                    this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 311);
                                     this.lblError.ForeColor = Color.Green;
                                     this.lblError.Visible = true;
                                 }
                                 else
                                 {
-                                    this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 0xe5);
+                                    this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 229);
                                     this.lblError.Visible = true;
                                 }
                             }
@@ -139,28 +139,28 @@ namespace LPWASInterface
                         else
                         {
                             LPWebFrontend.LogDebug("more than one user found for email: " + this.tbEmail.Text);
-                            this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 0x156);
+                            this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 342);
                             this.lblError.Visible = true;
                         }
                     }
                     else
                     {
                         LPWebFrontend.LogDebug("no user found for email: " + this.tbEmail.Text);
-                        this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 0x134);
+                        this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 308);
                         this.lblError.Visible = true;
                     }
                 }
                 finally
                 {
-                    set.Clear();
-                    set.Dispose();
+                    ds.Clear();
+                    ds.Dispose();
                     dataAdapter.Dispose();
                 }
             }
             catch (Exception exception)
             {
                 LPWebFrontend.LogError("error while reading user data: ", exception);
-                this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 0xe5);
+                this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 229);
                 this.lblError.Visible = true;
             }
             finally
@@ -172,25 +172,25 @@ namespace LPWASInterface
 
         private string GetNewPassword()
         {
-            string str = "";
+            string password = "";
             using (RandomNumberGenerator random = RandomNumberGenerator.Create())
             {
                 byte[] buffer = new byte[4];
                 for (int i = 0; i < 10; i++)
                 {
                     random.GetBytes(buffer);
-                    int num2 = (int)(BitConverter.ToUInt32(buffer, 0) % 0x34);
-                    if (num2 > 0x19)
+                    int pos = (int)(BitConverter.ToUInt32(buffer, 0) % 52);
+                    if (pos > 25)
                     {
-                        str = str + LPWebFrontend.GetLetterByPosition(num2 - 0x1a).ToUpper();
+                        password = password + LPWebFrontend.GetLetterByPosition(pos - 26).ToUpper();
                     }
                     else
                     {
-                        str = str + LPWebFrontend.GetLetterByPosition(num2);
+                        password = password + LPWebFrontend.GetLetterByPosition(pos);
                     }
                 }
             }
-            return str;
+            return password;
         }
 
         private bool SendMail(string message)
@@ -207,8 +207,8 @@ namespace LPWASInterface
             LPWebFrontend.LogDebug("to " + this.tbEmail.Text);
             try
             {
-                MailMessage message2 = new MailMessage(new MailAddress(sender), new MailAddress(this.tbEmail.Text)) {
-                    Subject = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 0x135),
+                MailMessage mail = new MailMessage(new MailAddress(sender), new MailAddress(this.tbEmail.Text)) {
+                    Subject = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 309),
                     SubjectEncoding = Encoding.UTF8,
                     Body = message,
                     BodyEncoding = Encoding.UTF8,
@@ -226,11 +226,11 @@ namespace LPWASInterface
                 }
                 SmtpClient client = (port <= 0) ? new SmtpClient(server) : new SmtpClient(server, port);
                 client.Credentials = new NetworkCredential(account, password);
-                client.Send(message2);
+                client.Send(mail);
             }
-            catch (Exception exception2)
+            catch (Exception ex)
             {
-                LPWebFrontend.LogError("error sending email: ", exception2);
+                LPWebFrontend.LogError("error sending email: ", ex);
                 return false;
             }
             return true;
@@ -238,7 +238,7 @@ namespace LPWASInterface
 
         private bool ResetPassword(string id, string newPassword)
         {
-            bool flag = true;
+            bool ok = true;
             string cmdText = "UPDATE tblUser set Password = @Password WHERE idUSer = @idUser";
             System.Data.SqlClient.SqlCommand command = new System.Data.SqlClient.SqlCommand(cmdText, this.sqlConn);
             command.Parameters.AddWithValue("@Password", FormsAuthentication.HashPasswordForStoringInConfigFile(newPassword, "sha1"));
@@ -246,19 +246,19 @@ namespace LPWASInterface
             try
             {
                 command.ExecuteNonQuery();
-                return flag;
+                return ok;
             }
             catch (Exception exception)
             {
                 LPWebFrontend.LogError("error while reading user data: ", exception);
-                flag = false;
+                ok = false;
             }
             finally
             {
                 command.Cancel();
                 command.Dispose();
             }
-            return flag;
+            return ok;
         }
 
         protected void Page_Load(object sender, EventArgs e)
@@ -271,7 +271,7 @@ namespace LPWASInterface
             string language = this.lpwebfrontend.Language;
             if (Request.Params["timeout"] == "true")
             {
-                this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 0xff);
+                this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 255);
                 this.lblError.Visible = true;
             }
             if (Request.Params["fromLogout"] == "true")
@@ -348,7 +348,7 @@ namespace LPWASInterface
             }
             else
             {
-                this.lblError.Text = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "specify.field", LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 0x2d));
+                this.lblError.Text = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "specify.field", LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 45));
                 this.lblError.Visible = true;
             }
             if (this.lblError.Visible)
@@ -369,8 +369,7 @@ namespace LPWASInterface
         protected void Login_Click(object sender, EventArgs e)
         {
             LPWebFrontend.LogAction("Login called for User: " + this.tbUsername.Text);
-            string strQuery = "tblUser";
-            bool flag = true;
+            bool showError = true;
             Session.Add("LPWebFrontend", this.lpwebfrontend);
             if ((base.Request.Url.AbsoluteUri.Replace(base.Request.Url.AbsolutePath, "").IndexOf("://licencehost.example") != -1) || (base.Request.Url.AbsoluteUri.Replace(base.Request.Url.AbsolutePath, "").IndexOf("://www.licencehost.example") != -1))
             {
@@ -380,16 +379,16 @@ namespace LPWASInterface
 
             if (LPWebFrontend.IsValidString(this.tbUsername.Text) && LPWebFrontend.IsValidString(this.tbPassword.Text))
             {
-                string strNewPassword = "";
+                string strPasswordHash = "";
                 if (this.tbPassword.Text != "")
                 {
-                    strNewPassword = FormsAuthentication.HashPasswordForStoringInConfigFile(this.tbPassword.Text, "sha1");
+                    strPasswordHash = FormsAuthentication.HashPasswordForStoringInConfigFile(this.tbPassword.Text, "sha1");
                 }
-                string selectCommand = "SELECT IsActive, Alias FROM " + strQuery +
+                string selectCommand = "SELECT IsActive, Alias FROM tblUser" +
                     " WHERE Username=@Username AND IsNull(Password, '')=@Password";
                 System.Data.SqlClient.SqlDataAdapter adapter = new System.Data.SqlClient.SqlDataAdapter(selectCommand, this.sqlConn);
                 adapter.SelectCommand.Parameters.AddWithValue("@Username", this.tbUsername.Text);
-                adapter.SelectCommand.Parameters.AddWithValue("@Password", strNewPassword);
+                adapter.SelectCommand.Parameters.AddWithValue("@Password", strPasswordHash);
                 System.Data.DataSet dataSet = new System.Data.DataSet();
 
                 try
@@ -402,16 +401,16 @@ namespace LPWASInterface
                         {
                             this.lpwebfrontend.ApplicationPath = base.Request.ApplicationPath;
                             this.lpwebfrontend.userloggedin = this.lpwebfrontend.Users.GetByUsername(this.tbUsername.Text);
-                            System.Data.SqlClient.SqlCommand command3 = new System.Data.SqlClient.SqlCommand
+                            System.Data.SqlClient.SqlCommand command = new System.Data.SqlClient.SqlCommand
                             {
                                 Connection = this.sqlConn
                             };
                             try
                             {
-                                command3.CommandText = "UPDATE tblUser set LastLogin=getdate() WHERE Username=@Username AND IsNull(Password, '')=@Password";
-                                command3.Parameters.AddWithValue("@Username", this.tbUsername.Text);
-                                command3.Parameters.AddWithValue("@Password", strNewPassword);
-                                command3.ExecuteNonQuery();
+                                command.CommandText = "UPDATE tblUser set LastLogin=getdate() WHERE Username=@Username AND IsNull(Password, '')=@Password";
+                                command.Parameters.AddWithValue("@Username", this.tbUsername.Text);
+                                command.Parameters.AddWithValue("@Password", strPasswordHash);
+                                command.ExecuteNonQuery();
                             }
                             catch (System.Data.SqlClient.SqlException exception)
                             {
@@ -439,14 +438,14 @@ namespace LPWASInterface
                             else
                             {
                                 this.lpwebfrontend.IsPasswordRequired = false;
-                                flag = false;
+                                showError = false;
                                 base.Response.Redirect("LPWASReports.aspx");
                             }
                         }
                         else
                         {
                             LPWebFrontend.LogDebug("User not active!");
-                            this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 0xe4);
+                            this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 228);
                             this.lblError.Visible = true;
                         }
                     }
@@ -458,12 +457,12 @@ namespace LPWASInterface
                     }
                     this.sqlConn.Close();
                 }
-                catch (Exception exception2)
+                catch (Exception ex)
                 {
-                    if (flag)
+                    if (showError)
                     {
-                        LPWebFrontend.LogError("Error during Login: ", exception2);
-                        this.lblError.Text = exception2.Message;
+                        LPWebFrontend.LogError("Error during Login: ", ex);
+                        this.lblError.Text = ex.Message;
                         this.lblError.Visible = true;
                     }
                 }
@@ -475,7 +474,7 @@ namespace LPWASInterface
             else
             {
                 LPWebFrontend.LogDebug("Entries not valid!");
-                this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 0x10);
+                this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 16);
                 this.lblError.Visible = true;
             }
         }
