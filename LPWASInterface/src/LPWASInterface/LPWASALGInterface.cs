@@ -59,11 +59,11 @@ namespace LPWASInterface
 	    /// File names are appended directly to the fitted output directory. Every generation
 	    /// therefore reuses the same file names there and overwrites the files of the previous run.
 	    /// </summary>
-	    public LPWASALGInterface(LpWeb.WebProject prj, string outputDirectory, string langauge)
+	    public LPWASALGInterface(LpWeb.WebProject prj, string outputDirectory, string language)
 	    {
             wpProject = prj;
 		    sOutputDirectory = SWUtil.fitPath(outputDirectory);
-		    sLanguage = langauge;
+		    sLanguage = language;
 	    }
 	    #endregion Konstruktor
 
@@ -622,7 +622,7 @@ namespace LPWASInterface
 		    string mailTo = "the.customer@company.example";
 		    //***** Subject ****
 		    string projectInfo, mailText;
-		    if (iLastType == 0)
+		    if (iLastType == KT_SerialNumber)
 		    {
 			    LPWebFrontend.LogAction("GenerateEmailLink after generating a serial number");
 			    projectInfo = wpProject.ProjectID + ": " + LanguageCollection.getTextForID(sLanguage, 327); //SoftwareKey or serial number

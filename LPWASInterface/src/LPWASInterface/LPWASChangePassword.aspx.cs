@@ -91,18 +91,18 @@ namespace LPWASInterface
 
 				String strQuery = "SELECT count(*) FROM tblUser WHERE Username=@Username AND IsNull(Password, '')=@Password";
 				SqlConnection cnUsers = new SqlConnection(connect);
-				SqlDataAdapter cmd = new SqlDataAdapter(strQuery, cnUsers);
-				cmd.SelectCommand.Parameters.AddWithValue("@Username", lpwebfrontend.user4settings.Username ?? "");
-				cmd.SelectCommand.Parameters.AddWithValue("@Password", strPassword ?? "");
-				DataSet das2 = new DataSet();
+				SqlDataAdapter daUsers = new SqlDataAdapter(strQuery, cnUsers);
+				daUsers.SelectCommand.Parameters.AddWithValue("@Username", lpwebfrontend.user4settings.Username ?? "");
+				daUsers.SelectCommand.Parameters.AddWithValue("@Password", strPassword ?? "");
+				DataSet dsUsers = new DataSet();
 
 				try
 				{
 					cnUsers.Open();
-					cmd.Fill(das2);
+					daUsers.Fill(dsUsers);
 					cnUsers.Close();
 
-					if(das2.Tables[0].Rows.Count > 0 && Convert.ToInt32(das2.Tables[0].Rows[0][0]) > 0)
+					if(dsUsers.Tables[0].Rows.Count > 0 && Convert.ToInt32(dsUsers.Tables[0].Rows[0][0]) > 0)
 					{
 						if (TextBoxNewPassword.Text == TextBoxRepetition.Text)
 						{
