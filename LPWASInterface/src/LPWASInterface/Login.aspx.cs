@@ -1,6 +1,6 @@
 namespace LPWASInterface
 {
-    using LanguageCollection = MKLanguageCollection;
+    using MKLanguageCollection;
     using PelteLin.NET;
     using System;
     using System.Configuration;
@@ -71,17 +71,17 @@ namespace LPWASInterface
 
         private void FillLabels(string defLanguage)
         {
-            this.lblUsername.Text = LanguageCollection.LanguageCollection.getTextForID(defLanguage, 1);
-            this.lblPassword.Text = LanguageCollection.LanguageCollection.getTextForID(defLanguage, 2);
-            this.Login.Text = LanguageCollection.LanguageCollection.getTextForID(defLanguage, 3);
-            this.rfvUsername.ErrorMessage = LPWASLanguageCollection.getErrorText(defLanguage, "specify.field", LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 1));
+            this.lblUsername.Text = LanguageCollection.getTextForID(defLanguage, 1);
+            this.lblPassword.Text = LanguageCollection.getTextForID(defLanguage, 2);
+            this.Login.Text = LanguageCollection.getTextForID(defLanguage, 3);
+            this.rfvUsername.ErrorMessage = LPWASLanguageCollection.getErrorText(defLanguage, "specify.field", LanguageCollection.getTextForID(this.lpwebfrontend.Language, 1));
             this.lblVersion.Text = "Version " + this.lpwebfrontend.Version;
-            this.lblForgetPassword.Text = LanguageCollection.LanguageCollection.getTextForID(defLanguage, 305);
-            this.lblEmail.Text = LanguageCollection.LanguageCollection.getTextForID(defLanguage, 45);
-            this.lbRequestPassword.Text = LanguageCollection.LanguageCollection.getTextForID(defLanguage, 307);
-            this.revEmail.ErrorMessage = LanguageCollection.LanguageCollection.getTextForID(defLanguage, 261);
-            this.lblCancel.Text = LanguageCollection.LanguageCollection.getTextForID(defLanguage, 34);
-            this.lblInformation.Text = LanguageCollection.LanguageCollection.getTextForID(defLanguage, 341);
+            this.lblForgetPassword.Text = LanguageCollection.getTextForID(defLanguage, 305);
+            this.lblEmail.Text = LanguageCollection.getTextForID(defLanguage, 45);
+            this.lbRequestPassword.Text = LanguageCollection.getTextForID(defLanguage, 307);
+            this.revEmail.ErrorMessage = LanguageCollection.getTextForID(defLanguage, 261);
+            this.lblCancel.Text = LanguageCollection.getTextForID(defLanguage, 34);
+            this.lblInformation.Text = LanguageCollection.getTextForID(defLanguage, 341);
             if (SWUtil.isStrYes(ConfigurationManager.AppSettings["MME"]))
             {
                 this.lblHeader.Text = "Multimedia Protector";
@@ -112,7 +112,7 @@ namespace LPWASInterface
                         if (ds.Tables[0].Rows.Count == 1)
                         {
                             newPassword = this.GetNewPassword();
-                            mailText = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 1000);
+                            mailText = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 1000);
                             mailText = mailText.Replace("[Lastname]", ds.Tables[0].Rows[0].ItemArray.GetValue(1).ToString());
                             mailText = mailText.Replace("[Password]", newPassword);
                             idUser = ds.Tables[0].Rows[0].ItemArray.GetValue(0).ToString();
@@ -120,33 +120,33 @@ namespace LPWASInterface
                             {
                                 if (this.ResetPassword(idUser, newPassword))
                                 {
-                                    this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 311);
+                                    this.lblError.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 311);
                                     this.lblError.ForeColor = Color.Green;
                                     this.lblError.Visible = true;
                                 }
                                 else
                                 {
-                                    this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 229);
+                                    this.lblError.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 229);
                                     this.lblError.Visible = true;
                                 }
                             }
                             else
                             {
-                                this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 310);
+                                this.lblError.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 310);
                                 this.lblError.Visible = true;
                             }
                         }
                         else
                         {
                             LPWebFrontend.LogDebug("more than one user found for email: " + this.tbEmail.Text);
-                            this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 342);
+                            this.lblError.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 342);
                             this.lblError.Visible = true;
                         }
                     }
                     else
                     {
                         LPWebFrontend.LogDebug("no user found for email: " + this.tbEmail.Text);
-                        this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 308);
+                        this.lblError.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 308);
                         this.lblError.Visible = true;
                     }
                 }
@@ -160,7 +160,7 @@ namespace LPWASInterface
             catch (Exception exception)
             {
                 LPWebFrontend.LogError("error while reading user data: ", exception);
-                this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 229);
+                this.lblError.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 229);
                 this.lblError.Visible = true;
             }
             finally
@@ -208,7 +208,7 @@ namespace LPWASInterface
             try
             {
                 MailMessage mail = new MailMessage(new MailAddress(sender), new MailAddress(this.tbEmail.Text)) {
-                    Subject = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 309),
+                    Subject = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 309),
                     SubjectEncoding = Encoding.UTF8,
                     Body = message,
                     BodyEncoding = Encoding.UTF8,
@@ -271,7 +271,7 @@ namespace LPWASInterface
             string language = this.lpwebfrontend.Language;
             if (Request.Params["timeout"] == "true")
             {
-                this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 255);
+                this.lblError.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 255);
                 this.lblError.Visible = true;
             }
             if (Request.Params["fromLogout"] == "true")
@@ -325,8 +325,8 @@ namespace LPWASInterface
                     {
                         this.TRHeader.Attributes.Add("class", "LPLogin");
                     }
-                    LanguageCollection.LanguageCollection.ReadLanguageFile(ConfigurationManager.AppSettings["languagefile"]);
-                    language = LanguageCollection.LanguageCollection.GetDefaultLanguageFromBrowser(base.Request, language);
+                    LanguageCollection.ReadLanguageFile(ConfigurationManager.AppSettings["languagefile"]);
+                    language = LanguageCollection.GetDefaultLanguageFromBrowser(base.Request, language);
                     this.FillLabels(language);
                 }
                 catch (Exception exception)
@@ -348,7 +348,7 @@ namespace LPWASInterface
             }
             else
             {
-                this.lblError.Text = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "specify.field", LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 45));
+                this.lblError.Text = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "specify.field", LanguageCollection.getTextForID(this.lpwebfrontend.Language, 45));
                 this.lblError.Visible = true;
             }
             if (this.lblError.Visible)
@@ -422,9 +422,9 @@ namespace LPWASInterface
                             {
                                 Directory.CreateDirectory(strSourceDir);
                             }
-                            if (LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 1) == "")
+                            if (LanguageCollection.getTextForID(this.lpwebfrontend.Language, 1) == "")
                             {
-                                LanguageCollection.LanguageCollection.ReadLanguageFile(ConfigurationManager.AppSettings["languagefile"]);
+                                LanguageCollection.ReadLanguageFile(ConfigurationManager.AppSettings["languagefile"]);
                             }
                             Session.Add("Username", this.tbUsername.Text);
                             Session.Add("Alias", dataSet.Tables[0].Rows[0].ItemArray.GetValue(1).ToString());
@@ -445,14 +445,14 @@ namespace LPWASInterface
                         else
                         {
                             LPWebFrontend.LogDebug("User not active!");
-                            this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 228);
+                            this.lblError.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 228);
                             this.lblError.Visible = true;
                         }
                     }
                     else
                     {
                         LPWebFrontend.LogDebug("Login failed!");
-                        this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 15);
+                        this.lblError.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 15);
                         this.lblError.Visible = true;
                     }
                     this.sqlConn.Close();
@@ -474,7 +474,7 @@ namespace LPWASInterface
             else
             {
                 LPWebFrontend.LogDebug("Entries not valid!");
-                this.lblError.Text = LanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 16);
+                this.lblError.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 16);
                 this.lblError.Visible = true;
             }
         }
