@@ -121,7 +121,7 @@ public class Reports : System.Web.UI.Page, System.Web.SessionState.IRequiresSess
 
         lblError.Visible = false;
         lblError.Text = "";
-        Master.Theme = 0;
+        Master.Theme = LPWASInterface.LPWASTabulators.Scope_Report;
 
         // Check if submenu should be displayed by checking if user is allowed to access this menu
         bool b_menuallowed = true;

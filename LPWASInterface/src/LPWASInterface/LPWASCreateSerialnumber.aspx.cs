@@ -90,8 +90,8 @@ namespace LPWASInterface
 		private void FillLabels()
 		{
 			LPWebFrontend.LogDebug("CreaSN: FillLabels");
-			this.lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,28);
-			this.lblProjectname.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,85) + ":";
+			this.lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,(int)LPMessages.lp_tool_header);
+			this.lblProjectname.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,textIDs.PROJECT) + ":";
 			this.lblModuleID.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,46) + ":";
 			this.lblAdditionalDays.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,377) + ":";
 			this.lblHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,320);
@@ -100,12 +100,12 @@ namespace LPWASInterface
 			this.lbSave.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,256);
 			this.lbCancel.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,34);
 			this.lblActivationHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,345) + ":";
-			this.lblIsLocked.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,35) + ":";
+			this.lblIsLocked.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,textIDs.ISLOCKED) + ":";
 			this.lblMaxTries.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,36) + ":";
 			this.lblExternalGroup.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,87) + ":";
 			this.lblExternalID.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,88) + ":";
 			this.lblNotice.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,135) + ":";
-			this.revMaxTries.ErrorMessage = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,36), MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,61));
+			this.revMaxTries.ErrorMessage = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,36), MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,textIDs.WRONGTYPEINT));
 			this.lblNumberOfSNs.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,346) + ":";
 		}
 
@@ -265,7 +265,7 @@ namespace LPWASInterface
 			check = this.CheckAdditionalDays();
 			if (check == -1)
 			{
-				this.lblError.Text = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", this.lblAdditionalDays.Text.Replace(":", ""), MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,61));
+				this.lblError.Text = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", this.lblAdditionalDays.Text.Replace(":", ""), MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,textIDs.WRONGTYPEINT));
 				this.lblError.Visible = true;
 				return false;
 			}
@@ -283,7 +283,7 @@ namespace LPWASInterface
 			check = this.CheckAmount(theAmount);
 			if (check == -1)
 			{
-				this.lblError.Text = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", theAmount.Split('#')[1].Replace(":", ""), MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,61));
+				this.lblError.Text = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", theAmount.Split('#')[1].Replace(":", ""), MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,textIDs.WRONGTYPEINT));
 				this.lblError.Visible = true;
 				return false;
 			}
@@ -300,7 +300,7 @@ namespace LPWASInterface
 			check = this.CheckMaxTries();
 			if (check == -1)
 			{
-				this.lblError.Text = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", this.lblMaxTries.Text.Replace(":", ""), MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,61));
+				this.lblError.Text = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", this.lblMaxTries.Text.Replace(":", ""), MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language,textIDs.WRONGTYPEINT));
 				this.lblError.Visible = true;
 				return false;
 			}
@@ -440,7 +440,7 @@ namespace LPWASInterface
 			}
 			if (hasAccess)
 			{
-				this.tabs.Initialize(2);
+				this.tabs.Initialize(LPWASTabulators.Scope_Tools);
 				this.sidebar.Initialize(this.lpwebfrontend.ToolsMenu);
 				if (!this.IsPostBack)
 				{

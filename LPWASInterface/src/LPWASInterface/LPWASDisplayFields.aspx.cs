@@ -341,7 +341,7 @@ namespace LPWASInterface {
 
         private void FillLabels() {
             LPWebFrontend.LogDebug("DispFlds.FillLabels");
-            this.lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 28);
+            this.lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, (int)LPMessages.lp_tool_header);
             this.hlChangePassword.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 10);
             this.hlUserSettings2.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 82);
             this.lbSave.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 72);
@@ -355,16 +355,16 @@ namespace LPWASInterface {
             this.lblInformation.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 148);
 
             this.lblCheckLicenceDays.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 71) + ":");
-            this.lblProjectnameAct.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 85) + ":");
+            this.lblProjectnameAct.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, MKLanguageCollection.textIDs.PROJECT) + ":");
             this.lblExternalGroup.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 87) + ":");
             this.lblModuleIDAct.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 46) + ":");
             this.lblExternalID.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 88) + ":");
             this.lblKeytype.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 37) + ":");
             this.lblEntrykey.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 39) + ":");
-            this.lblIsLocked.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 35) + ":");
+            this.lblIsLocked.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, MKLanguageCollection.textIDs.ISLOCKED) + ":");
             this.lblTries.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 70) + ":");
             this.lblMaxTries.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 36) + ":");
-            this.lblCustomerNameAct.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 38) + ":");
+            this.lblCustomerNameAct.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, MKLanguageCollection.textIDs.CUSTOMERNAME) + ":");
             this.lblEmailAct.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 45) + ":");
             this.lblCreated.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 89) + ":");
         }
@@ -375,7 +375,7 @@ namespace LPWASInterface {
             this.lblHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 147);
 
             this.lblModuleID.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 46) + ":");
-            this.lblProjectname.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 85) + ":");
+            this.lblProjectname.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, MKLanguageCollection.textIDs.PROJECT) + ":");
             this.lblIPAddress.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 47) + ":");
             this.lblLicenceID.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 44) + ":");
             this.lblRequestTime.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 100) + ":");
@@ -383,10 +383,10 @@ namespace LPWASInterface {
             this.lblTheKey.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 39) + ":");
             this.lblRequesttype.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 68) + ":");
             this.lblFileVersion.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 95) + ":");
-            this.lblResult.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 69) + ":");
+            this.lblResult.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, MKLanguageCollection.textIDs.RESULT) + ":");
             this.lblFileDate.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 96) + ":");
             this.lblLPVersion.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 97) + ":");
-            this.lblCustomername.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 38) + ":");
+            this.lblCustomername.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, MKLanguageCollection.textIDs.CUSTOMERNAME) + ":");
             this.lblOEMname.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 98) + ":");
             this.lblRunNo.Text = (MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 99) + ":");
         }
@@ -632,7 +632,7 @@ namespace LPWASInterface {
             }
 
             LPWebFrontend.LogPaging("LPWASDisplayFields.aspx");
-            this.tabs.Initialize(2);
+            this.tabs.Initialize(LPWASTabulators.Scope_Tools);
             this.sidebar.Initialize(this.lpwebfrontend.ToolsMenu);
 
             if (!IsPostBack) {

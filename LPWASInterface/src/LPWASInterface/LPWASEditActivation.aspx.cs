@@ -213,7 +213,7 @@ namespace LPWASInterface
 			catch(Exception ex)
 			{
 				LPWebFrontend.LogError("Error converting " + tbMaxTries.Text + " to int32: ", ex);
-				lblError.Text = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", LanguageCollection.getTextForID(this.lpwebfrontend.Language, 36), LanguageCollection.getTextForID(this.lpwebfrontend.Language, 61));
+				lblError.Text = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", LanguageCollection.getTextForID(this.lpwebfrontend.Language, 36), LanguageCollection.getTextForID(this.lpwebfrontend.Language, textIDs.WRONGTYPEINT));
 				lblError.Visible = true;
 				success = false;
 			}
@@ -234,7 +234,7 @@ namespace LPWASInterface
 			catch(Exception ex)
 			{
 				LPWebFrontend.LogError("Error converting " + tbCheckLicenceDays.Text + " to int32: ", ex);
-				lblError.Text = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", LanguageCollection.getTextForID(this.lpwebfrontend.Language, 71), LanguageCollection.getTextForID(this.lpwebfrontend.Language, 61));
+				lblError.Text = LPWASLanguageCollection.getErrorText(this.lpwebfrontend.Language, "wrong.type", LanguageCollection.getTextForID(this.lpwebfrontend.Language, 71), LanguageCollection.getTextForID(this.lpwebfrontend.Language, textIDs.WRONGTYPEINT));
 				lblError.Visible = true;
 				success = false;
 			}
@@ -284,9 +284,9 @@ namespace LPWASInterface
 			gvCheckDeact.Grid.PagerStyle.CssClass = "View_Pager";
 			BrimeVik.DataField datafield = new BrimeVik.DataField("idWASRequest", "idWASRequest", BrimeVik.eGridFieldType.BOUND_FIELD, TypeCode.Int32, false, false);
 			gvCheckDeact.DataFields.Add(datafield);
-			datafield = new BrimeVik.DataField(LanguageCollection.getTextForID(this.lpwebfrontend.Language, 85), "Projectname", BrimeVik.eGridFieldType.BOUND_FIELD, TypeCode.String);
+			datafield = new BrimeVik.DataField(LanguageCollection.getTextForID(this.lpwebfrontend.Language, textIDs.PROJECT), "Projectname", BrimeVik.eGridFieldType.BOUND_FIELD, TypeCode.String);
 			gvCheckDeact.DataFields.Add(datafield);
-			datafield = new BrimeVik.DataField(LanguageCollection.getTextForID(this.lpwebfrontend.Language, 38), "Customername", BrimeVik.eGridFieldType.BOUND_FIELD, TypeCode.String);
+			datafield = new BrimeVik.DataField(LanguageCollection.getTextForID(this.lpwebfrontend.Language, textIDs.CUSTOMERNAME), "Customername", BrimeVik.eGridFieldType.BOUND_FIELD, TypeCode.String);
 			gvCheckDeact.DataFields.Add(datafield);
 			datafield = new BrimeVik.DataField(LanguageCollection.getTextForID(this.lpwebfrontend.Language, 65), "Hostname", BrimeVik.eGridFieldType.BOUND_FIELD, TypeCode.String);
 			gvCheckDeact.DataFields.Add(datafield);
@@ -386,14 +386,14 @@ namespace LPWASInterface
 			lblTries.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 70) + ":";
 			lblMaxTries.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 36) + ":";
 			lblCheckLicenceDays.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 71) + ":";
-			lblIsLocked.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 35) + ":";
+			lblIsLocked.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, textIDs.ISLOCKED) + ":";
 			lblCancelCheck.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 216) + ":";
 			lblModified.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 91) + ":";
 			lblCreated.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 89) + ":";
 			lblNotice.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 135) + ":";
 			lblExternalGroup.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 87) + ":";
 			lblExternalId.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 88) + ":";
-			lblCustomernameAct.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 38) + ":";		lblEmailAct.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 45) + ":";
+			lblCustomernameAct.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, textIDs.CUSTOMERNAME) + ":";		lblEmailAct.Text = LanguageCollection.getTextForID(this.lpwebfrontend.Language, 45) + ":";
 			lbSave.Text = " " + LanguageCollection.getTextForID(this.lpwebfrontend.Language, 72) + " ";
 			lbCancel.Text = " " + LanguageCollection.getTextForID(this.lpwebfrontend.Language, 34) + " ";
 			hlCreatedBy.Text = "";
@@ -565,7 +565,7 @@ namespace LPWASInterface
 			LPWebFrontend.LogPaging("LPWASEditActivation.aspx");
 			if(bAccessAllowed)
 			{
-				tabs.Initialize(1);
+				tabs.Initialize(LPWASTabulators.Scope_ViewAndModify);
 				sidebar.Initialize(this.lpwebfrontend.ManageMenu);
 				
 				if(!Page.IsPostBack) 

@@ -220,7 +220,7 @@ namespace LPWASInterface
 			catch (Exception ex)
 			{
 				LPWebFrontend.LogError("Error converting " + this.tbMaxTries.Text + " to int32: ", ex);
-				lblError.Text = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 36), MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 61));
+				lblError.Text = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 36), MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, MKLanguageCollection.textIDs.WRONGTYPEINT));
 				lblError.Visible = true;
 				entrieschecked = false;
 			}
@@ -243,7 +243,7 @@ namespace LPWASInterface
 			catch (Exception ex)
 			{
 				LPWebFrontend.LogError("Error converting " + this.tbCheckLicenceDays.Text + " to int32: ", ex);
-				lblError.Text = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 71), MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 61));
+				lblError.Text = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 71), MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, MKLanguageCollection.textIDs.WRONGTYPEINT));
 				lblError.Visible = true;
 				entrieschecked = false;
 			} 
@@ -372,17 +372,17 @@ namespace LPWASInterface
 			this.lblLicenceId.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 44) + ":";
 			this.lblEmail.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 45) + ":";
 			this.lblTheKey.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 39) + ":";
-			this.lblCustomername.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 38) + ":";
+			this.lblCustomername.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, MKLanguageCollection.textIDs.CUSTOMERNAME) + ":";
 			this.lblModuleId.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 46) + ":";
 			this.lblIPAddresse.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 47) + ":";
 			this.lblRequesttype.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 68) + ":";
-			this.lblResult.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 69) + ":";
+			this.lblResult.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, MKLanguageCollection.textIDs.RESULT) + ":";
 			this.lblActivationHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 136) + ":";
 			this.lblKeytype.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 37) + ":";
 			this.lblTries.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 70) + ":";
 			this.lblMaxTries.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 36) + ":";
 			this.lblCheckLicenceDays.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 71) + ":";
-			this.lblIsLocked.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 35) + ":";
+			this.lblIsLocked.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, MKLanguageCollection.textIDs.ISLOCKED) + ":";
 			this.lblCancelCheck.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 216) + ":";
 			this.lblRequestTime.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 100) + ":";
 			this.lblModified.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 91) + ":";
@@ -390,7 +390,7 @@ namespace LPWASInterface
 			this.lblNotice.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 135) + ":";
 			this.lblExternalGroup.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 87) + ":";
 			this.lblExternalId.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 88) + ":";
-			this.lblCustomernameAct.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 38) + ":";
+			this.lblCustomernameAct.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, MKLanguageCollection.textIDs.CUSTOMERNAME) + ":";
 			this.lblEmailAct.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 45) + ":";
 			this.lbSave.Text = " " + MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 72) + " ";
 			this.lbCancel.Text = " " + MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 34) + " ";
@@ -634,7 +634,7 @@ namespace LPWASInterface
 			if (hasAccess) 
 			{
 				//init tabs
-				this.tabs.Initialize(1);
+				this.tabs.Initialize(LPWASTabulators.Scope_ViewAndModify);
 
 				//Initiate Sidebar
 				this.sidebar.Initialize(lpwebfrontend.ManageMenu);

@@ -82,7 +82,7 @@ namespace LPWASInterface
             LPWebFrontend.LogPaging("LPWASEmailSettings.aspx");
 
             // Initialize Tabulators
-            this.tabs.Initialize(2);
+            this.tabs.Initialize(LPWASTabulators.Scope_Tools);
             this.sidebar.Initialize(this.lpwebfrontend.ToolsMenu);
             // The settings object is kept in the session, so the same instance is read on the
             // first request and later changed and written by the save handler on postback.
@@ -118,7 +118,7 @@ namespace LPWASInterface
         private void FillLabels()
         {
             LPWebFrontend.LogDebug("UsrSets.FillLabels called");
-            this.lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 28);
+            this.lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, (int)LPMessages.lp_tool_header);
             this.lblHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 349);
             this.lblInformation.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 350);
             this.lbSave.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 72);
@@ -183,7 +183,7 @@ namespace LPWASInterface
                     this.lblError.Text =
                         LPWASLanguageCollection.getErrorText(lpwebfrontend.Language,
                         "wrong.type", this.lblPort.Text.Replace(":", ""),
-                        MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 61));
+                        MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, MKLanguageCollection.textIDs.WRONGTYPEINT));
                     this.lblError.Visible = true;
                     // An unparsable port is reset to the not-set value so the old number is not
                     // kept alongside the error.

@@ -95,7 +95,7 @@ namespace LPWASInterface {
                 this.Server.Transfer("Login.aspx?timeout=true");
             }
             LPWebFrontend.LogPaging("LPWASGenerateReport.aspx");
-            this.tabs.Initialize(0, false);
+            this.tabs.Initialize(LPWASTabulators.Scope_Report, false);
             // Captions are set on the first request only.
             if ((this.IsPostBack == false)) {
                 this.FillLabels();
@@ -149,23 +149,23 @@ namespace LPWASInterface {
                 // The template is chosen by comparing the report's display name, ignoring case,
                 // with texts in the user's current language. ReportName must therefore be in that
                 // same language. Each group of text ids shares one template file.
-                if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 137).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 292).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 86).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 286).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 288).ToLower()) {
+                if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.MENU_ERR_ACTIVATIONS).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.MENU_SUCC_ACTIVATIONS).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.MENU_ERRONEOUS_REQUESTS).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.MENU_SUCCESSFUL_REQUESTS).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.MENU_MOVED_LIC).ToLower()) {
                     reportfile = (reportpath + "ReportSuccErrMoved.rep");
                 }
                 else {
-                    if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 128).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 217).ToLower()) {
+                    if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.MENU_LOCKED_LIC).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.MENU_LICENCE_VERIFICATION_CHECKS).ToLower()) {
                         reportfile = (reportpath + "ReportLoLicsLicVerChk.rep");
                     }
                     else {
-                        if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 76).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 179).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 180).ToLower()) {
+                        if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.MENU_LICENCE_ACTIVATION).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.MENU_REACTIVATIONS).ToLower() || reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.MENU_REUSED_KEYS).ToLower()) {
                             reportfile = (reportpath + "ReportActivations.rep");
                         }
                         else {
-                            if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 116).ToLower()) {
+                            if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.MENU_LICENCE_REQUESTS).ToLower()) {
                                 reportfile = (reportpath + "ReportRequests.rep");
                             }
                             else {
-                                if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 214).ToLower()) {
+                                if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.MENU_ADDRESSLIST).ToLower()) {
                                     reportfile = (reportpath + "ReportAddressList.rep");
                                 }
                             }
@@ -235,7 +235,7 @@ namespace LPWASInterface {
                             if ((reportfile == (reportpath + "ReportLoLicsLicVerChk.rep"))) {
                                 // Text 128 passes true; text 217, the other name mapped to this
                                 // template, passes false.
-                                if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, 128).ToLower()) {
+                                if (reportData.ReportName.ToLower() == LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.MENU_LOCKED_LIC).ToLower()) {
                                     rep = this.ReportLoLicsLicVerChk(rep, dt, true);
                                 }
                                 else {
@@ -343,31 +343,31 @@ namespace LPWASInterface {
             this.reportData.SetReportFilter(report.getAreaByName("ReportHeader"));
             // Column captions come from language texts 2100 to 2124. The template must contain
             // every F item named here.
-            header.getItemByName("FCompanyName").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2100));
-            header.getItemByName("FFirstName").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2101));
-            header.getItemByName("FLastName").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2102));
-            header.getItemByName("FSalutation").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2103));
-            header.getItemByName("FAcademicTitle").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2104));
-            header.getItemByName("FJobTitle").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2105));
-            header.getItemByName("FStreetAddress1").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2106));
-            header.getItemByName("FStreetAddress2").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2107));
-            header.getItemByName("FZIP").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2108));
-            header.getItemByName("FCity").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2109));
-            header.getItemByName("FState").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2110));
-            header.getItemByName("FCountry").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2111));
-            header.getItemByName("FPhone1").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2112));
-            header.getItemByName("FPhone2").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2113));
-            header.getItemByName("FLanguage").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2114));
-            header.getItemByName("FWebAddress").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2115));
-            header.getItemByName("FNewsletter1").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2116));
-            header.getItemByName("FNewsletter2").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2117));
-            header.getItemByName("FNewsletter3").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2118));
-            header.getItemByName("FNewsletter4").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2119));
-            header.getItemByName("FCustomername1").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2120));
-            header.getItemByName("FCustomername2").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2121));
-            header.getItemByName("FEntryKey").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2122));
-            header.getItemByName("FProjectname").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2123));
-            header.getItemByName("FEmail").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2124));
+            header.getItemByName("FCompanyName").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.COMPNAME));
+            header.getItemByName("FFirstName").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.FIRSTNAME));
+            header.getItemByName("FLastName").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.NAME));
+            header.getItemByName("FSalutation").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.SALUTATION));
+            header.getItemByName("FAcademicTitle").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.ACADTITLE));
+            header.getItemByName("FJobTitle").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.JOB));
+            header.getItemByName("FStreetAddress1").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.STREETADDRESS1));
+            header.getItemByName("FStreetAddress2").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.STREETADDRESS2));
+            header.getItemByName("FZIP").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.POSTAL_CODE));
+            header.getItemByName("FCity").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.CITY));
+            header.getItemByName("FState").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.STATEPROVINCE));
+            header.getItemByName("FCountry").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.COUNTRY));
+            header.getItemByName("FPhone1").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.PHONE1));
+            header.getItemByName("FPhone2").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.PHONE2));
+            header.getItemByName("FLanguage").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.LANGUAGE));
+            header.getItemByName("FWebAddress").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.WEBSITE));
+            header.getItemByName("FNewsletter1").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.NEWSLETTER1));
+            header.getItemByName("FNewsletter2").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.NEWSLETTER2));
+            header.getItemByName("FNewsletter3").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.NEWSLETTER3));
+            header.getItemByName("FNewsletter4").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.NEWSLETTER4));
+            header.getItemByName("FCustomername1").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.CUSTOMER1));
+            header.getItemByName("FCustomername2").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.CUSTOMER2));
+            header.getItemByName("FEntryKey").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.ENTRYKEY));
+            header.getItemByName("FProjectname").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.PROJECTNAME));
+            header.getItemByName("FEmail").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.EMAIL));
             // All header and filter values are set before prepare, and all rows are printed after
             // it. Every fill method keeps this order.
             report.prepare();
@@ -620,9 +620,9 @@ namespace LPWASInterface {
             header.getItemByName("FMaxTries").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2129));
             header.getItemByName("FLicenceID").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2130));
             // Text 2122 is the same caption used for the entry key in the other reports.
-            header.getItemByName("FTheKey").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2122));
-            header.getItemByName("FEmail").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2124));
-            header.getItemByName("FProjectname").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2123));
+            header.getItemByName("FTheKey").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.ENTRYKEY));
+            header.getItemByName("FEmail").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.EMAIL));
+            header.getItemByName("FProjectname").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.PROJECTNAME));
             header.getItemByName("FRequestTime").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2131));
             header.getItemByName("FVar").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2132));
             report.prepare();
@@ -728,13 +728,13 @@ namespace LPWASInterface {
             J4L.RReport.RArea detail;
             detail = report.getAreaByName("Detail");
             this.reportData.SetReportFilter(report.getAreaByName("ReportHeader"));
-            header.getItemByName("FProjectname").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2123));
+            header.getItemByName("FProjectname").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.PROJECTNAME));
             header.getItemByName("FModuleID").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2127));
             header.getItemByName("FKeytype").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2126));
             header.getItemByName("FTries").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2128));
             header.getItemByName("FMaxTries").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2129));
             header.getItemByName("FCheckLicenceDays").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2133));
-            header.getItemByName("FEntrykey").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2122));
+            header.getItemByName("FEntrykey").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.ENTRYKEY));
             header.getItemByName("FIsLocked").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2134));
             header.getItemByName("FRequestTime").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2131));
             header.getItemByName("FCreated").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2135));
@@ -840,9 +840,9 @@ namespace LPWASInterface {
             header.getItemByName("FTries").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2128));
             header.getItemByName("FMaxTries").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2129));
             header.getItemByName("FLicenceID").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2130));
-            header.getItemByName("FTheKey").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2122));
-            header.getItemByName("FEmail").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2124));
-            header.getItemByName("FProjectname").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2123));
+            header.getItemByName("FTheKey").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.ENTRYKEY));
+            header.getItemByName("FEmail").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.EMAIL));
+            header.getItemByName("FProjectname").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.PROJECTNAME));
             header.getItemByName("FRequestTime").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2131));
             header.getItemByName("FRequesttype").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2132));
             // The header is two texts joined by a space: 2136 + " " + 2137.
@@ -966,9 +966,9 @@ namespace LPWASInterface {
             header.getItemByName("FTries").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2128));
             header.getItemByName("FMaxTries").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2129));
             header.getItemByName("FLicenceID").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2130));
-            header.getItemByName("FTheKey").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2122));
-            header.getItemByName("FEmail").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2124));
-            header.getItemByName("FProjectname").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2123));
+            header.getItemByName("FTheKey").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.ENTRYKEY));
+            header.getItemByName("FEmail").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.EMAIL));
+            header.getItemByName("FProjectname").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.PROJECTNAME));
             header.getItemByName("FRequestTime").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2131));
             header.getItemByName("FRequesttype").setruntimeValue(LanguageCollection.getTextForID(lpwebfrontend.Language, 2132));
             // Both result headers end in text 2137 and differ only in their first text, 2138 or

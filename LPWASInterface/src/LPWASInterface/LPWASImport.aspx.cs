@@ -331,7 +331,7 @@ namespace LPWASInterface {
                                             else
                                             {
                                                 if (!PelteLin.NET.SWUtil.isStrNo(list.GetValue(a).ToString()))
-                                                    myerror += LPWASLanguageCollection.getErrorText(lpwebfrontend.Language,"wrong.type",head,MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,60))+ " ";
+                                                    myerror += LPWASLanguageCollection.getErrorText(lpwebfrontend.Language,"wrong.type",head,MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,MKLanguageCollection.textIDs.WRONGTYPEBOOLED))+ " ";
                                             }
                                             filevalues += islocked;
                                             break;
@@ -573,7 +573,7 @@ namespace LPWASInterface {
         private void FillLabels()
         {
             LPWebFrontend.LogDebug("Import.FillLabels called");
-            lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,28);
+            lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,(int)LPMessages.lp_tool_header);
             lblReqInfo.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,11);
             lblHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,161);
             ButtonStartImport.Text = " " + MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,13) + " ";
@@ -582,10 +582,10 @@ namespace LPWASInterface {
             lblSummaryHead.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,162);
             lblInformation.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,163);
 
-            LabelProject.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,85) + ":";
+            LabelProject.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,MKLanguageCollection.textIDs.PROJECT) + ":";
             LabelImporttype.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,243) + ":";
             
-            RequiredFieldValidatorProject.ErrorMessage = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language,"specify.field",MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,85));
+            RequiredFieldValidatorProject.ErrorMessage = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language,"specify.field",MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,MKLanguageCollection.textIDs.PROJECT));
             RequiredFieldValidatorImportType.ErrorMessage = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language,"specify.field", MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,243));
 
         }
@@ -652,7 +652,7 @@ namespace LPWASInterface {
             }
 
             LPWebFrontend.LogPaging("LPWASImport.aspx");
-            tabs.Initialize(TabulatorName.Tools);
+            tabs.Initialize(LPWASTabulators.Scope_Tools);
             sidebar.Initialize(lpwebfrontend.ToolsMenu);
             
             if (haspermission)

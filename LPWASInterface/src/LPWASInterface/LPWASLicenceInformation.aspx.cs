@@ -61,7 +61,7 @@ using System.Threading;
         private void FillLabels()
         {
             LPWebFrontend.LogDebug("Import.FillLabels called");
-            this.lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 28);
+            this.lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, (int)LPMessages.lp_tool_header);
             this.lblReqInfo.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 11);
             this.lblHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 317);
             this.lblInformation.Text = MKLanguageCollection.LanguageCollection.getTextForID(this.lpwebfrontend.Language, 318);
@@ -172,7 +172,7 @@ using System.Threading;
             
             LPWebFrontend.LogPaging("LPWASLicenceInformation.aspx");
             // Selects tab 2 as the active tab for this page.
-            this.tabs.Initialize(2);
+            this.tabs.Initialize(LPWASTabulators.Scope_Tools);
             this.sidebar.Initialize(this.lpwebfrontend.ToolsMenu);
 
             // Server.Transfer ends the current request, so a logged-in non-administrator reaches

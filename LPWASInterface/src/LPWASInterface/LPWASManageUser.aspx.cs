@@ -320,7 +320,7 @@ namespace LPWASInterface {
 
         private void FillLabels() {
             LPWebFrontend.LogDebug("MngUsr.FillLabels called");
-            this.lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 28);
+            this.lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, (int)LPMessages.lp_tool_header);
             this.hlChangePassword.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 10);
             this.hlCustomizeViewAndModifyScreen.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 84);
             this.hlUserSettings2.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 82);
@@ -488,7 +488,7 @@ namespace LPWASInterface {
             }
             LPWebFrontend.LogPaging("LPWASManageUser.aspx");
             if (ok) {
-                tabs.Initialize(2);
+                tabs.Initialize(LPWASTabulators.Scope_Tools);
                 sidebar.Initialize(lpwebfrontend.ToolsMenu);
                 if (!Page.IsPostBack) {
                     if (Request.Params["option"] == "new") {

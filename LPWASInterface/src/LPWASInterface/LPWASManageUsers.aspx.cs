@@ -136,7 +136,7 @@ namespace LPWASInterface
         private void FillLabels()
         {
             LPWebFrontend.LogDebug("MngUsrs.FillLabels called");
-            lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 28);
+            lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, (int)LPMessages.lp_tool_header);
             lblHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 221);
             lblInformation.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 270);
             hlNewUser.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 223);
@@ -181,7 +181,7 @@ namespace LPWASInterface
 
             if( showPage )
             {
-                tabs.Initialize(2);
+                tabs.Initialize(LPWASTabulators.Scope_Tools);
                 sidebar.Initialize(lpwebfrontend.ToolsMenu);
 
                 // Only the first request fills the grid and labels. After that, postbacks rely on

@@ -140,8 +140,8 @@ namespace LPWASInterface
 		private void FillLabels()
 		{
 			LPWebFrontend.LogDebug("ManActs.FillLabels called");
-			lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 28);
-			lblProjectname.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 85) + ":";
+			lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, (int)LPMessages.lp_tool_header);
+			lblProjectname.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, MKLanguageCollection.textIDs.PROJECT) + ":";
 			lblEntrykey.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 173) + ":";
 			lblHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 277);
             lblReqInfo.Text = "=" + MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 11);
@@ -155,8 +155,8 @@ namespace LPWASInterface
 			// lblMaxTries and lblCheckLicenceDays are not set here, so their messages use whatever
 			// text those labels hold at this point.
 			rfvEntryKey.ErrorMessage = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "specify.field", lblEntrykey.Text.Replace(":",""));
-			revMaxTries.ErrorMessage = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblMaxTries.Text.Replace(":",""), MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 61));
-			revCheckLicenceDays.ErrorMessage = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblCheckLicenceDays.Text.Replace(":",""), MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 61));
+			revMaxTries.ErrorMessage = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblMaxTries.Text.Replace(":",""), MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, MKLanguageCollection.textIDs.WRONGTYPEINT));
+			revCheckLicenceDays.ErrorMessage = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblCheckLicenceDays.Text.Replace(":",""), MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, MKLanguageCollection.textIDs.WRONGTYPEINT));
 		}
 		/// <summary>
 		/// designs the form following the xml parameters
@@ -530,7 +530,7 @@ namespace LPWASInterface
 			catch (Exception e)
 			{
 				LPWebFrontend.LogError("Error converting " + tbMaxTries.Text + " to int32: ", e);
-				return (LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblMaxTries.Text, MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 61)));
+				return (LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblMaxTries.Text, MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, MKLanguageCollection.textIDs.WRONGTYPEINT)));
 			}
 			return ("");
 		}
@@ -557,7 +557,7 @@ namespace LPWASInterface
 			catch (Exception e)
 			{
 				LPWebFrontend.LogError("Error converting " + tbCheckLicenceDays.Text + " to int32: ", e);
-				return (LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblCheckLicenceDays.Text, MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 61)));
+				return (LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblCheckLicenceDays.Text, MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, MKLanguageCollection.textIDs.WRONGTYPEINT)));
 			}
 			return ("");
 		}
@@ -679,7 +679,7 @@ namespace LPWASInterface
 
 			if (canCreateKeys)
 			{
-				tabs.Initialize(2);
+				tabs.Initialize(LPWASTabulators.Scope_Tools);
 				sidebar.Initialize(lpwebfrontend.ToolsMenu);
 
 				if(!IsPostBack)

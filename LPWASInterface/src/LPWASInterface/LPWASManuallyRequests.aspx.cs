@@ -501,7 +501,7 @@ namespace LPWASInterface
         private void FillLabels()
         {
             LPWebFrontend.LogDebug("ManReqs.FillLabels called");
-            lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 28);
+            lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, (int)LPMessages.lp_tool_header);
             lblCustomername.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.CUSTOMERNAME) + ":";
             lblProjectname.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, textIDs.PROJECT) + ":";
             lblOEMname.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 98) + ":";

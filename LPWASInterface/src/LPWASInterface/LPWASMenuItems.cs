@@ -36,14 +36,4 @@ namespace LPWASInterface
 			return List[index] as LPWASMenuItem;
 		}
 	}
-
-	/// <summary>
-	/// The tabs of LPWASTabulators (its Scope_ constants).
-	/// </summary>
-	public enum LPWASTabs
-	{
-		reports = LPWASTabulators.Scope_Report,
-		viewandmodify = LPWASTabulators.Scope_ViewAndModify,
-		tools = LPWASTabulators.Scope_Tools
-	}
 }

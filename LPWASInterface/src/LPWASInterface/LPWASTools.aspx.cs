@@ -181,7 +181,7 @@ namespace LPWASInterface
 		private void FillLabels()
 		{
 			LPWebFrontend.LogDebug("Tools.FillLabels called");
-			lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,28);
+			lblToolHeader.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language,(int)LPMessages.lp_tool_header);
 		}
 
 		private void FillTable()
