@@ -1,7 +1,5 @@
 using System;
 using System.Web;
-using System.Collections;
-using System.Web.SessionState;
 using System.IO;
 using System.Reflection;
 
